@@ -1,0 +1,36 @@
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using Bravonex.Scenario;
+
+namespace Bravonex.XML.Scenario {
+	public class Text: TextBase {
+		public class MyStepContent: StepContent {
+			private string text;
+
+			public MyStepContent( Text _text): base( _text) {
+				var text = _text.text;
+				// Example: "a.\nb" becomes "a. \nb"; the newline is written as a literal
+				// backslash-n.
+				this.text = Regex.Replace( text, @"\.\n", ". \\n");
+				// Strips each newline together with the whitespace that follows it; reads the raw
+				// field.
+				this.text = Regex.Replace( text, @"\n\s*", string.Empty);	//さらに、TABや改行など余計な文字を取り除く
+			}
+
+			public override string Text {
+				get {
+					return this.text;
+				}
+			}
+		}
+		private string text;
+
+		public Text( XText text, NovelManager manager): base( manager) {
+			this.text	= text.Value;
+		}
+
+		public override ITextStepContent CreateWordStep( Record.State state) {
+			return new MyStepContent( this);
+		}
+	}
+}

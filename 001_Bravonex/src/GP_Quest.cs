@@ -1,0 +1,17 @@
+/// <summary>
+/// Quest states numbered 1 to 6, and two quest sort orders, 0 and 1.
+/// </summary>
+public enum GP_QuestState {
+	STATE_UPCOMING = 1,
+	STATE_OPEN = 2,
+	STATE_ACCEPTED = 3,
+	STATE_COMPLETED = 4,
+	STATE_EXPIRED = 5,
+	STATE_FAILED = 6
+}
+ 
+
+public enum GP_QuestSortOrder {
+	SORT_ORDER_RECENTLY_UPDATED_FIRST = 0,
+	SORT_ORDER_ENDING_SOON_FIRST = 1
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// Participant statuses, from STATUS_NOT_INVITED_YET 0 through STATUS_UNRESPONSIVE 6.
+/// </summary>
+public enum GP_RTM_ParticipantStatus {
+	
+	STATUS_NOT_INVITED_YET 	= 0,
+	STATUS_INVITED			= 1,
+	STATUS_JOINED			= 2,
+	STATUS_DECLINED			= 3,
+	STATUS_LEFT				= 4,
+	STATUS_FINISHED			= 5,
+	STATUS_UNRESPONSIVE		= 6
+}

@@ -1,0 +1,60 @@
+using UnityEngine;
+using NovelData;
+using UnityEngine.UI;
+/// <summary>
+/// Chooses the Image sprite by the configured language code, falling back to English.
+/// </summary>
+public class LocalizedSprite : MonoBehaviour
+{
+	[SerializeField]
+	private Sprite en;
+	[SerializeField]
+	private Sprite ja;
+	[SerializeField]
+	private Sprite ko;
+	[SerializeField]
+	private Sprite zn_ch;
+	[SerializeField]
+	private Sprite zn_tw;
+	[SerializeField]
+	private Sprite fr;
+
+	void Awake ()
+	{
+		// Reads the config directly, so before LULocalization.Init a missing value falls back to
+		// English.
+		OnLanguageChange( ConfigCenter.Instance.GetStringField( ConfigCenter.Language ) );
+        }
+
+	void OnLanguageChange (string language)
+	{
+
+		Sprite key;
+
+		switch (language) {
+		case "en":
+			key = this.en;
+			break;
+		case "ja":
+			key = this.ja;
+			break;
+		case "ko":
+			key = this.ko;
+			break;
+		case "zh-CN":
+			key = this.zn_ch;
+			break;
+		case "zh-TW":
+			key = this.zn_tw;
+			break;
+		case "fr":
+			key = this.fr;
+			break;
+		default:
+			key = en;
+			break;
+		}
+
+		this.GetComponent<Image>().sprite = key;
+	}
+}

@@ -1,0 +1,10 @@
+namespace ObjectModel
+{
+	/// <summary>
+	/// Exposes width only, with no height.
+	/// </summary>
+	public interface ITextItem
+	{
+		float Width { get; }
+	}
+}

@@ -1,0 +1,48 @@
+using System;
+using System.Xml.Linq;
+using Bravonex.Helper;
+using Bravonex.Lib.Asset;
+using UnityEngine;
+
+namespace ObjectModel
+{
+	/// <summary>
+	/// Normal画像クラス
+	/// </summary>
+	public class NormalSpriteModel : SingleSpriteBase, IGraphic, ISpriteGraphic, ISingleSprite
+	{
+		TextureToSprite storategy;
+		AssetFactory<UnityEngine.Sprite> factory;
+
+		public NormalSpriteModel(XElement e, String remoteRoot)
+			: base(e)
+		{
+			var texture = Bravonex.Asset.CreateTexture.New(remoteRoot, e.AttributeNNString("src"));
+			this.storategy = new TextureToSprite(this.PixelPosition, this.Crop, Utility.PixelsToUnits, texture);
+			this.factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy<UnityEngine.Sprite>(this.storategy);
+		}
+
+		float? ISingleSprite.Duration
+		{
+			get
+			{
+				return Duration;
+			}
+		}
+
+		public IAssetStorategy<Sprite> Storategy
+		{
+			get { return this.storategy; }
+		}
+
+		public AssetFactory Factory
+		{
+			get { return this.factory; }
+		}
+
+		public AssetFactory<Sprite> SpriteFactory
+		{
+			get { return this.factory; }
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using Bravonex.Lib.Asset;
+using Bravonex.XML.Scenario;
+using UnityEngine;
+
+namespace ObjectModel
+{
+	/// <summary>
+	/// Adds a Sprite asset factory on top of ImageInterface.
+	/// </summary>
+	public interface SpriteImageInterface : ImageInterface
+	{
+		AssetFactory<Sprite> SpriteAsset { get; }
+	}
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class ScrollHandlePress : MonoBehaviour, IPointerDownHandler, IDropHandler {
+
+    [SerializeField]
+    private Sprite normal;
+    [SerializeField]
+    private Sprite pressed;
+
+    public void OnPointerDown(PointerEventData eventData)
+    {
+        GetComponent<Image>().sprite = pressed;
+    }
+
+    public void OnDrop(PointerEventData eventData)
+    {
+        GetComponent<Image>().sprite = normal;
+    }
+}
