@@ -36,7 +36,7 @@ public sealed class BackgroundTaskRunner : Aiming.IteratorTasks.ITaskScheduler {
 	public void QueueTask (Aiming.IteratorTasks.Task task)
 	{
 		// Only tasks that have not started may be queued.
-		if (task.Status != Aiming.TaskStatus.Initial)
+		if (task.Status != Aiming.IteratorTasks.TaskStatus.Created)
 			throw new System.InvalidOperationException ();
 		lock (taskQueue) {
 			this.taskQueue.Enqueue (task);

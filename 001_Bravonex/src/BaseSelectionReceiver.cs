@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Bravonex.Scenario;
 using UnityEngine;
 using ralviRen;
-using LanmeTia.Utility;
 
 /// <summary>
 /// 選択肢をすぐに実装できるクラス

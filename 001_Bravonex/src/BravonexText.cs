@@ -5,8 +5,8 @@ using System.Collections;
 using System.Linq;
 using Bravonex.Helper;
 using Bravonex.Lib.RenderedFont;
-using Bravonex.ObjectModel;
-using Bravonex.Class.StyleTable;
+using ObjectModel;
+using static Bravonex.Class.StyleTable;
 
 [RequireComponent (typeof(MeshRenderer))]
 [RequireComponent (typeof(TextMesh))]

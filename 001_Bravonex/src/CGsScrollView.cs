@@ -1,17 +1,13 @@
 using UnityEngine;
 using ralviRen;
 using System.Xml.Linq;
-using Bravonex.Imple.Tool;
 using Bravonex.Lib.Asset;
-using Bravonex.Lib.Tool;
 using Bravonex.Lib.Xkomachi;
 using System.Xml.Serialization;
-using Bravonex.Imple.Wrapper;
 using NovelData;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System.Linq;
-using NovelTool;
 using System.IO;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System.Linq;
 using LanmeTia.Json;
-using LanmeTia.Utility;
 using ralviRen;
 using UnityEngine;
 using System.Collections;

@@ -10,7 +10,6 @@ using Bravonex.Helper;
 using Bravonex.Lib.Xkomachi;
 using Bravonex.Record;
 using Bravonex.Scenario;
-using Bravonex.ScenarioScript;
 using Bravonex.XML;
 using Bravonex.XML.Scenario;
 
@@ -657,7 +656,7 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager
         string indexPath,
 		VarTable globalState,
         Action<NovelManager> onAwake,
-        Action onStart
+        Action onStart = null
     )
     {
         New(remoteRoot, indexPath, globalState,
@@ -679,7 +678,7 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager
         string indexPath,
 		VarTable globalStates,
         Func<NovelManager, string,  string>callback,
-        Action onStart
+        Action onStart = null
     )
     {
         NovelManager novel = Prefab<NovelManager>.Create("NovelManager");
@@ -703,7 +702,7 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager
 		VarTable globalStates,
         byte[] data,
         Action<NovelManager> onAwake,
-        Action onStart
+        Action onStart = null
     )
     {
         NovelManager novel = Prefab<NovelManager>.Create("NovelManager");
@@ -723,7 +722,7 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager
 		VarTable globalStates,
         string data,
         Action<NovelManager> onAwake,
-        Action onStart
+        Action onStart = null
     )
     {
         NovelManager novel = Prefab<NovelManager>.Create("NovelManager");

@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using UnityEngine.UI;
 using LanmeTia.Networking;
 using LanmeTia.Json;
-using Bravonex.Lib.Tool;
 using Bravonex.Lib.Asset;
 /// <summary>
 /// Validates the email and inquiry fields, then sends them through NovelAPI and reports the result

@@ -9,7 +9,7 @@ public class TitleScene : MonoBehaviour
     void Awake()
     {
         // The name entry panel opens after the fade-in only when no user name is saved yet.
-        var fader = ralviRenScreenFading.Create(ralviRenRoot.Root).ScreenColor(Color.white).SkipOnClick().OnFadingFinish(() =>
+        ralviRenScreenFading.Create(ralviRenRoot.Root).ScreenColor(Color.white).SkipOnClick().OnFadingFinish(() =>
         {
             if (string.IsNullOrEmpty(NovelData.ConfigCenter.Instance.GetStringField(NovelData.ConfigCenter.UserName)))
             {

@@ -9,7 +9,7 @@ using Bravonex.Record;
 using Bravonex.XML;
 using Bravonex.XML.Scenario;
 
-public class Utility {
+public static class Utility {
     // colorの設定
     public static Color? DialogScreenColor;
 
@@ -24,7 +24,7 @@ public class Utility {
 
     public static string MainWindowName = "__main_window__";
 
-    public static void DestroyChildren(GameObject parent) {
+    public static void DestroyChildren(this GameObject parent) {
 	// Unity allows destroying children while iterating a transform because destruction is deferred
 	// to the end of the frame.
 	foreach(Transform child in parent.transform) {
@@ -134,7 +134,7 @@ public class Utility {
 	return x * PixelsToUnits;
     }
 
-    public static Vector2 NormalToUnityScale(Vector2 x, Vector2 resolution) {
+    public static Vector2 NormalToUnityScale(this Vector2 x, Vector2 resolution) {
 	// Screen.width / 2 = 1であればよい
 	return new Vector2(x.x / resolution.x, -x.y / resolution.y) * 2.0f;
     }

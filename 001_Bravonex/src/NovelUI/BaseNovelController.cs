@@ -1,6 +1,5 @@
 using UnityEngine;
 using LanmeTia.Json;
-using LanmeTia.Utility;
 using System.Collections.Generic;
 using System;
 using NovelData;

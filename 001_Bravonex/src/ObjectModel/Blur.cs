@@ -3,7 +3,6 @@ using UnityEngine;
 using Bravonex.Lib.Asset;
 using System.Xml.Linq;
 using Bravonex.Helper;
-using Bravonex.TransScene;
 
 namespace ObjectModel
 {

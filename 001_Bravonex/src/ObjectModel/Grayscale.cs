@@ -1,6 +1,5 @@
 using Bravonex.Helper;
 using Bravonex.Lib.Asset;
-using Bravonex.TransScene;
 using System;
 using System.Xml.Linq;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Bravonex.Image;
 using Bravonex.Lib.Asset;
 
 namespace ObjectModel

@@ -23,7 +23,7 @@ namespace LanmeTia.IO
         {
             // Returns full paths of files directly in this folder only, not subfolders; an empty
             // folder gives an empty array.
-            Result = Directory.GetFiles(path);
+            Result = System.IO.Directory.GetFiles(path);
         }
     }
 }

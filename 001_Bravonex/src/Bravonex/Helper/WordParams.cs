@@ -1,4 +1,4 @@
-using Bravonex.Class.StyleTable;
+using static Bravonex.Class.StyleTable;
 namespace Bravonex.Helper
 {
 	/// <summary>

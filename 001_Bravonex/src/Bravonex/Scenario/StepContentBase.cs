@@ -7,7 +7,7 @@ using Bravonex.Record;
 
 namespace Bravonex.Scenario
 {
-	public abstract class StepContentBase
+	public abstract class StepContentBase : IStepContent
 	{
 		private int forwardCount;
 

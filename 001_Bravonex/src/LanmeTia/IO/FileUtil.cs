@@ -17,7 +17,7 @@ namespace LanmeTia.IO
 		{
 			try
 			{
-				string[] files = Directory.GetFiles(fileName);
+				string[] files = System.IO.Directory.GetFiles(fileName);
 				OnComplete(files);
 			}
 			catch(Exception e)

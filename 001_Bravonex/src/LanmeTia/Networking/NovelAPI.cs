@@ -154,7 +154,7 @@ namespace LanmeTia.Networking
         /// <summary>
 		/// HW情報
 		/// </summary>
-        public static void SendHardwareInformation(Action<DataDefault> onSuccess, Action<string> onError)
+        public static void SendHardwareInformation(Action<DataDefault> onSuccess = null, Action<string> onError = null)
         {
             string current_reso = Screen.currentResolution.width + "x" + Screen.currentResolution.height;
 
@@ -220,7 +220,7 @@ namespace LanmeTia.Networking
         /// <summary>
 		/// 通知ID送信
 		/// </summary>
-        public static void SendNotificationID(string notificationID, Action<DataDefault> onSuccess, Action<string> onError)
+        public static void SendNotificationID(string notificationID, Action<DataDefault> onSuccess = null, Action<string> onError = null)
         {
             var param = new Dictionary<string, string>(base_params)
             {
@@ -397,7 +397,7 @@ namespace LanmeTia.Networking
         /// <summary>
 		/// 物販リストの取得
 		/// </summary>
-        public static void SendPurchaseList(Action<DataPurchase> onSuccess, Action<string> onError)
+        public static void SendPurchaseList(Action<DataPurchase> onSuccess, Action<string> onError = null)
         {
             var param = new Dictionary<string, string>(base_params)
             {
@@ -467,7 +467,7 @@ namespace LanmeTia.Networking
         /// <summary>
 		/// コンティニュー通信
 		/// </summary>
-        public static void SendResume(Action<DataDefault> onSuccess, Action<string> onError)
+        public static void SendResume(Action<DataDefault> onSuccess = null, Action<string> onError = null)
         {
             var param = new Dictionary<string, string>(base_params)
             {

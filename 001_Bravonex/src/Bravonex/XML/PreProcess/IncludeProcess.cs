@@ -20,7 +20,7 @@ public class Define : IPreProcess
 		type = e.AttributeNNStrictString("type");
 	}
 	
-	public void Eval(ConstantValueTable table, string remoteRoot, Action onFinish)
+	public void Eval(ConstantValueTable table, string remoteRoot, System.Action onFinish)
 	{
 		switch (type) {
 		case "script":
@@ -52,7 +52,7 @@ public class Include : IPreProcess
 		src = e.AttributeNNString("src");
 	}
 	
-	public void Eval(ConstantValueTable table, string remoteRoot, Action onFinish)
+	public void Eval(ConstantValueTable table, string remoteRoot, System.Action onFinish)
 	{
 		var includeFactory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy<string>(Bravonex.Asset.CreateText.New(remoteRoot, src));
 		var includeAsset = includeFactory.Create();

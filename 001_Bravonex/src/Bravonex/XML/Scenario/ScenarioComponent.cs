@@ -7,7 +7,6 @@ using Bravonex.XML.Transition;
 using Bravonex.Scenario;
 using Bravonex.Record;
 using Bravonex.Helper;
-using Bravonex.Property;
 using Bravonex.Asset;
 using Bravonex.Class;
 using Bravonex.Lib.Asset;

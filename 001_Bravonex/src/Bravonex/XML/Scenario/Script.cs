@@ -103,7 +103,7 @@ namespace Bravonex.XML.Scenario {
       return step;
     }
 
-    void EvalPreProcess(IEnumerable<IPreProcess> list, Action onFinish) {
+    void EvalPreProcess(IEnumerable<IPreProcess> list, System.Action onFinish) {
       var sync = new Synchronize();
       using(var s = sync.Start()) {
         foreach(var pre in list) {
@@ -135,7 +135,7 @@ namespace Bravonex.XML.Scenario {
       }
     }
 
-    public void Load(int nest, Action onFinish) {
+    public void Load(int nest, System.Action onFinish) {
       // A negative nest skips loading and finishes at once.
       if(nest < 0) {
         onFinish.Call();
@@ -159,7 +159,7 @@ namespace Bravonex.XML.Scenario {
             var queue = new List<XElement>();
             var preProcesses = new List<IPreProcess>();
 
-            Action<Action> sync = (_onFinish) => {
+            Action<System.Action> sync = (_onFinish) => {
               // Snapshots are taken because queue and preProcesses are cleared right after
               // scheduling, while the main thread runs later.
               var _queue = new List<XElement>(queue);

@@ -5,9 +5,7 @@ using System.Xml.Linq;
 using Bravonex;
 using UnityEngine;
 using Bravonex.Helper;
-using Bravonex.Record.Given;
-using Bravonex.Component.Given;
-using Bravonex.ObjectModel;
+using ObjectModel;
 using Bravonex.Scenario;
 using Bravonex.Lib.Xkomachi;
 using Bravonex.Record;
@@ -19,7 +17,7 @@ namespace Bravonex.XML.Scenario
     /// A script command that offers a menu of options; picking one may jump the main thread to
     /// another scenario script.
     /// </summary>
-    public class Select : XContentBase, XAssetContent
+    public class Select : XContentBase, XAssetContent, XContent
     {
         List<Option> options;
 
@@ -254,7 +252,7 @@ namespace Bravonex.XML.Scenario
 
                 }
 
-                public void AddCallBack(Action action)
+                public void AddCallBack(System.Action action)
                 {
                     callback.AddAction(action);
                 }

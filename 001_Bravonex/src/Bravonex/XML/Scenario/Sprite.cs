@@ -2,9 +2,7 @@ using System.Xml.Linq;
 using Bravonex;
 using UnityEngine;
 using Bravonex.Helper;
-using Bravonex.Record.Given;
-using Bravonex.Component.Given;
-using Bravonex.ObjectModel;
+using ObjectModel;
 using Bravonex.Scenario;
 using Bravonex.Class;
 using Bravonex.Record;
@@ -15,7 +13,7 @@ namespace Bravonex.XML.Scenario
     /// Places or moves a named sprite inside the parent layer, creating its record on first use and
     /// restoring the previous position and order on undo.
     /// </summary>
-    public class Sprite : XContentBase, XAssetContent
+    public class Sprite : XContentBase, XAssetContent, XContent
     {
         private string name;
         private string parent;

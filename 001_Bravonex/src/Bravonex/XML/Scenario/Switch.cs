@@ -2,9 +2,7 @@ using System.Xml.Linq;
 using Bravonex;
 using UnityEngine;
 using Bravonex.Helper;
-using Bravonex.Record.Given;
-using Bravonex.Component.Given;
-using Bravonex.ObjectModel;
+using ObjectModel;
 using Bravonex.Scenario;
 using Bravonex.Class;
 using Bravonex.Record;
@@ -15,7 +13,7 @@ namespace Bravonex.XML.Scenario
     /// Switches to another scene by id; the step changes no record state, so forward and backward
     /// are both no-ops.
     /// </summary>
-    public class Switch : XContentBase, XAssetContent
+    public class Switch : XContentBase, XAssetContent, XContent
     {
         private string sceneId;
 

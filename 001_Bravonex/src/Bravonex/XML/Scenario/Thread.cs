@@ -4,9 +4,7 @@ using System.Xml.Linq;
 using Bravonex;
 using UnityEngine;
 using Bravonex.Helper;
-using Bravonex.Record.Given;
-using Bravonex.Component.Given;
-using Bravonex.ObjectModel;
+using ObjectModel;
 using Bravonex.Scenario;
 using Bravonex.Class;
 
@@ -15,7 +13,7 @@ namespace Bravonex.XML.Scenario
     /// <summary>
     /// Runs its child commands on a named parallel thread instead of the main thread.
     /// </summary>
-    public class Thread : XContentBase, XAssetContent
+    public class Thread : XContentBase, XAssetContent, XContent
     {
         private string name;
         private List<XComponent> components;

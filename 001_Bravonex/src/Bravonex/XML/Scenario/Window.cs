@@ -2,9 +2,7 @@ using System.Xml.Linq;
 using Bravonex;
 using UnityEngine;
 using Bravonex.Helper;
-using Bravonex.Record.Given;
-using Bravonex.Component.Given;
-using Bravonex.ObjectModel;
+using ObjectModel;
 using Bravonex.Scenario;
 using Bravonex.Class;
 using Bravonex.Record;
@@ -14,7 +12,7 @@ namespace Bravonex.XML.Scenario
     /// <summary>
     /// Opens or closes a named message window with a style and fade duration in milliseconds.
     /// </summary>
-    public class Window : XContentBase, XAssetContent
+    public class Window : XContentBase, XAssetContent, XContent
     {
         private bool isOpen;
         private string name;

@@ -6,8 +6,6 @@ using System;
 using UnityEngine;
 using Bravonex.Helper;
 using Bravonex.Scenario;
-using Bravonex.Spell;
-using Bravonex.State;
 using Bravonex.Lib.Asset;
 using Bravonex.Record;
 using Bravonex.Asset;
@@ -18,7 +16,7 @@ namespace Bravonex.XML.Scenario {
   /// One word element of a script: its markup nodes, wrapped by the named template, become word
   /// components that are reserved, loaded and played together as a single dialogue line.
   /// </summary>
-  public class Word : XContentBase, XAssetContent, XContent, XWord {
+  public class Word : XContentBase, XAssetContent, XContent {
     int id;
     string voice;
     string attr;
@@ -251,7 +249,7 @@ namespace Bravonex.XML.Scenario {
       public class PlayContent : ActionBehaviour {
         SyncActionBehaviour components;
         Callback callback;
-        Action onReady;
+        System.Action onReady;
         bool isReady;
         
         public PlayContent(SyncActionBehaviour components) {
@@ -263,7 +261,7 @@ namespace Bravonex.XML.Scenario {
           };
         }
         
-        public Action OnReady {
+        public System.Action OnReady {
           get { return onReady; }
         }
 

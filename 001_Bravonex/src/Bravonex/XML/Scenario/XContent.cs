@@ -2,7 +2,6 @@ using Bravonex.Helper;
 using Bravonex.Lib.RenderedFont;
 using Bravonex.Lib.Xkomachi;
 using Bravonex.Record;
-using Bravonex.RecordNode;
 using Bravonex.Scenario;
 
 namespace Bravonex.XML.Scenario
@@ -18,4 +17,7 @@ namespace Bravonex.XML.Scenario
 		int ContentId { get; set; }
 		string ErrorMessage ();
 	}
+
+	/// <summary>A tag that can stand both as script content and inside a word.</summary>
+	public interface XComponent : XContent, XWordComponent { }
 }

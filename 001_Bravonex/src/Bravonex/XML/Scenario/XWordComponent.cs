@@ -1,7 +1,5 @@
 using Bravonex.Scenario;
 using Bravonex.Helper;
-using Bravonex.YntXlib;
-using Bravonex.RecordNode;
 using Bravonex.Lib.Xkomachi;
 using Bravonex.Record;
 using Bravonex.Class;

@@ -1,0 +1,13 @@
+/*
+ * One comment of api_comment_view: its id (for api_comment_ban), the word it belongs to and its
+ * text.
+ */
+namespace LanmeTia.Json
+{
+    public class Comment
+    {
+        public int comment_id;
+        public int word_id;
+        public string body;
+    }
+}

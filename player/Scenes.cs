@@ -1,0 +1,47 @@
+// The host's part: each scene the game loads by name, as a short method that creates the scene's root objects and their serialized fields.
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Player
+{
+    public static class Scenes
+    {
+        /// <summary>Points the engine stand-in at the game's folders and registers the scenes.</summary>
+        public static void Setup(string saveDir)
+        {
+            var root = FindRoot();
+            Application.dataPath = Path.Combine(root, "001_Bravonex", "Data");
+            Resources.Root = Path.Combine(root, "001_Bravonex", "Resources");
+            Application.persistentDataPath = saveDir;
+            Directory.CreateDirectory(saveDir);
+            JavaPlugins.JavaPluginRegistry.RegisterAll();
+            Engine.RegisterScene("Splash", Splash);
+            Engine.RegisterScene("Title", Title);
+        }
+
+        static string FindRoot()
+        {
+            for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+                if (Directory.Exists(Path.Combine(d.FullName, "001_Bravonex"))) return d.FullName;
+            throw new DirectoryNotFoundException("001_Bravonex");
+        }
+
+        /// <summary>The UI root every scene has: a screen-sized canvas with ralviRenRoot.</summary>
+        static void Canvas(string components = "")
+        {
+            Views.Create("<GameObject name='Canvas'><RectTransform sizeDelta='" + Screen.width + "," + Screen.height + "' /><Canvas /><ralviRenRoot />" + components + "</GameObject>");
+        }
+
+        static void Splash()
+        {
+            Canvas();
+            Views.Create("<GameObject name='StartUp'><TaltalioStartUp dailyBonusPanelPrefab='res:DailyBonusPanel' jewelGainDialogPrefab='res:JewelGainDialog' /></GameObject>");
+        }
+
+        static void Title()
+        {
+            Canvas("<TitleScene />");
+        }
+    }
+}

@@ -1,0 +1,213 @@
+// Stand-in game server for the game's API: answers NovelAPI's POST api_<name>.php calls from memory and data.json.
+using System.Text.Json;
+
+namespace GameServer
+{
+    /// <summary>One entry of api_purchase_list's "items".</summary>
+    public class Product
+    {
+        public string product_id { get; set; }
+        public string item_type { get; set; }
+        public string kind { get; set; }
+        public int point { get; set; }
+        public string body { get; set; }
+    }
+
+    /// <summary>One entry of api_start's "news"; published is Unix seconds (UTC).</summary>
+    public class NewsItem
+    {
+        public string name { get; set; }
+        public string message { get; set; }
+        public string icon_link { get; set; }
+        public long published { get; set; }
+    }
+
+    /// <summary>A present handed to every client whose since_id is below its id.</summary>
+    public class PresentItem
+    {
+        public int id { get; set; }
+        public int point { get; set; }
+    }
+
+    /// <summary>The data file. URLs starting with "/" are answered on the server's own host.</summary>
+    public class GameData
+    {
+        public int min_version { get; set; }
+        public string store { get; set; }
+        public bool safe_mode { get; set; }
+        public List<Product> products { get; set; } = new List<Product>();
+        public List<NewsItem> news { get; set; } = new List<NewsItem>();
+        public List<PresentItem> presents { get; set; } = new List<PresentItem>();
+    }
+
+    public static class GameServerHost
+    {
+        internal static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions
+        {
+            ReadCommentHandling = JsonCommentHandling.Skip,
+            AllowTrailingCommas = true,
+        };
+
+        /// <summary>Builds and starts the server on url (e.g. http://127.0.0.1:0); the caller stops and disposes it.</summary>
+        public static WebApplication Start(string url, string dataPath = null)
+        {
+            var app = Build(new[] { "--urls", url }, dataPath);
+            app.Start();
+            return app;
+        }
+
+        /// <summary>Builds the server with fresh state; dataPath defaults to data.json beside the assembly.</summary>
+        public static WebApplication Build(string[] args, string dataPath = null)
+        {
+            var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
+            builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
+            var app = builder.Build();
+            var data = JsonSerializer.Deserialize<GameData>(File.ReadAllText(dataPath ?? Path.Combine(AppContext.BaseDirectory, "data.json")), JsonOptions);
+            app.Run(new Server(data).Handle);
+            return app;
+        }
+    }
+
+    class User
+    {
+        public string Language;
+        public string DeviceId;
+        public Dictionary<string, string> Hardware;
+        public DateTime LastResume;
+        public DateOnly? LastDailyCheck;
+        public int Points;
+    }
+
+    class Server
+    {
+        static readonly HashSet<string> Endpoints = new HashSet<string> { "register", "hardware", "resume", "device_id", "purchase_list", "daily_check", "start" };
+
+        readonly GameData data;
+        readonly Dictionary<string, User> users = new Dictionary<string, User>();
+
+        public Server(GameData data)
+        {
+            this.data = data;
+        }
+
+        public async Task Handle(HttpContext context)
+        {
+            var request = context.Request;
+            IFormCollection form = FormCollection.Empty;
+            Dictionary<string, object> reply;
+            try
+            {
+                if (request.HasFormContentType)
+                {
+                    form = await request.ReadFormAsync();
+                }
+                reply = Answer(request.Path.Value, form, request.Scheme + "://" + request.Host);
+            }
+            catch (Exception e) when (e is InvalidDataException || e is IOException)
+            {
+                reply = Fail("bad form body: " + e.Message);
+            }
+
+            int.TryParse(Field(form, "since_id"), out var sinceId);
+            var presents = data.presents.Where(p => p.id > sinceId).ToList();
+            if (presents.Count > 0)
+            {
+                reply["present"] = presents;
+            }
+            await context.Response.WriteAsJsonAsync(reply, GameServerHost.JsonOptions);
+        }
+
+        Dictionary<string, object> Answer(string path, IFormCollection form, string host)
+        {
+            const string prefix = "/novel/api/api_";
+            var name = path.StartsWith(prefix) && path.EndsWith(".php") ? path.Substring(prefix.Length, path.Length - prefix.Length - 4) : null;
+            if (name == null || !Endpoints.Contains(name))
+            {
+                return Fail("unknown endpoint " + path);
+            }
+            var secret = Field(form, "secret");
+            if (string.IsNullOrEmpty(secret))
+            {
+                return Fail("secret missing");
+            }
+            int.TryParse(Field(form, "version"), out var version);
+            var update = version < data.min_version;
+
+            lock (users)
+            {
+                users.TryGetValue(secret, out var user);
+                if (name == "register")
+                {
+                    var first = user == null;
+                    if (first)
+                    {
+                        user = users[secret] = new User();
+                    }
+                    user.Language = Field(form, "language");
+                    return Ok("first", first, "update", update, "store", Url(data.store, host), "language", user.Language,
+                        "unixtime", (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+                }
+                if (user == null)
+                {
+                    return Fail("not registered");
+                }
+                switch (name)
+                {
+                    case "hardware":
+                        user.Hardware = form.ToDictionary(f => f.Key, f => f.Value.ToString());
+                        return Ok();
+                    case "resume":
+                        user.LastResume = DateTime.UtcNow;
+                        return Ok();
+                    case "device_id":
+                        user.DeviceId = Field(form, "device_id");
+                        return Ok();
+                    case "purchase_list":
+                        return Ok("items", data.products);
+                    case "daily_check":
+                        if (!int.TryParse(Field(form, "point"), out var point))
+                        {
+                            return Fail("point missing");
+                        }
+                        var today = DateOnly.FromDateTime(DateTime.UtcNow);
+                        if (user.LastDailyCheck == today)
+                        {
+                            return Fail("daily bonus already received today");
+                        }
+                        user.LastDailyCheck = today;
+                        user.Points += point;
+                        return Ok();
+                    default: // start
+                        user.Language = Field(form, "language") ?? user.Language;
+                        var news = data.news.Select(n => new NewsItem { name = n.name, message = n.message, icon_link = Url(n.icon_link, host), published = n.published });
+                        return Ok("update", update, "safe_mode", data.safe_mode, "news", news.ToList());
+                }
+            }
+        }
+
+        static string Field(IFormCollection form, string key)
+        {
+            return form.TryGetValue(key, out var value) ? value.ToString() : null;
+        }
+
+        static string Url(string url, string host)
+        {
+            return url != null && url.StartsWith("/") ? host + url : url;
+        }
+
+        static Dictionary<string, object> Ok(params object[] pairs)
+        {
+            var reply = new Dictionary<string, object> { ["result"] = true };
+            for (var i = 0; i < pairs.Length; i += 2)
+            {
+                reply[(string)pairs[i]] = pairs[i + 1];
+            }
+            return reply;
+        }
+
+        static Dictionary<string, object> Fail(string error)
+        {
+            return new Dictionary<string, object> { ["result"] = false, ["error"] = error };
+        }
+    }
+}

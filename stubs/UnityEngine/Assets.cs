@@ -1,0 +1,456 @@
+// Part of the Unity engine stand-in: textures, sprites, sound, animation and the plain renderer (it keeps sizes, names and parameters and draws nothing).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum TextureFormat { Alpha8 = 1, ARGB4444, RGB24, RGBA32, ARGB32, RGB565 = 7, DXT1 = 10, DXT5 = 12, RGBA4444, BGRA32, ETC_RGB4 = 34 }
+    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureWrapMode { Repeat, Clamp }
+
+    public class Texture : Object
+    {
+        [NonSerialized] internal int w, h;
+        public virtual int width { get { return w; } set { w = value; } }
+        public virtual int height { get { return h; } set { h = value; } }
+        public FilterMode filterMode;
+        public TextureWrapMode wrapMode;
+        public int anisoLevel;
+    }
+
+    public class Texture2D : Texture
+    {
+        [NonSerialized] internal Color32[] pixels;
+        [NonSerialized] byte[] raw;
+        public TextureFormat format { get; private set; }
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap) { w = width; h = height; this.format = format; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap) { }
+        Color32[] Pixels { get { if (pixels == null || pixels.Length != w * h) pixels = new Color32[w * h]; return pixels; } }
+
+        /// <summary>Reads the size from a PNG or JPEG header and keeps the bytes.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            if (data == null || data.Length < 24) return false;
+            raw = data;
+            if (data[0] == 0x89 && data[1] == 'P')
+            {
+                w = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
+                h = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
+                pixels = null;
+                return true;
+            }
+            if (data[0] == 0xFF && data[1] == 0xD8)
+            {
+                int i = 2;
+                while (i + 9 < data.Length)
+                {
+                    if (data[i] != 0xFF) { i++; continue; }
+                    int marker = data[i + 1], len = (data[i + 2] << 8) | data[i + 3];
+                    if (marker >= 0xC0 && marker <= 0xC3) { h = (data[i + 5] << 8) | data[i + 6]; w = (data[i + 7] << 8) | data[i + 8]; pixels = null; return true; }
+                    i += 2 + len;
+                }
+            }
+            return false;
+        }
+        public void LoadRawTextureData(byte[] data) { raw = data; }
+        public byte[] GetRawTextureData() { return raw ?? Pixels.SelectMany(c => new[] { c.r, c.g, c.b, c.a }).ToArray(); }
+        /// <summary>A minimal PNG header holding the size (the renderer keeps no pixels to encode).</summary>
+        public byte[] EncodeToPNG()
+        {
+            if (raw != null && raw.Length > 24 && raw[0] == 0x89) return raw;
+            var b = new byte[33];
+            new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R' }.CopyTo(b, 0);
+            BitConverter.GetBytes(w).Reverse().ToArray().CopyTo(b, 16);
+            BitConverter.GetBytes(h).Reverse().ToArray().CopyTo(b, 20);
+            b[24] = 8; b[25] = 6;
+            return b;
+        }
+        public byte[] EncodeToJPG() { return EncodeToPNG(); }
+        public bool Resize(int width, int height) { w = width; h = height; pixels = null; return true; }
+        public bool Resize(int width, int height, TextureFormat f, bool mip) { format = f; return Resize(width, height); }
+        public Color GetPixel(int x, int y) { return Pixels[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)]; }
+        public Color GetPixelBilinear(float u, float v) { return GetPixel((int)(u * w), (int)(v * h)); }
+        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < w && y < h) Pixels[y * w + x] = c; }
+        public Color[] GetPixels() { return Pixels.Select(c => (Color)c).ToArray(); }
+        public Color[] GetPixels(int x, int y, int bw, int bh)
+        {
+            var r = new Color[bw * bh];
+            for (int j = 0; j < bh; j++) for (int i = 0; i < bw; i++) r[j * bw + i] = GetPixel(x + i, y + j);
+            return r;
+        }
+        public void SetPixels(Color[] c) { pixels = c.Select(x => (Color32)x).ToArray(); }
+        public void SetPixels(int x, int y, int bw, int bh, Color[] c) { for (int j = 0; j < bh; j++) for (int i = 0; i < bw; i++) SetPixel(x + i, y + j, c[j * bw + i]); }
+        public Color32[] GetPixels32() { return (Color32[])Pixels.Clone(); }
+        public void SetPixels32(Color32[] c) { pixels = (Color32[])c.Clone(); }
+        public void ReadPixels(Rect source, int destX, int destY) { }
+        public void ReadPixels(Rect source, int destX, int destY, bool mip) { }
+        public void Apply() { }
+        public void Apply(bool mip) { }
+        public void Apply(bool mip, bool makeNoLongerReadable) { }
+        public void Compress(bool highQuality) { }
+        public static Texture2D whiteTexture { get { return new Texture2D(4, 4) { name = "white" }; } }
+        public static Texture2D blackTexture { get { return new Texture2D(4, 4) { name = "black" }; } }
+    }
+
+    public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Default = 7 }
+    public class RenderTexture : Texture
+    {
+        public static RenderTexture active;
+        public int depth;
+        public RenderTextureFormat format;
+        public bool useMipMap, isPowerOfTwo;
+        public RenderTexture(int width, int height, int depth) { w = width; h = height; this.depth = depth; }
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { this.format = format; }
+        public bool Create() { return true; }
+        public bool IsCreated() { return true; }
+        public void Release() { }
+        public void DiscardContents() { }
+        public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
+        public static RenderTexture GetTemporary(int width, int height, int depth) { return new RenderTexture(width, height, depth); }
+        public static RenderTexture GetTemporary(int width, int height, int depth, RenderTextureFormat f) { return new RenderTexture(width, height, depth, f); }
+        public static void ReleaseTemporary(RenderTexture t) { }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Rect textureRect { get { return rect; } }
+        public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit { get; private set; }
+        public Vector4 border { get; private set; }
+        public Bounds bounds { get { return new Bounds(new Vector3((0.5f - pivot.x / Math.Max(rect.width, 1)) * rect.width / pixelsPerUnit, (0.5f - pivot.y / Math.Max(rect.height, 1)) * rect.height / pixelsPerUnit), new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit)); } }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100); }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture == null ? "" : texture.name };
+        }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float ppu, uint extrude) { return Create(texture, rect, pivot, ppu); }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float ppu, uint extrude, SpriteMeshType t, Vector4 border) { var s = Create(texture, rect, pivot, ppu); s.border = border; return s; }
+    }
+    public enum SpriteMeshType { FullRect, Tight }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+        public static int PropertyToID(string name) { return name.GetHashCode(); }
+        public bool isSupported { get { return true; } }
+    }
+
+    public class Material : Object
+    {
+        [NonSerialized] readonly Dictionary<string, object> props = new Dictionary<string, object>();
+        public Shader shader;
+        public Material(Shader shader) { this.shader = shader; name = shader == null ? "" : shader.name; }
+        public Material(Material source) { shader = source.shader; name = source.name; foreach (var p in source.props) props[p.Key] = p.Value; }
+        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+        public int renderQueue { get; set; }
+        public void SetTexture(string n, Texture t) { props[n] = t; }
+        public Texture GetTexture(string n) { object v; return props.TryGetValue(n, out v) ? v as Texture : null; }
+        public void SetFloat(string n, float f) { props[n] = f; }
+        public float GetFloat(string n) { object v; return props.TryGetValue(n, out v) && v is float ? (float)v : 0; }
+        public void SetInt(string n, int i) { props[n] = (float)i; }
+        public int GetInt(string n) { return (int)GetFloat(n); }
+        public void SetColor(string n, Color c) { props[n] = c; }
+        public Color GetColor(string n) { object v; return props.TryGetValue(n, out v) && v is Color ? (Color)v : Color.white; }
+        public void SetVector(string n, Vector4 v) { props[n] = v; }
+        public Vector4 GetVector(string n) { object v; return props.TryGetValue(n, out v) && v is Vector4 ? (Vector4)v : Vector4.zero; }
+        public void SetTextureOffset(string n, Vector2 o) { props[n + "_ST_off"] = o; }
+        public void SetTextureScale(string n, Vector2 s) { props[n + "_ST_scale"] = s; }
+        public bool HasProperty(string n) { return props.ContainsKey(n); }
+        public void SetPass(int pass) { }
+        public void EnableKeyword(string k) { props["kw:" + k] = true; }
+        public void DisableKeyword(string k) { props.Remove("kw:" + k); }
+    }
+
+    public static class Graphics
+    {
+        /// <summary>Keeps the size only: the plain renderer draws nothing.</summary>
+        public static void Blit(Texture source, RenderTexture dest) { }
+        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
+        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { }
+        public static void DrawTexture(Rect r, Texture t) { }
+        public static void DrawTexture(Rect r, Texture t, Material m) { }
+    }
+
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public class Camera : Behaviour
+    {
+        public static Camera main { get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.tag == "MainCamera"); } }
+        public static Camera current;
+        public RenderTexture targetTexture;
+        public bool orthographic = true;
+        public float orthographicSize = 5, depth, nearClipPlane = 0.3f, farClipPlane = 1000, fieldOfView = 60, aspect = 1;
+        public int cullingMask = -1;
+        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+        public Color backgroundColor = Color.black;
+        public Rect rect = new Rect(0, 0, 1, 1);
+        public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
+        public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
+        public int RenderCount { get; private set; }
+        public void Render() { RenderNow(); }
+        internal void RenderNow()
+        {
+            RenderCount++;
+            current = this;
+            foreach (var mb in gameObject.GetComponents<MonoBehaviour>()) if (mb.enabled) { Engine.Message(mb, "OnPreRender"); Engine.Message(mb, "OnPostRender"); }
+            current = null;
+        }
+        public Vector3 ScreenToWorldPoint(Vector3 p) { return p; }
+        public Vector3 WorldToScreenPoint(Vector3 p) { return p; }
+        public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z); }
+    }
+
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        public int sortingOrder;
+        public string sortingLayerName = "Default";
+        public Material material, sharedMaterial;
+        public Material[] materials = new Material[0];
+        public bool isVisible { get { return enabled; } }
+    }
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+        public bool flipX, flipY;
+    }
+    public class MeshRenderer : Renderer { }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+        public void Clear() { }
+        public float startDelay, startLifetime = 5, startSpeed = 5, startSize = 1;
+        public Color startColor = Color.white;
+        public bool loop = true;
+    }
+
+    public class Font : Object
+    {
+        public int fontSize = 16;
+        public Material material = new Material((Shader)null);
+        public Font() { }
+        public Font(string name) { this.name = name; }
+        public static Font CreateDynamicFontFromOSFont(string name, int size) { return new Font(name) { fontSize = size }; }
+        public static string[] GetOSInstalledFontNames() { return new[] { "Arial" }; }
+        public static event Action<Font> textureRebuilt;
+        public bool dynamic { get { return true; } }
+        public void RequestCharactersInTexture(string chars) { }
+        public void RequestCharactersInTexture(string chars, int size) { }
+        public void RequestCharactersInTexture(string chars, int size, FontStyle style) { }
+        public bool HasCharacter(char c) { return true; }
+        /// <summary>Fixed metrics: each glyph is as wide as 0.6 of the size (full width 1.0 past U+2E80) and as tall as the size.</summary>
+        public bool GetCharacterInfo(char ch, out CharacterInfo info, int size = 0, FontStyle style = FontStyle.Normal)
+        {
+            if (size == 0) size = fontSize;
+            int adv = ch >= 0x2E80 ? size : (int)Math.Ceiling(size * 0.6);
+            info = new CharacterInfo { index = ch, size = size, style = style, advance = adv, glyphWidth = adv, glyphHeight = size, minX = 0, maxX = adv, minY = -size / 5, maxY = size - size / 5, bearing = 0 };
+            info.uvBottomLeft = Vector2.zero; info.uvTopRight = Vector2.one; info.uvTopLeft = new Vector2(0, 1); info.uvBottomRight = new Vector2(1, 0);
+            info.vert = new Rect(0, 0, adv, -size); info.uv = new Rect(0, 0, 1, 1);
+            return true;
+        }
+    }
+    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public struct CharacterInfo
+    {
+        public int index, size, advance, glyphWidth, glyphHeight, minX, maxX, minY, maxY, bearing;
+        public float width { get { return advance; } set { advance = (int)value; } }
+        public FontStyle style;
+        public bool flipped;
+        public Vector2 uvBottomLeft, uvBottomRight, uvTopLeft, uvTopRight;
+        public Rect vert, uv;
+    }
+
+    public class AudioClip : Object
+    {
+        public float length { get; internal set; }
+        public int samples { get; internal set; }
+        public int channels { get; internal set; }
+        public int frequency { get; internal set; }
+        public bool isReadyToPlay { get { return true; } }
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / Math.Max(1, frequency) };
+        }
+        /// <summary>The clip's length comes from the WAV header.</summary>
+        internal static AudioClip FromWav(byte[] d, string name)
+        {
+            var c = new AudioClip { name = name, channels = 1, frequency = 44100 };
+            if (d.Length >= 44 && d[0] == 'R' && d[8] == 'W')
+            {
+                int pos = 12, byteRate = 0;
+                while (pos + 8 <= d.Length)
+                {
+                    var id = System.Text.Encoding.ASCII.GetString(d, pos, 4);
+                    int size = BitConverter.ToInt32(d, pos + 4);
+                    if (id == "fmt ") { c.channels = BitConverter.ToInt16(d, pos + 10); c.frequency = BitConverter.ToInt32(d, pos + 12); byteRate = BitConverter.ToInt32(d, pos + 16); }
+                    if (id == "data" && byteRate > 0) { c.length = (float)size / byteRate; c.samples = (int)(c.length * c.frequency); break; }
+                    pos += 8 + size;
+                }
+            }
+            return c;
+        }
+    }
+
+    public class AudioListener : Behaviour { public static float volume = 1; }
+
+    /// <summary>Plays nothing: reports isPlaying until the clip's length has passed.</summary>
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1, pitch = 1, panStereo, spatialBlend;
+        public bool loop, playOnAwake = true, mute, ignoreListenerVolume;
+        public int priority = 128;
+        [NonSerialized] float startedAt = -1, pausedAt = -1, scheduledAt = -1;
+        public bool isPlaying
+        {
+            get
+            {
+                if (clip == null || startedAt < 0 || pausedAt >= 0) return false;
+                if (scheduledAt > Time.time) return true;
+                return loop || Time.time - startedAt < clip.length / Math.Max(pitch, 0.01f);
+            }
+        }
+        public float time
+        {
+            get { if (startedAt < 0 || clip == null) return 0; var t = (pausedAt >= 0 ? pausedAt : Time.time) - startedAt; return loop && clip.length > 0 ? t % clip.length : Math.Min(t, clip.length); }
+            set { startedAt = Time.time - value; }
+        }
+        public int timeSamples { get { return clip == null ? 0 : (int)(time * clip.frequency); } set { if (clip != null) time = (float)value / clip.frequency; } }
+        public void Play() { startedAt = Time.time; pausedAt = -1; scheduledAt = -1; }
+        public void Play(ulong delay) { Play(); }
+        public void PlayDelayed(float delay) { startedAt = Time.time + delay; pausedAt = -1; }
+        public void PlayScheduled(double t) { startedAt = (float)t; scheduledAt = (float)t; pausedAt = -1; }
+        public void SetScheduledEndTime(double t) { }
+        public void Stop() { startedAt = -1; pausedAt = -1; }
+        public void Pause() { if (startedAt >= 0) pausedAt = Time.time; }
+        public void UnPause() { if (pausedAt >= 0) { startedAt += Time.time - pausedAt; pausedAt = -1; } }
+        public void PlayOneShot(AudioClip c) { }
+        public void PlayOneShot(AudioClip c, float v) { }
+        public static void PlayClipAtPoint(AudioClip c, Vector3 p) { }
+    }
+    public static class AudioSettings { public static double dspTime { get { return Time.time; } } }
+
+    public struct AnimatorStateInfo
+    {
+        internal string state;
+        public bool IsName(string name) { return state == name; }
+        public float normalizedTime { get { return 1; } }
+        public float length { get { return 0; } }
+    }
+
+    /// <summary>
+    /// Keeps its trigger and bool parameters and reports the state named after the last one set:
+    /// a trigger or a true bool "X" gives the state "X", a false bool "X" gives "InX" in Unity's
+    /// naming ("Visible" / "Invisible").
+    /// </summary>
+    public class Animator : Behaviour
+    {
+        [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        public string state = "";
+        public RuntimeAnimatorController runtimeAnimatorController;
+        public float speed = 1;
+        static string Off(string name) { return "In" + char.ToLowerInvariant(name[0]) + name.Substring(1); }
+        public void SetTrigger(string name) { parameters[name] = true; state = name; }
+        public void ResetTrigger(string name) { parameters.Remove(name); }
+        public void SetBool(string name, bool value) { parameters[name] = value; state = value ? name : Off(name); }
+        public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
+        public void SetFloat(string name, float value) { parameters[name] = value; }
+        public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) && v is float ? (float)v : 0; }
+        public void SetInteger(string name, int value) { parameters[name] = value; }
+        public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) && v is int ? (int)v : 0; }
+        public void Play(string stateName) { state = stateName; }
+        public void Play(string stateName, int layer) { state = stateName; }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { state = state }; }
+    }
+    public class RuntimeAnimatorController : Object { }
+    public class Animation : Behaviour
+    {
+        public bool isPlaying { get { return false; } }
+        public bool Play() { return true; }
+        public bool Play(string n) { return true; }
+    }
+
+    public class CanvasGroup : Component
+    {
+        public float alpha = 1;
+        public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
+    }
+
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public class Canvas : Behaviour
+    {
+        public RenderMode renderMode;
+        public Camera worldCamera;
+        public int sortingOrder;
+        public bool overrideSorting, pixelPerfect;
+        public float scaleFactor = 1, planeDistance = 100;
+        public string sortingLayerName = "Default";
+        public static void ForceUpdateCanvases() { }
+    }
+
+    public class AssetBundle : Object
+    {
+        [NonSerialized] internal Dictionary<string, Object> assets = new Dictionary<string, Object>();
+        public Object mainAsset { get { return assets.Values.FirstOrDefault(); } }
+        public Object LoadAsset(string name) { Object o; return assets.TryGetValue(name, out o) ? o : null; }
+        public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name) as T; }
+        public Object LoadAsset(string name, Type t) { return LoadAsset(name); }
+        public void Unload(bool all) { }
+        public static AssetBundle LoadFromMemory(byte[] b) { return new AssetBundle(); }
+        public static AssetBundle CreateFromMemoryImmediate(byte[] b) { return new AssetBundle(); }
+    }
+
+    public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
+    public class TouchScreenKeyboard
+    {
+        public string text = "";
+        public bool done, active = true, wasCanceled;
+        public static bool hideInput;
+        public static bool isSupported { get { return false; } }
+        public static TouchScreenKeyboard Open(string text) { return new TouchScreenKeyboard { text = text ?? "" }; }
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType t) { return Open(text); }
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType t, bool autocorrection, bool multiline, bool secure, bool alert, string placeholder) { return Open(text); }
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType t, bool autocorrection, bool multiline) { return Open(text); }
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType t, bool autocorrection) { return Open(text); }
+    }
+
+    /// <summary>Java classes of Android plug-ins, answered by C# stand-ins registered under the Java class's name.</summary>
+    public class AndroidJavaObject : IDisposable
+    {
+        internal object impl;
+        public static readonly Dictionary<string, Type> Registry = new Dictionary<string, Type>();
+        public AndroidJavaObject(string className, params object[] args)
+        {
+            Type t;
+            if (!Registry.TryGetValue(className, out t)) throw new Exception("java.lang.ClassNotFoundException: " + className);
+            impl = t;
+        }
+        public void Dispose() { }
+        object Invoke(string method, object[] args)
+        {
+            var t = impl as Type;
+            var m = t.GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (args == null ? 0 : args.Length));
+            if (m == null) throw new Exception("java.lang.NoSuchMethodError: " + method);
+            try { return m.Invoke(null, args); }
+            catch (System.Reflection.TargetInvocationException e) { throw e.InnerException; }
+        }
+        public void CallStatic(string method, params object[] args) { Invoke(method, args); }
+        public T CallStatic<T>(string method, params object[] args) { return (T)Invoke(method, args); }
+        public void Call(string method, params object[] args) { Invoke(method, args); }
+        public T Call<T>(string method, params object[] args) { return (T)Invoke(method, args); }
+        public T GetStatic<T>(string field) { return (T)(impl as Type).GetField(field).GetValue(null); }
+    }
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+}

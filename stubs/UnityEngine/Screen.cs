@@ -1,0 +1,72 @@
+// Part of the Unity engine stand-in: the text "screen" (what the active UI shows) and the host's UI actions.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+    public static class ScreenText
+    {
+        /// <summary>Each active object that shows something, by path: texts, buttons, images, fields.</summary>
+        public static string Describe()
+        {
+            var sb = new StringBuilder();
+            foreach (var root in Engine.Roots) Walk(root, 0, sb);
+            return sb.ToString();
+        }
+        static void Walk(GameObject go, int depth, StringBuilder sb)
+        {
+            if (!go.activeInHierarchy) return;
+            var parts = new List<string>();
+            foreach (var c in go.components)
+            {
+                if (!c.Alive || c is Behaviour && !((Behaviour)c).enabled) continue;
+                if (c is Text) parts.Add("\"" + ((Text)c).text.Replace("\n", "\\n") + "\"");
+                else if (c is Button) parts.Add(((Button)c).IsInteractable() ? "[button]" : "[button, disabled]");
+                else if (c is InputField) parts.Add("[input \"" + ((InputField)c).text + "\"]");
+                else if (c is Slider) parts.Add("[slider " + ((Slider)c).value.ToString("0.##") + "]");
+                else if (c is Toggle) parts.Add(((Toggle)c).isOn ? "[x]" : "[ ]");
+                else if (c is Image && ((Image)c).sprite != null) parts.Add("<" + ((Image)c).sprite.name + ">");
+                else if (c is RawImage && ((RawImage)c).texture != null) parts.Add("<" + ((RawImage)c).texture.name + " " + ((RawImage)c).texture.width + "x" + ((RawImage)c).texture.height + ">");
+                else if (c is CanvasGroup && ((CanvasGroup)c).alpha < 1) parts.Add("(alpha " + ((CanvasGroup)c).alpha.ToString("0.##") + ")");
+            }
+            sb.Append(new string(' ', depth * 2)).Append(go.name);
+            if (parts.Count > 0) sb.Append(" ").Append(string.Join(" ", parts));
+            sb.AppendLine();
+            foreach (Transform t in go.transform) Walk(t.gameObject, depth + 1, sb);
+        }
+
+        /// <summary>Clicks an object as a tap on it would: pointer handlers up the hierarchy (Button.onClick among them).</summary>
+        public static bool Click(string path)
+        {
+            var go = Engine.Find(path) ?? ButtonLabelled(path);
+            return go != null && Pointer.Click(go);
+        }
+        /// <summary>The first active button whose label reads the given text.</summary>
+        static GameObject ButtonLabelled(string label)
+        {
+            foreach (var b in Object.FindObjectsOfType<Button>())
+                if (b.GetComponentsInChildren<Text>().Any(t => t.text == label)) return b.gameObject;
+            return null;
+        }
+        public static bool Type(string path, string text)
+        {
+            var go = Engine.Find(path);
+            var f = go == null ? null : go.GetComponentInChildren<InputField>();
+            if (f == null) return false;
+            f.TypeAndSubmit(text);
+            return true;
+        }
+        public static bool Slide(string path, float value)
+        {
+            var go = Engine.Find(path);
+            var s = go == null ? null : go.GetComponentInChildren<Slider>();
+            if (s == null) return false;
+            s.value = value;
+            return true;
+        }
+    }
+}
