@@ -35,6 +35,7 @@ namespace UnityEngine
         public static bool QuitRequested { get; private set; }
         public static event Action<string, string, LogType> logMessageReceived;
 
+        internal static void Forget() { OpenedURLs.Clear(); QuitRequested = false; }
         public static void OpenURL(string url) { OpenedURLs.Add(url); Debug.Log("[Application] OpenURL " + url); }
         public static void Quit() { QuitRequested = true; Debug.Log("[Application] Quit"); }
         public static int loadedLevel { get { return Engine.LoadedSceneIndex; } }

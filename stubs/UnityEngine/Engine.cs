@@ -120,7 +120,7 @@ namespace UnityEngine
             foreach (var go in sceneObjects.Where(g => g.transform.parent == null).ToArray()) go.DestroyNow();
             sceneObjects.Clear(); destroyQueue.Clear(); delayedDestroys.Clear(); coroutines.Clear(); Exceptions.Clear();
             pendingScene = null; LoadedSceneName = null;
-            Input.Clear();
+            Input.Clear(); PlayerPrefs.Forget(); SystemInfo.ForgetId(); Resources.Forget(); Application.Forget();
         }
 
         public static bool RealTime { get { return realTime; } set { realTime = value; } }

@@ -48,8 +48,11 @@ namespace UnityEngine
         /// <summary>The first active button whose label reads the given text.</summary>
         static GameObject ButtonLabelled(string label)
         {
-            foreach (var b in Object.FindObjectsOfType<Button>())
-                if (b.GetComponentsInChildren<Text>().Any(t => t.text == label)) return b.gameObject;
+            foreach (var t in Object.FindObjectsOfType<Text>().Where(t => t.text == label))
+            {
+                var b = t.GetComponentInParent<Button>();
+                if (b != null) return b.gameObject;
+            }
             return null;
         }
         public static bool Type(string path, string text)

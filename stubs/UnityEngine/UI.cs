@@ -87,7 +87,7 @@ namespace UnityEngine.EventSystems
             var down = ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerDownHandler);
             var up = ExecuteEvents.ExecuteHierarchy(down ?? target, e, ExecuteEvents.pointerUpHandler);
             var click = ExecuteEvents.ExecuteHierarchy(target, e, ExecuteEvents.pointerClickHandler);
-            return down != null || up != null || click != null;
+            return (object)down != null || (object)up != null || (object)click != null;
         }
     }
 }
