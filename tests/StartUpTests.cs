@@ -42,6 +42,8 @@ namespace Tests
                 Assert.True(game.Until(() => Engine.LoadedSceneName == "Title"));
                 Assert.True(game.Until(() => LanmeTiaPushNotification.Instance.State == LanmeTiaPushNotification.Status.RegisterCompleted));
                 Assert.StartsWith("gcm:", LanmeTiaPushNotification.Instance.RegistrationID);
+                Assert.True(game.Until(() => LanmeTiaBilling.Instance.AvailableItems != null));
+                Assert.Contains(LanmeTiaBilling.Instance.AvailableItems, i => i.Id == "jewel_10");
             }
         }
 
