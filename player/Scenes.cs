@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace Player
 {
@@ -28,9 +29,18 @@ namespace Player
         }
 
         /// <summary>The UI root every scene has: a screen-sized canvas with ralviRenRoot.</summary>
-        static void Canvas(string components = "")
+        static GameObject Canvas()
         {
-            Views.Create("<GameObject name='Canvas'><RectTransform sizeDelta='" + Screen.width + "," + Screen.height + "' /><Canvas /><ralviRenRoot />" + components + "</GameObject>");
+            return Views.Create("<GameObject name='Canvas'><RectTransform sizeDelta='" + UnityEngine.Screen.width + "," + UnityEngine.Screen.height + "' /><Canvas /><ralviRenRoot /></GameObject>");
+        }
+
+        /// <summary>A scene's screen: a view from Resources put under the canvas.</summary>
+        static GameObject Screen(GameObject canvas, string view)
+        {
+            var prefab = Resources.Load<GameObject>(view);
+            var obj = (GameObject)Object.Instantiate(prefab, canvas.transform);
+            obj.name = prefab.name;
+            return obj;
         }
 
         static void Splash()
@@ -41,7 +51,7 @@ namespace Player
 
         static void Title()
         {
-            Canvas("<TitleScene />");
+            Screen(Canvas(), "Title/TitleScreen");
         }
     }
 }

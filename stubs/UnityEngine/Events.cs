@@ -14,27 +14,33 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal List<KeyValuePair<Object, string>> persistent = new List<KeyValuePair<Object, string>>();
+        internal List<object> persistentArgs = new List<object>();
         protected readonly List<Delegate> listeners = new List<Delegate>();
         public int GetPersistentEventCount() { return persistent.Count; }
         public string GetPersistentMethodName(int i) { return persistent[i].Value; }
         public Object GetPersistentTarget(int i) { return persistent[i].Key; }
         public void RemoveAllListeners() { listeners.Clear(); }
-        internal void AddPersistent(Object target, string method) { persistent.Add(new KeyValuePair<Object, string>(target, method)); }
+        internal void AddPersistent(Object target, string method, object arg) { persistent.Add(new KeyValuePair<Object, string>(target, method)); persistentArgs.Add(arg); }
         internal UnityEventBase CloneWith(Func<Object, Object> remap)
         {
             var c = (UnityEventBase)Activator.CreateInstance(GetType());
             c.persistent = persistent.Select(p => new KeyValuePair<Object, string>(remap(p.Key), p.Value)).ToList();
+            c.persistentArgs = persistentArgs.Select(a => a is Object ? remap((Object)a) : a).ToList();
             return c;
         }
         protected void InvokeAll(object[] args)
         {
-            foreach (var p in persistent.ToArray())
+            for (int i = 0; i < persistent.Count; i++)
             {
+                var p = persistent[i];
                 if (!p.Key) continue;
+                // A call set in a view carries its own argument (an object or a value), as Unity's persistent calls do.
+                var callArgs = persistentArgs[i] != null ? new[] { persistentArgs[i] } : args;
                 var m = p.Key.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .FirstOrDefault(x => x.Name == p.Value && x.GetParameters().Length <= args.Length);
+                    .FirstOrDefault(x => x.Name == p.Value && x.GetParameters().Length == callArgs.Length)
+                    ?? p.Key.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).FirstOrDefault(x => x.Name == p.Value && x.GetParameters().Length == 0);
                 if (m == null) throw new MissingMethodException(p.Key.GetType().Name, p.Value);
-                try { m.Invoke(p.Key, m.GetParameters().Length == 0 ? null : args); }
+                try { m.Invoke(p.Key, m.GetParameters().Length == 0 ? null : callArgs); }
                 catch (TargetInvocationException e) { Engine.Report(e.InnerException); }
             }
             foreach (var d in listeners.ToArray())
