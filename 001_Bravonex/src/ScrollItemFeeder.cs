@@ -5,6 +5,7 @@
  * can destroy every instance.
  */
 using System.Collections.Generic;
+using System.Linq;
 using LanmeTia.Reflection;
 using LanmeTia.GameObjects;
 using UnityEngine;
@@ -96,7 +97,7 @@ public abstract class ScrollItemFeeder<T> : MonoBehaviour
     {
         if (string.IsNullOrEmpty(key) || value == null) return;
         
-        var image = target.GetComponentInChildren<Image>(key);
+        var image = target.GetComponentsInChildren<Image>(key).FirstOrDefault();
         // The sprite covers the whole texture with a centered pivot.
         image.sprite = Sprite.Create(value, new Rect(0,0,value.width,value.height), new Vector2(0.5f, 0.5f));
     }
@@ -107,7 +108,7 @@ public abstract class ScrollItemFeeder<T> : MonoBehaviour
         // than clearing it.
         if (string.IsNullOrEmpty(key) || string.IsNullOrEmpty(value)) return;
 
-        var text = target.GetComponentInChildren<Text>(key);
+        var text = target.GetComponentsInChildren<Text>(key).FirstOrDefault();
         if (text)
         {
             text.text = value;

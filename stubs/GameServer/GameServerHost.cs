@@ -1,5 +1,7 @@
-// Stand-in game server for the game's API: answers NovelAPI's POST api_<name>.php calls from memory and data.json.
+// Stand-in game server for the game's API: answers NovelAPI's POST api_<name>.php calls from memory and data.json, and serves the news icons.
 using System.Text.Json;
+using System.Text.RegularExpressions;
+using Microsoft.Extensions.FileProviders;
 
 namespace GameServer
 {
@@ -63,6 +65,8 @@ namespace GameServer
             builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
             var app = builder.Build();
             var data = JsonSerializer.Deserialize<GameData>(File.ReadAllText(dataPath ?? Path.Combine(AppContext.BaseDirectory, "data.json")), JsonOptions);
+            // The news icons: the files of the "news" folder beside the assembly.
+            app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(AppContext.BaseDirectory, "news")), RequestPath = "/novel/news" });
             app.Run(new Server(data).Handle);
             return app;
         }
@@ -76,11 +80,12 @@ namespace GameServer
         public DateTime LastResume;
         public DateOnly? LastDailyCheck;
         public int Points;
+        public List<KeyValuePair<string, string>> Contacts = new List<KeyValuePair<string, string>>();
     }
 
     class Server
     {
-        static readonly HashSet<string> Endpoints = new HashSet<string> { "register", "hardware", "resume", "device_id", "purchase_list", "daily_check", "start" };
+        static readonly HashSet<string> Endpoints = new HashSet<string> { "register", "hardware", "resume", "device_id", "purchase_list", "daily_check", "start", "contact" };
 
         readonly GameData data;
         readonly Dictionary<string, User> users = new Dictionary<string, User>();
@@ -176,6 +181,19 @@ namespace GameServer
                         }
                         user.LastDailyCheck = today;
                         user.Points += point;
+                        return Ok();
+                    case "contact":
+                        var email = Field(form, "email") ?? "";
+                        var body = Field(form, "body") ?? "";
+                        if (!Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
+                        {
+                            return Fail("bad email address");
+                        }
+                        if (body.Trim().Length == 0)
+                        {
+                            return Fail("empty message");
+                        }
+                        user.Contacts.Add(new KeyValuePair<string, string>(email, body));
                         return Ok();
                     default: // start
                         user.Language = Field(form, "language") ?? user.Language;
