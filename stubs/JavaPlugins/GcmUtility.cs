@@ -7,6 +7,8 @@ namespace JavaPlugins
     public static class GcmUtility
     {
         static string registrationId, error;
+        /// <summary>How many times the game asked whether Play services are there.</summary>
+        public static int PlayServicesChecks;
 
         /// <summary>A sender id is a project number: anything else fails, as the service would.</summary>
         public static void registerInBackground(string senderId)
@@ -19,7 +21,7 @@ namespace JavaPlugins
         }
         public static string getError() { return error; }
         public static string getRegistrationId() { return registrationId; }
-        public static bool checkPlayServices() { return true; }
+        public static bool checkPlayServices() { PlayServicesChecks++; return true; }
     }
 
     public static class JavaPluginRegistry
@@ -28,6 +30,10 @@ namespace JavaPlugins
         public static void RegisterAll()
         {
             AndroidJavaObject.Registry["jp.co.lanmetia.unity.google.GcmUtility"] = typeof(GcmUtility);
+            AndroidJavaObject.Registry["jp.co.lanmetia.unity.amazon.AdmUtility"] = typeof(AdmUtility);
+            AndroidJavaObject.Registry["jp.co.lanmetia.unity.Utility"] = typeof(Utility);
+            AndroidJavaObject.Registry["jp.co.lanmetia.unity.ShareUtil"] = typeof(ShareUtil);
+            AndroidJavaObject.Registry["jp.co.lanmetia.unity.AlarmUtility"] = typeof(AlarmUtility);
         }
     }
 }
