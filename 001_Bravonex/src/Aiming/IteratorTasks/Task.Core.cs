@@ -77,14 +77,14 @@ namespace Aiming.IteratorTasks
         }
 
         /// <summary>
-        /// Ends the task: the error callbacks run when an error was recorded, else the completion
-        /// callbacks.
+        /// Ends the task: the error callbacks run when an error was recorded (a TaskCanceledException,
+        /// as a cancelled token throws, makes it Canceled), else the completion callbacks.
         /// </summary>
         protected void Complete()
         {
             if (IsDone) return;
-            Status = _errors.Count > 0 ? TaskStatus.Faulted : TaskStatus.RanToCompletion;
-            if (Status == TaskStatus.Faulted)
+            Status = _errors.Count == 0 ? TaskStatus.RanToCompletion : Error is TaskCanceledException ? TaskStatus.Canceled : TaskStatus.Faulted;
+            if (Status != TaskStatus.RanToCompletion)
             {
                 var error = Error;
                 foreach (var callback in _onError) callback(error);
@@ -119,7 +119,7 @@ namespace Aiming.IteratorTasks
                     if (error is TException) callback((TException)error);
                 }
             };
-            if (Status == TaskStatus.Faulted) handler(Error);
+            if (IsDone && Status != TaskStatus.RanToCompletion) handler(Error);
             else if (!IsDone) _onError.Add(handler);
             return this;
         }
