@@ -416,7 +416,9 @@ namespace UnityEngine
         public bool done, active = true, wasCanceled;
         public static bool hideInput;
         public static bool isSupported { get { return false; } }
-        public static TouchScreenKeyboard Open(string text) { return new TouchScreenKeyboard { text = text ?? "" }; }
+        /// <summary>The keyboard opened last: the host types into it.</summary>
+        internal static TouchScreenKeyboard Last;
+        public static TouchScreenKeyboard Open(string text) { return Last = new TouchScreenKeyboard { text = text ?? "" }; }
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType t) { return Open(text); }
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType t, bool autocorrection, bool multiline, bool secure, bool alert, string placeholder) { return Open(text); }
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType t, bool autocorrection, bool multiline) { return Open(text); }

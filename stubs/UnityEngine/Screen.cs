@@ -59,8 +59,17 @@ namespace UnityEngine
         {
             var go = Engine.Find(path);
             var f = go == null ? null : go.GetComponentInChildren<InputField>();
-            if (f == null) return false;
+            if (f == null) return go != null && TypeOnKeyboard(go, text);
             f.TypeAndSubmit(text);
+            return true;
+        }
+        /// <summary>A field that opens the touch-screen keyboard when tapped: tap it, type, press Done.</summary>
+        static bool TypeOnKeyboard(GameObject go, string text)
+        {
+            TouchScreenKeyboard.Last = null;
+            if (!Pointer.Click(go) || TouchScreenKeyboard.Last == null) return false;
+            TouchScreenKeyboard.Last.text = text;
+            TouchScreenKeyboard.Last.done = true;
             return true;
         }
         public static bool Slide(string path, float value)

@@ -6,16 +6,7 @@ using NovelData;
 using Bravonex.Lib.Xkomachi;
 
 namespace NovelUI {
-  public class BaseNovelController : MonoBehaviour, INovelController, IConfigObserver {
-
-    #region Static Variable
-
-    public static bool Load = false;
-    public static int SaveSlot = 0;
-    public static bool Jump = false;
-    public static string JumpScenarioName;
-
-    #endregion
+  public partial class BaseNovelController : MonoBehaviour, INovelController, IConfigObserver {
 
     #region Private Variable
 
