@@ -19,6 +19,7 @@ namespace Player
             JavaPlugins.JavaPluginRegistry.RegisterAll();
             Engine.RegisterScene("Splash", Splash);
             Engine.RegisterScene("Title", Title);
+            Engine.RegisterScene("Album", Album);
         }
 
         static string FindRoot()
@@ -52,6 +53,11 @@ namespace Player
         static void Title()
         {
             Screen(Canvas(), "Title/TitleScreen");
+        }
+
+        static void Album()
+        {
+            Screen(Canvas(), "Album/AlbumScreen");
         }
     }
 }

@@ -66,7 +66,7 @@ public class OpeningAnimation : MonoBehaviour
 
     /// <summary>
     /// Only a "skippable" cluster can be skipped. It reruns in skip mode, advanced one step by a
-    /// single MoveNext.
+    /// single MoveNext, and the next cluster starts on the following frame.
     /// </summary>
     public void ClickSkip()
     {
@@ -75,6 +75,7 @@ public class OpeningAnimation : MonoBehaviour
         {
             StopCoroutine(currentCoroutine);
             ClusterProcess(currentCluster, true).MoveNext();
+            currentCoroutine = null;
         }
     }
 
@@ -250,6 +251,9 @@ public class OpeningAnimation : MonoBehaviour
                 yield return null;
             }
         }
+
+        // The cluster has ended, so the next one may start (a thread cluster is no longer current).
+        if (cluster == currentCluster) currentCoroutine = null;
     }
 
     /// <summary>
