@@ -78,12 +78,21 @@ namespace GameServer
         public int Points;
     }
 
+    /// <summary>A purchase the client reported: the store's receipt (body) and its signature (body2).</summary>
+    class Purchase
+    {
+        public string Secret;
+        public string ProductId;
+        public string Signature;
+    }
+
     class Server
     {
-        static readonly HashSet<string> Endpoints = new HashSet<string> { "register", "hardware", "resume", "device_id", "purchase_list", "daily_check", "start" };
+        static readonly HashSet<string> Endpoints = new HashSet<string> { "register", "hardware", "resume", "device_id", "purchase_list", "daily_check", "start", "purchase" };
 
         readonly GameData data;
         readonly Dictionary<string, User> users = new Dictionary<string, User>();
+        readonly Dictionary<string, Purchase> purchases = new Dictionary<string, Purchase>();
 
         public Server(GameData data)
         {
@@ -176,6 +185,27 @@ namespace GameServer
                         }
                         user.LastDailyCheck = today;
                         user.Points += point;
+                        return Ok();
+                    case "purchase":
+                        var productId = Field(form, "product_id");
+                        var receipt = Field(form, "body");
+                        var restore = Field(form, "restore") == "1";
+                        var product = data.products.FirstOrDefault(p => p.product_id == productId);
+                        if (product == null)
+                        {
+                            return Fail("unknown product " + productId);
+                        }
+                        if (string.IsNullOrEmpty(receipt))
+                        {
+                            return Fail("receipt missing");
+                        }
+                        if (purchases.TryGetValue(receipt, out var known))
+                        {
+                            // A receipt counts once; a restore may repeat the buyer's own receipt of a product that is kept (not consumed).
+                            var again = restore && known.Secret == secret && known.ProductId == productId && product.item_type != "consumable";
+                            return again ? Ok() : Fail("receipt already used");
+                        }
+                        purchases[receipt] = new Purchase { Secret = secret, ProductId = productId, Signature = Field(form, "body2") };
                         return Ok();
                     default: // start
                         user.Language = Field(form, "language") ?? user.Language;
