@@ -67,6 +67,7 @@ public class ShopPanel:MonoBehaviour
                 // value is under 100 leaves no global passport.
                 var global = cachedAvailablePassports.LastOrDefault();
                 passportButton.GetComponent<TaltalioPassport>().Set(cachedList.FirstOrDefault(item => item.Id == global.product_id), null, global.point);
+                characterNames[global.point] = "All characters";
 
                 // gets character passports
                 var charaList = XDocument.Parse(characterXML.text).Descendants("character");
@@ -80,9 +81,8 @@ public class ShopPanel:MonoBehaviour
                     // attribute in the XML, so each point needs a character node with that id.
                     var name = charaList.FirstOrDefault(node=>node.Attribute("id").Value == charaPassport.point.ToString()).Element("name").LocalizedValue();
                     newChild.GetComponent<TaltalioPassport>().Set(cachedList.FirstOrDefault(item => item.Id == charaPassport.product_id), name, charaPassport.point);
-                    // Names are added in passport order, so the index into this list follows that
-                    // order and not the point value.
-                    characterNames.Add(name);
+                    // Names are kept by the passport's point value, the key the restore looks up.
+                    characterNames[charaPassport.point] = name;
                 }
                 var passportLayout = charaPassportParent.GetComponent<VerticalLayoutGroup>();
                 // Height is n rows plus n-1 gaps, e.g. 3 rows of 100 with spacing 10 gives
@@ -143,7 +143,6 @@ public class ShopPanel:MonoBehaviour
                 {
                     NovelData.SaveManager.Instance.OnBoughtNonConsumable("passport" + passportPoint.ToString());
                 }
-                // Indexes characterNames by the passport's point value.
                 bodyMessage = "Passport: " + characterNames[passportPoint];
             }
 
@@ -157,7 +156,7 @@ public class ShopPanel:MonoBehaviour
     }
 
     /// <summary>
-    /// Filled in Start; stays empty when no global passport was set up.
+    /// Passport names by point value, filled in Start; stays empty when no global passport was set up.
     /// </summary>
-    List<string> characterNames = new List<string>();
+    Dictionary<int, string> characterNames = new Dictionary<int, string>();
 }

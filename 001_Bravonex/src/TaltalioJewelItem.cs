@@ -31,7 +31,7 @@ public class TaltalioJewelItem : MonoBehaviour
         LanmeTiaBilling.Instance.RequestPurchase(item,
             result =>
             {
-                if(result.State == LanmeTia.Billing.State.Success)
+                if(result.IsSuccess)
                 {
                     NovelAPI.SendPurchase(result.Item.Id, 0, result.Token, result.Signature,
                         s =>

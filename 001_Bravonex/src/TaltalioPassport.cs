@@ -38,7 +38,7 @@ public class TaltalioPassport : MonoBehaviour
         LanmeTiaBilling.Instance.RequestPurchase(item,
             result =>
             {
-                if(result.State == LanmeTia.Billing.State.Success)
+                if(result.IsSuccess)
                 {
                     Debug.Log(result.Token);
                     NovelAPI.SendPurchase(result.Item.Id, 0, result.Token, result.Signature,

@@ -65,9 +65,9 @@ public class ralviRenRoot : MonoBehaviour {
 
 }
 
-public class ralviRenTools
+public static class ralviRenTools
 {
-    public static GameObject AddChild(GameObject parentObject, GameObject prefab) {
+    public static GameObject AddChild(this GameObject parentObject, GameObject prefab) {
         var obj = MonoBehaviour.Instantiate(prefab) as GameObject;
         // SetParent keeps world position by default, which changes local values; copying the
         // prefab's anchored position, size and scale afterwards restores its authored layout.
