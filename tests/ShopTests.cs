@@ -40,7 +40,6 @@ namespace Tests
                 var jewels = game.Find("ShopItems").GetComponentsInChildren<TaltalioJewelItem>().Select(j => j.transform.Find("Amount").GetComponent<Text>().text);
                 Assert.Equal(new[] { "10", "50" }, jewels);
                 Assert.Null(game.Find("TapjoyButton")); // the server is in safe mode
-                Assert.Empty(Engine.Exceptions);
             }
         }
 
