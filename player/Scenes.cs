@@ -52,7 +52,9 @@ namespace Player
 
         static void Title()
         {
-            Screen(Canvas(), "Title/TitleScreen");
+            var canvas = Canvas();
+            Screen(canvas, "Opening/Opening");
+            Screen(canvas, "Title/TitleScreen");
         }
 
         static void Album()

@@ -10,14 +10,12 @@ namespace Tests
 {
     public class AlbumTests
     {
-        /// <summary>The opening view put in the title scene, under its UI root.</summary>
+        /// <summary>The opening view of the title scene (a user whose name is saved).</summary>
         static GameObject Opening(Game game)
         {
             ConfigCenter.Instance.SetStringField(ConfigCenter.UserName, "Player");
             game.Load("Title");
-            var opening = Object.Instantiate(Resources.Load<GameObject>("Opening/Opening"), ralviRenRoot.Root.transform);
-            opening.name = "Opening";
-            return opening;
+            return game.Find("Opening");
         }
 
         static float Alpha(Transform t) { return t.GetComponent<Image>().color.a; }

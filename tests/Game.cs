@@ -52,7 +52,7 @@ namespace Tests
             if (launch == null)
             {
                 launch = new Dictionary<FieldInfo, object>();
-                var names = new[] { "Assembly-CSharp", "EasySave2", "AndroidNative", "AmazonIAP", "JavaPlugins" };
+                var names = new[] { "Assembly-CSharp", "EasySave2", "AndroidNative", "AmazonIAP", "JavaPlugins", "Tapjoy" };
                 foreach (var asm in names.Select(n => Assembly.Load(n)))
                     foreach (var t in asm.GetTypes().Where(t => !t.ContainsGenericParameters))
                         foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))

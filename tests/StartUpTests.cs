@@ -28,7 +28,7 @@ namespace Tests
 
                 game.Click("CloseButton");
                 Assert.True(game.Until(() => Engine.LoadedSceneName == "Title"));
-                Assert.DoesNotContain(Engine.Exceptions, e => !(e is ArgumentException));
+                Assert.Empty(Engine.Exceptions);
             }
         }
 
