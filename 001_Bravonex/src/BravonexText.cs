@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
+using Bravonex;
 using Bravonex.Helper;
 using Bravonex.Lib.RenderedFont;
 using ObjectModel;

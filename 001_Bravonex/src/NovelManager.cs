@@ -380,7 +380,7 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager
             throw new Exception();
         }
 
-        Save save = scenario.FirstNode.Saves.First();
+        Bravonex.Record.Save save = scenario.FirstNode.Saves.First();
         State firstState = save.Parse();
         if (nodeIndex > 0)
         { // when nodeIndex==0 no need for recuritive call

@@ -4,6 +4,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+}
+
 namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, ARGB4444, RGB24, RGBA32, ARGB32, RGB565 = 7, DXT1 = 10, DXT5 = 12, RGBA4444, BGRA32, ETC_RGB4 = 34 }
@@ -95,7 +100,7 @@ namespace UnityEngine
         public static Texture2D blackTexture { get { return new Texture2D(4, 4) { name = "black" }; } }
     }
 
-    public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Default = 7 }
+    public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Default = 7, ARGBFloat = 11 }
     public class RenderTexture : Texture
     {
         public static RenderTexture active;
@@ -129,6 +134,7 @@ namespace UnityEngine
             return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture == null ? "" : texture.name };
         }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float ppu, uint extrude) { return Create(texture, rect, pivot, ppu); }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float ppu, uint extrude, SpriteMeshType t) { return Create(texture, rect, pivot, ppu); }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float ppu, uint extrude, SpriteMeshType t, Vector4 border) { var s = Create(texture, rect, pivot, ppu); s.border = border; return s; }
     }
     public enum SpriteMeshType { FullRect, Tight }
@@ -173,6 +179,7 @@ namespace UnityEngine
         public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { }
+        public static void BlitMultiTap(Texture source, RenderTexture dest, Material mat, params Vector2[] offsets) { }
         public static void DrawTexture(Rect r, Texture t) { }
         public static void DrawTexture(Rect r, Texture t, Material m) { }
     }
@@ -187,6 +194,7 @@ namespace UnityEngine
         public float orthographicSize = 5, depth, nearClipPlane = 0.3f, farClipPlane = 1000, fieldOfView = 60, aspect = 1;
         public int cullingMask = -1;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+        public bool useOcclusionCulling = true;
         public Color backgroundColor = Color.black;
         public Rect rect = new Rect(0, 0, 1, 1);
         public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
@@ -210,7 +218,16 @@ namespace UnityEngine
         public bool enabled = true;
         public int sortingOrder;
         public string sortingLayerName = "Default";
-        public Material material, sharedMaterial;
+        public Material sharedMaterial;
+        [NonSerialized] Material instanced;
+        /// <summary>This renderer's own copy of its shared material (a default one when it has none).</summary>
+        public Material material
+        {
+            get { if (instanced == null) instanced = sharedMaterial != null ? new Material(sharedMaterial) : new Material(Shader.Find("Standard")); return instanced; }
+            set { instanced = sharedMaterial = value; }
+        }
+        public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
+        public bool receiveShadows = true, useLightProbes = true;
         public Material[] materials = new Material[0];
         public bool isVisible { get { return enabled; } }
     }
@@ -221,6 +238,22 @@ namespace UnityEngine
         public bool flipX, flipY;
     }
     public class MeshRenderer : Renderer { }
+    public class MeshFilter : Component { public Mesh mesh, sharedMesh; }
+
+    public enum TextAlignment { Left, Center, Right }
+    /// <summary>3D text: keeps its text and settings; the screen lists it like a UI text while its renderer is on.</summary>
+    public class TextMesh : Component
+    {
+        public string text = "";
+        public Font font;
+        public int fontSize;
+        public FontStyle fontStyle;
+        public float characterSize = 1, lineSpacing = 1, offsetZ, tabSize = 4;
+        public TextAnchor anchor;
+        public TextAlignment alignment;
+        public bool richText = true;
+        public Color color = Color.white;
+    }
 
     public class ParticleSystem : Component
     {
@@ -239,13 +272,21 @@ namespace UnityEngine
         public Material material = new Material((Shader)null);
         public Font() { }
         public Font(string name) { this.name = name; }
+        public string[] fontNames = new string[0];
+        /// <summary>The glyphs requested so far (RequestCharactersInTexture), with their metrics.</summary>
+        public CharacterInfo[] characterInfo { get { lock (requested) return requested.Values.ToArray(); } }
+        [NonSerialized] readonly Dictionary<int, CharacterInfo> requested = new Dictionary<int, CharacterInfo>();
         public static Font CreateDynamicFontFromOSFont(string name, int size) { return new Font(name) { fontSize = size }; }
         public static string[] GetOSInstalledFontNames() { return new[] { "Arial" }; }
         public static event Action<Font> textureRebuilt;
         public bool dynamic { get { return true; } }
-        public void RequestCharactersInTexture(string chars) { }
-        public void RequestCharactersInTexture(string chars, int size) { }
-        public void RequestCharactersInTexture(string chars, int size, FontStyle style) { }
+        public void RequestCharactersInTexture(string chars) { RequestCharactersInTexture(chars, 0, FontStyle.Normal); }
+        public void RequestCharactersInTexture(string chars, int size) { RequestCharactersInTexture(chars, size, FontStyle.Normal); }
+        public void RequestCharactersInTexture(string chars, int size, FontStyle style)
+        {
+            CharacterInfo info;
+            foreach (var ch in chars ?? "") { GetCharacterInfo(ch, out info, size, style); lock (requested) requested[ch | (info.size << 16) | ((int)style << 28)] = info; }
+        }
         public bool HasCharacter(char c) { return true; }
         /// <summary>Fixed metrics: each glyph is as wide as 0.6 of the size (full width 1.0 past U+2E80) and as tall as the size.</summary>
         public bool GetCharacterInfo(char ch, out CharacterInfo info, int size = 0, FontStyle style = FontStyle.Normal)

@@ -258,7 +258,14 @@ namespace UnityEngine
         {
             return Engine.sceneObjects.Where(go => go && go.activeInHierarchy && go.tag == tag).ToArray();
         }
-        public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            var go = new GameObject(type.ToString());
+            go.AddComponent<MeshFilter>();
+            go.AddComponent<MeshRenderer>();
+            go.AddComponent<MeshCollider>();
+            return go;
+        }
 
         internal override void DestroyNow()
         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
+using Bravonex;
 using Bravonex.Helper;
 using Bravonex.Class;
 using Bravonex.Lib.RenderedFont;

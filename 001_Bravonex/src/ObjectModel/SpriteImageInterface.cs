@@ -9,6 +9,6 @@ namespace ObjectModel
 	/// </summary>
 	public interface SpriteImageInterface : ImageInterface
 	{
-		AssetFactory<Sprite> SpriteAsset { get; }
+		AssetFactory<UnityEngine.Sprite> SpriteAsset { get; }
 	}
 }

@@ -31,6 +31,11 @@ internal static class StringExtensions
 		return false;
 	}
 
+	public static bool Exists(this string path)
+	{
+		return FileUtils.Exists(path);
+	}
+
 }
 
 

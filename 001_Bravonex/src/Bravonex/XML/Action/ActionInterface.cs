@@ -10,6 +10,6 @@ namespace Bravonex.XML.Action
 	{
 		void Reserve ();	//for loading or unloading image
 		void Load (bool isForward, bool isPlaying);	//for loading or unloading image
-		StepEval Eval (Sprite current);
+		StepEval Eval (Record.Sprite current);
 	}
 }

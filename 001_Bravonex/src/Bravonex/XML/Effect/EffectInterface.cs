@@ -8,6 +8,6 @@ namespace Bravonex.XML.Effect
 	/// </summary>
 	public interface EffectInterface
 	{
-		StepEval Eval (Layer layer);
+		StepEval Eval (Record.Layer layer);
 	}
 }

@@ -24,7 +24,7 @@ namespace Bravonex.XML.Scenario
 			private Act act;
 			private State state;
 			private List<Action.StepEval> steps;
-			private Sprite prevSprite;
+			private Record.Sprite prevSprite;
 			private float duration;
 
 			public StepContent(Act act, State state)
@@ -35,7 +35,7 @@ namespace Bravonex.XML.Scenario
 				this.duration = act.duration.Eval() * 0.001f;
 			}
 
-			private Layer FindRecordLayer()
+			private Record.Layer FindRecordLayer()
 			{
 				var layer = state.MainSet.Find(act.parentName);
 				if (layer == null)
@@ -45,7 +45,7 @@ namespace Bravonex.XML.Scenario
 				return layer;
 			}
 
-			private Sprite FindRecordSprite()
+			private Record.Sprite FindRecordSprite()
 			{
 				var layer = FindRecordLayer();
 				var sprite = layer.Find(act.target);

@@ -31,7 +31,7 @@ namespace Bravonex.XML.Scenario
 				this.state = state;
 			}
 
-			private Layer FindRecordLayer()
+			private Record.Layer FindRecordLayer()
 			{
 				var layer = state.MainSet.Find(effect.target);
 				if (layer == null)

@@ -1146,7 +1146,7 @@ namespace Bravonex.XML.Scenario {
                 // ScenarioManagerのSetScenarioと違って、参照カウントを操作するのは元スクリプトのロードロード時の一回のみ
                 // 本スクリプトのロードはしない。
                 var scenario = table.FindScenarioScript(scriptId, manager);
-                scenario.Load(nest - 1);
+                scenario.Load(nest - 1, null);
             }
         }
 

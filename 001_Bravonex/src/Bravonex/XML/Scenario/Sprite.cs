@@ -72,19 +72,19 @@ namespace Bravonex.XML.Scenario
 
             private Record.Sprite FindRecordSprite()
             {
-                Layer layer = state.MainSet.Find(sprite.parent);
+                Record.Layer layer = state.MainSet.Find(sprite.parent);
                 return layer != null ? layer.Find(sprite.name) : null;
             }
 
             private void AddRecordSprite(Record.Sprite _sprite)
             {
-                Layer layer = state.MainSet.Find(sprite.parent);
+                Record.Layer layer = state.MainSet.Find(sprite.parent);
                 layer.Add(_sprite);
             }
 
             private void RemoveRecordSprite()
             {
-                Layer layer = state.MainSet.Find(sprite.parent);
+                Record.Layer layer = state.MainSet.Find(sprite.parent);
                 layer.Remove(sprite.name);
             }
 

@@ -7,6 +7,7 @@ using Bravonex.Helper;
 using ObjectModel;
 using Bravonex.Scenario;
 using Bravonex.Class;
+using Bravonex.Record;
 
 namespace Bravonex.XML.Scenario
 {

@@ -103,7 +103,7 @@ namespace Bravonex.XML.Scenario
 
             private Record.Window FindWindow()
             {
-                Layer layer = state.WindowSet.Find(null);
+                Record.Layer layer = state.WindowSet.Find(null);
                 return layer != null ? layer.FindWindow(window.name) : null;
             }
 
