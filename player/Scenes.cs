@@ -19,6 +19,7 @@ namespace Player
             JavaPlugins.JavaPluginRegistry.RegisterAll();
             Engine.RegisterScene("Splash", Splash);
             Engine.RegisterScene("Title", Title);
+            Engine.RegisterScene("NovelExample", NovelExample);
         }
 
         static string FindRoot()
@@ -52,6 +53,13 @@ namespace Player
         static void Title()
         {
             Screen(Canvas(), "Title/TitleScreen");
+        }
+
+        /// <summary>The engine's example: its controller with its serialized defaults (index.xml, the index's start script) and a text for the options.</summary>
+        static void NovelExample()
+        {
+            Views.Create("<GameObject name='NovelExample'><NovelExampleController remoteRoot='http://localhost' indexPath='index.xml' startScript='' loadFromFile='false' optionsText='@Options' />"
+                + "<Canvas /><GameObject name='Options'><Text /></GameObject></GameObject>");
         }
     }
 }

@@ -269,7 +269,8 @@ namespace UnityEngine
     public class Font : Object
     {
         public int fontSize = 16;
-        public Material material = new Material((Shader)null);
+        /// <summary>The font's material; its main texture stands for the glyph atlas.</summary>
+        public Material material = new Material((Shader)null) { name = "Font Material", mainTexture = new Texture2D(256, 256) { name = "Font Texture" } };
         public Font() { }
         public Font(string name) { this.name = name; }
         public string[] fontNames = new string[0];

@@ -272,7 +272,10 @@ namespace UnityEngine
             if (destroyed) return;
             var wasActive = activeInHierarchy;
             foreach (var child in trans.children.ToArray()) child.gameObject.DestroyNow();
-            foreach (var c in components.ToArray()) c.DestroyComponent(wasActive);
+            // As in Unity, every component still sees its siblings in OnDestroy.
+            var all = components.ToArray();
+            foreach (var c in all) c.DestroyComponent(wasActive, false);
+            foreach (var c in all) c.destroyed = true;
             destroyed = true;
             if (trans.parent != null) trans.parent.children.Remove(trans);
             Engine.sceneObjects.Remove(this);
@@ -320,7 +323,7 @@ namespace UnityEngine
             DestroyComponent(go.activeInHierarchy);
             go.components.Remove(this);
         }
-        internal void DestroyComponent(bool wasActive)
+        internal void DestroyComponent(bool wasActive, bool mark = true)
         {
             if (destroyed) return;
             var b = this as Behaviour;
@@ -330,7 +333,7 @@ namespace UnityEngine
                 Engine.StopCoroutines(b as MonoBehaviour);
                 if (b.awoken) Engine.Message(b, "OnDestroy");
             }
-            destroyed = true;
+            destroyed = mark || destroyed;
         }
     }
 

@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public static class ScreenText
     {
-        /// <summary>Each active object that shows something, by path: texts, buttons, images, fields.</summary>
+        /// <summary>Each active object that shows something, by path: texts (UI and 3D), buttons, images, fields.</summary>
         public static string Describe()
         {
             var sb = new StringBuilder();
@@ -25,6 +25,7 @@ namespace UnityEngine
             {
                 if (!c.Alive || c is Behaviour && !((Behaviour)c).enabled) continue;
                 if (c is Text) parts.Add("\"" + ((Text)c).text.Replace("\n", "\\n") + "\"");
+                else if (c is TextMesh && go.GetComponent<Renderer>() != null && go.GetComponent<Renderer>().enabled) parts.Add("\"" + ((TextMesh)c).text.Replace("\n", "\\n") + "\"");
                 else if (c is Button) parts.Add(((Button)c).IsInteractable() ? "[button]" : "[button, disabled]");
                 else if (c is InputField) parts.Add("[input \"" + ((InputField)c).text + "\"]");
                 else if (c is Slider) parts.Add("[slider " + ((Slider)c).value.ToString("0.##") + "]");

@@ -231,10 +231,10 @@ namespace Bravonex.Class
             var tps = from e in root.Elements("position")
                       select new TextPosition {
                           Key = e.AttributeNNStrictString("key"),
-                          Top = e.AttributeFloat("top"),
-                          Left = e.AttributeFloat("left"),
-                          Bottom = e.AttributeFloat("bottom"),
-                          Right = e.AttributeFloat("right")
+                          Top = e.AttributeFloat("top", (float?)null),
+                          Left = e.AttributeFloat("left", (float?)null),
+                          Bottom = e.AttributeFloat("bottom", (float?)null),
+                          Right = e.AttributeFloat("right", (float?)null)
                       };
             foreach (var p in tps) {
                 if (textPositions.ContainsKey(p.Key)) {

@@ -12,9 +12,8 @@ namespace Bravonex.XML.Scenario {
 				// Example: "a.\nb" becomes "a. \nb"; the newline is written as a literal
 				// backslash-n.
 				this.text = Regex.Replace( text, @"\.\n", ". \\n");
-				// Strips each newline together with the whitespace that follows it; reads the raw
-				// field.
-				this.text = Regex.Replace( text, @"\n\s*", string.Empty);	//さらに、TABや改行など余計な文字を取り除く
+				// Strips each newline together with the whitespace that follows it.
+				this.text = Regex.Replace( this.text, @"\n\s*", string.Empty);	//さらに、TABや改行など余計な文字を取り除く
 			}
 
 			public override string Text {
