@@ -20,6 +20,7 @@ namespace Player
             Engine.RegisterScene("Splash", Splash);
             Engine.RegisterScene("Title", Title);
             Engine.RegisterScene("Album", Album);
+            Engine.RegisterScene("NovelExample", NovelExample);
         }
 
         static string FindRoot()
@@ -60,6 +61,13 @@ namespace Player
         static void Album()
         {
             Screen(Canvas(), "Album/AlbumScreen");
+        }
+
+        /// <summary>The engine's example: its controller with its serialized defaults (index.xml, the index's start script) and a text for the options.</summary>
+        static void NovelExample()
+        {
+            Views.Create("<GameObject name='NovelExample'><NovelExampleController remoteRoot='http://localhost' indexPath='index.xml' startScript='' loadFromFile='false' optionsText='@Options' />"
+                + "<Canvas /><GameObject name='Options'><Text /></GameObject></GameObject>");
         }
     }
 }
