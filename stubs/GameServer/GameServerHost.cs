@@ -1,4 +1,4 @@
-// Stand-in game server for the game's API: answers NovelAPI's POST api_<name>.php calls from memory and data.json, and serves the news icons.
+// Stand-in game server for the game's API: answers NovelAPI's POST api_<name>.php calls from memory and data.json, and serves the news icons and the gallery's asset files.
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using Microsoft.Extensions.FileProviders;
@@ -67,6 +67,8 @@ namespace GameServer
             var data = JsonSerializer.Deserialize<GameData>(File.ReadAllText(dataPath ?? Path.Combine(AppContext.BaseDirectory, "data.json")), JsonOptions);
             // The news icons: the files of the "news" folder beside the assembly.
             app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(AppContext.BaseDirectory, "news")), RequestPath = "/novel/news" });
+            // The CG gallery's remote root: its asset index and images, from the "sakuya_resource" folder.
+            app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(AppContext.BaseDirectory, "sakuya_resource")), RequestPath = "/sakuya_resource" });
             app.Run(new Server(data).Handle);
             return app;
         }
