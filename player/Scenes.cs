@@ -21,6 +21,7 @@ namespace Player
             Engine.RegisterScene("Title", Title);
             Engine.RegisterScene("Album", Album);
             Engine.RegisterScene("NovelExample", NovelExample);
+            Engine.RegisterScene("GalleryExample", GalleryExample);
         }
 
         static string FindRoot()
@@ -68,6 +69,12 @@ namespace Player
         {
             Views.Create("<GameObject name='NovelExample'><NovelExampleController remoteRoot='http://localhost' indexPath='index.xml' startScript='' loadFromFile='false' optionsText='@Options' />"
                 + "<Canvas /><GameObject name='Options'><Text /></GameObject></GameObject>");
+        }
+
+        /// <summary>The asset manager's example: its controller on a sprite, pointed at the gallery's remote root on the game server.</summary>
+        static void GalleryExample()
+        {
+            Views.Create("<GameObject name='GalleryExample'><SpriteRenderer /><GalleryExampleController remoteRoot='http://127.0.0.1:5080/sakuya_resource' indexPath='index.gallery.xml' /></GameObject>");
         }
     }
 }

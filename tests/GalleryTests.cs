@@ -120,5 +120,17 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void GalleryExampleLoadsAnImageByKeyIntoItsSprite()
+        {
+            using (var game = new Game())
+            {
+                game.Load("GalleryExample");
+                PointAtServer(game, Object.FindObjectOfType<GalleryExampleController>(), "remoteRoot");
+                var sprite = Object.FindObjectOfType<SpriteRenderer>();
+                Assert.True(game.Until(() => sprite.sprite != null));
+                Assert.Equal(new Rect(0, 0, 400, 300), sprite.sprite.rect);
+            }
+        }
     }
 }
