@@ -11,7 +11,7 @@ namespace Player
 {
     public static class Program
     {
-        const string Help = "commands: screen | click PATH | type PATH TEXT | slide PATH VALUE | key KEYCODE | tap | wait SECONDS | quit";
+        const string Help = "commands: screen | click PATH | type PATH TEXT | slide PATH VALUE | key KEYCODE | hold KEYCODE | release KEYCODE | tap | wait SECONDS | quit";
 
         public static int Main(string[] args)
         {
@@ -48,6 +48,7 @@ namespace Player
                 var rest = frame - (clock.Elapsed.TotalSeconds - start);
                 if (rest > 0) Thread.Sleep(TimeSpan.FromSeconds(rest));
             }
+            Engine.Quit();
             return 0;
         }
 
@@ -72,6 +73,14 @@ namespace Player
                         var p = arg.Split(' ');
                         float v;
                         if (p.Length < 2 || !float.TryParse(p[1], NumberStyles.Float, CultureInfo.InvariantCulture, out v) || !ScreenText.Slide(p[0], v)) Console.WriteLine("no such slider: " + arg);
+                        break;
+                    }
+                case "hold":
+                case "release":
+                    {
+                        KeyCode k;
+                        if (!Enum.TryParse(arg, true, out k)) Console.WriteLine("no such key: " + arg);
+                        else if (parts[0] == "hold") Input.HoldKey(k); else Input.ReleaseKey(k);
                         break;
                     }
                 case "key":

@@ -125,7 +125,7 @@ public class BravonexLayerSet : BravonexBehaviour, Bravonex.Prefabable
 				throw new System.Exception("No main layer.");
 			}
 			
-			foreach(var layer in GetComponents<BravonexLayer>())
+			foreach(var layer in GetComponentsInChildren<BravonexLayer>())
 			{
 				layer.EnableRendering();
 			}

@@ -472,8 +472,14 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager
 
     #region IScenarioScriptRule
 
+    /// <summary>
+    /// Set while the backlog replays past lines: the scripts it creates leave the play position as it is.
+    /// </summary>
+    public bool IsReplaying { get; set; }
+
     public void ScenarioStart(ScriptTable.Script script)
     {
+        if (IsReplaying) return;
         scriptId = script.Id;
         scenarioId = script.Scenario.Id;
         label = script.Name;
@@ -626,6 +632,7 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager
 
     void AssignRecord()
     {
+        state.LocalValues.AddValueChangedCallback(LocalValueChanged);
     }
 	
 	

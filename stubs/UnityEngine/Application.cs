@@ -200,20 +200,23 @@ namespace UnityEngine
     /// <summary>Keys and taps fed by the host; each lasts one frame.</summary>
     public static class Input
     {
-        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), holding = new HashSet<KeyCode>();
         static bool mouseDown, mouseUp;
         public static Vector3 mousePosition { get; set; }
         public static bool multiTouchEnabled { get; set; }
         public static Vector3 acceleration { get { return Vector3.zero; } }
 
         public static void PressKey(KeyCode k) { down.Add(k); held.Add(k); }
+        /// <summary>A key pressed now and held down until ReleaseKey.</summary>
+        public static void HoldKey(KeyCode k) { PressKey(k); holding.Add(k); }
+        public static void ReleaseKey(KeyCode k) { if (holding.Remove(k)) up.Add(k); }
         public static void Tap(Vector2 position) { mousePosition = position; mouseDown = true; }
-        internal static void Clear() { down.Clear(); held.Clear(); up.Clear(); mouseDown = mouseUp = false; }
+        internal static void Clear() { down.Clear(); held.Clear(); up.Clear(); holding.Clear(); mouseDown = mouseUp = false; }
         internal static void EndFrame()
         {
-            foreach (var k in down) up.Add(k);
+            foreach (var k in down) if (!holding.Contains(k)) up.Add(k);
             if (down.Count == 0) up.Clear();
-            down.Clear(); held.Clear();
+            down.Clear(); held.Clear(); held.UnionWith(holding);
             mouseUp = mouseDown; mouseDown = false;
         }
         public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }

@@ -351,7 +351,7 @@ namespace UnityEngine
         public float volume = 1, pitch = 1, panStereo, spatialBlend;
         public bool loop, playOnAwake = true, mute, ignoreListenerVolume;
         public int priority = 128;
-        [NonSerialized] float startedAt = -1, pausedAt = -1, scheduledAt = -1;
+        [NonSerialized] float startedAt = -1, pausedAt = -1, scheduledAt = -1, pending;
         public bool isPlaying
         {
             get
@@ -364,10 +364,10 @@ namespace UnityEngine
         public float time
         {
             get { if (startedAt < 0 || clip == null) return 0; var t = (pausedAt >= 0 ? pausedAt : Time.time) - startedAt; return loop && clip.length > 0 ? t % clip.length : Math.Min(t, clip.length); }
-            set { startedAt = Time.time - value; }
+            set { if (startedAt < 0) pending = value; else startedAt = Time.time - value; }
         }
         public int timeSamples { get { return clip == null ? 0 : (int)(time * clip.frequency); } set { if (clip != null) time = (float)value / clip.frequency; } }
-        public void Play() { startedAt = Time.time; pausedAt = -1; scheduledAt = -1; }
+        public void Play() { startedAt = Time.time - pending; pending = 0; pausedAt = -1; scheduledAt = -1; }
         public void Play(ulong delay) { Play(); }
         public void PlayDelayed(float delay) { startedAt = Time.time + delay; pausedAt = -1; }
         public void PlayScheduled(double t) { startedAt = (float)t; scheduledAt = (float)t; pausedAt = -1; }
@@ -439,16 +439,18 @@ namespace UnityEngine
         public static void ForceUpdateCanvases() { }
     }
 
+    /// <summary>A bundle made from the bytes of one WAV file holds that clip, under the name it is asked for.</summary>
     public class AssetBundle : Object
     {
         [NonSerialized] internal Dictionary<string, Object> assets = new Dictionary<string, Object>();
+        [NonSerialized] byte[] wav;
         public Object mainAsset { get { return assets.Values.FirstOrDefault(); } }
-        public Object LoadAsset(string name) { Object o; return assets.TryGetValue(name, out o) ? o : null; }
+        public Object LoadAsset(string name) { Object o; if (wav != null && !assets.ContainsKey(name)) assets[name] = AudioClip.FromWav(wav, name); return assets.TryGetValue(name, out o) ? o : null; }
         public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name) as T; }
         public Object LoadAsset(string name, Type t) { return LoadAsset(name); }
         public void Unload(bool all) { }
-        public static AssetBundle LoadFromMemory(byte[] b) { return new AssetBundle(); }
-        public static AssetBundle CreateFromMemoryImmediate(byte[] b) { return new AssetBundle(); }
+        public static AssetBundle LoadFromMemory(byte[] b) { return new AssetBundle { wav = b != null && b.Length >= 12 && b[0] == 'R' && b[8] == 'W' ? b : null }; }
+        public static AssetBundle CreateFromMemoryImmediate(byte[] b) { return LoadFromMemory(b); }
     }
 
     public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }

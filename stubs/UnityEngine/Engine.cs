@@ -149,6 +149,12 @@ namespace UnityEngine
             if (pendingScene != null) LoadScene(pendingScene);
         }
 
+        /// <summary>The application quits: every active behaviour gets OnApplicationQuit.</summary>
+        public static void Quit() { foreach (var b in Behaviours()) if (b.Alive) Message(b, "OnApplicationQuit"); }
+
+        /// <summary>The application goes to the background (true) or comes back (false): OnApplicationPause.</summary>
+        public static void Pause(bool paused) { foreach (var b in Behaviours()) if (b.Alive) Message(b, "OnApplicationPause", paused, true); }
+
         /// <summary>Steps frames until the condition holds; false when maxFrames pass first.</summary>
         public static bool StepUntil(Func<bool> condition, int maxFrames = 2000, float deltaTime = 1 / 30f, int sleepMs = 2)
         {

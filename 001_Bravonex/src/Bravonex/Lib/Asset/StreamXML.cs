@@ -63,8 +63,11 @@ namespace Bravonex.Lib.Asset {
 		/// </summary>
 		/// <returns>列挙子</returns>
 		public IEnumerator<XElement> GetEnumerator(){
-			// Steps past the root start tag. The reader is shared, so a second enumeration
-			// continues where the first stopped instead of restarting.
+			// Each enumeration reads from the start with a reader of its own, since the asset cache
+			// hands this one object to every script that loads the file. Then steps past the root
+			// start tag.
+			var reader = XmlReader.Create(new MemoryStream(stream.ToArray()), new XmlReaderSettings());
+			while (reader.Read() && reader.NodeType != XmlNodeType.Element) { }
 			reader.Read();
 			while (!reader.EOF) {
 				if (reader.NodeType == XmlNodeType.Element) {

@@ -337,6 +337,8 @@ namespace Bravonex.XML.Scenario {
         return new Event(e, manager, table);
       case "eval":
         return new Eval(e, manager, table);
+      case "save":
+        return new Save(e, manager, table);
       default:
         // Names that are not content fall through to components, so act, sound and similar tags
         // can stand at the top level as well.
