@@ -149,7 +149,7 @@ namespace Tests
 
                 NovelManager loaded = null;
                 var started = false;
-                NovelManager.Load("http://localhost", "index.xml", globals, data, n => loaded = n, () => started = true);
+                NovelManager.Load("http://localhost", "index.xml", globals, data, n => { loaded = n; n.Replace("foo", "Kokoro Pyon Pyon"); }, () => started = true);
                 Assert.True(game.Until(() => started && loaded.Text == "The garden is quiet."));
                 Assert.Equal("Guide", loaded.Speaker);
                 Assert.Equal("Garden", loaded.Label);
@@ -158,6 +158,7 @@ namespace Tests
                 Assert.True(Source(loaded, "__bgm__").isPlaying);
                 Assert.NotNull(loaded.ObjectSet.MainLayer());
                 Assert.IsType<BravonexTextContainer>(loaded.WindowSet.MainLayer().FindSprite(Utility.MainWindowName));
+                Assert.Equal(new[] { Welcome, Where, "The garden is quiet." }, loaded.CallBacklog().CurrentLog.Items.Select(i => i.Text));
             }
         }
 
