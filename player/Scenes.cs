@@ -20,6 +20,7 @@ namespace Player
             Engine.RegisterScene("Splash", Splash);
             Engine.RegisterScene("Title", Title);
             Engine.RegisterScene("Album", Album);
+            Engine.RegisterScene("Novel", Novel);
             Engine.RegisterScene("NovelExample", NovelExample);
         }
 
@@ -61,6 +62,12 @@ namespace Player
         static void Album()
         {
             Screen(Canvas(), "Album/AlbumScreen");
+        }
+
+        /// <summary>The game's story: its novel controller, panels and menu in one view.</summary>
+        static void Novel()
+        {
+            Screen(Canvas(), "NovelScene/NovelScreen");
         }
 
         /// <summary>The engine's example: its controller with its serialized defaults (index.xml, the index's start script) and a text for the options.</summary>

@@ -151,12 +151,10 @@ public class SettingsPanel : MonoBehaviour
     private void OnDestroy()
     {
         NovelData.ConfigCenter.Instance.SaveSettings();
-#if MULTI_LANGUAGE_NOVEL_CONTROLLER // MultiLanguageNovelController comes with the novel scene; until then no scene has one to reload
         if (MultiLanguageNovelController.Instance != null &&
             languageOnAwake != NovelData.ConfigCenter.Instance.GetStringField(NovelData.ConfigCenter.Language))
         {
             MultiLanguageNovelController.Instance.ChangeLaunguageAndReload();
         }
-#endif
     }
 }

@@ -244,3 +244,12 @@ namespace UnityEngine
         Mouse0 = 323, Mouse1, Mouse2, Menu = 319
     }
 }
+
+namespace UnityEngine.SceneManagement
+{
+    /// <summary>The scene manager (the game imports the namespace; it loads scenes through Application).</summary>
+    public static class SceneManager
+    {
+        public static void LoadScene(string sceneName) { Application.LoadLevel(sceneName); }
+    }
+}
