@@ -1,0 +1,213 @@
+using System;
+using System.Linq;
+using NovelData;
+using NovelUI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    public class NovelSceneTests
+    {
+        static NovelManager Novel { get { return MultiLanguageNovelController.Instance.Novel; } }
+
+        static string TextOf(string path) { return Engine.Find(path).GetComponent<Text>().text; }
+
+        /// <summary>The "Novel" scene up to its first chapter-start panel, shown whole.</summary>
+        static void Open(Game game)
+        {
+            game.Load("Novel");
+            Assert.True(game.Until(() => game.Find("ChapterStartPanel(Clone)") != null && Object.FindObjectOfType<TaltalioDialogBase>().GetComponent<CanvasGroup>().alpha == 1));
+        }
+
+        /// <summary>Taps the story (no panel open) until the condition holds.</summary>
+        static void TapUntil(Game game, Func<bool> condition)
+        {
+            Assert.True(game.Until(() =>
+            {
+                if (condition()) return true;
+                if (Object.FindObjectOfType<ModalPanelBase>() == null && Time.frameCount % 10 == 0) game.Click("Novel");
+                return false;
+            }));
+        }
+
+        /// <summary>Clicks a button of a panel and waits until that panel has gone.</summary>
+        static void ClickAndClose(Game game, string panel, string button)
+        {
+            game.Click(button);
+            Assert.True(game.Until(() => game.Find(panel) == null));
+        }
+
+        static void StartChapter(Game game) { ClickAndClose(game, "ChapterStartPanel(Clone)", "ChapterStartPanel(Clone)/StartButton"); }
+
+        [Fact]
+        public void NewGameStartsAtTheChapterStartWithTheNameAndConfigAndRecordsEachLineRead()
+        {
+            using (var game = new Game(server: false))
+            {
+                ConfigCenter.Instance.SetStringField(ConfigCenter.UserName, "Taro");
+                ConfigCenter.Instance.SetFloatField(ConfigCenter.WindowOpacity, 0.3f);
+                Open(game);
+                Assert.Equal("Prologue", TextOf("ChapterStartPanel(Clone)/Title"));
+                Assert.Equal("12", Novel.Meta["wordCount"]);
+                StartChapter(game);
+                Assert.Equal(SaveStructure.GeneralSaveData.InitialLife - 50, SaveManager.Instance.CurrentLife);
+                Assert.True(game.Until(() => Novel.WordId == 1));
+                Assert.Equal("Good morning, Taro. Today the new term begins.", Novel.Text);
+                Assert.Equal(0.3f, Novel.WindowOpacity);
+                Assert.Same(NovelController.Instance, MultiLanguageNovelController.Instance);
+                Assert.NotNull(LanmeTia.Novel.GUI.NovelTexture.Instance.GetComponent<RawImage>().texture);
+                Assert.Equal(1, SaveManager.Instance.ReadCount());
+                Assert.Empty(Engine.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void JumpStartsAtTheNamedScript()
+        {
+            using (var game = new Game(server: false))
+            {
+                BaseNovelController.Jump = true;
+                BaseNovelController.JumpScenarioName = "yuie1";
+                Open(game);
+                Assert.Equal("yuie", MultiLanguageNovelController.Instance.ScenarioID);
+                Assert.Equal("Yuie, chapter 1", TextOf("ChapterStartPanel(Clone)/Title"));
+            }
+        }
+
+        [Fact]
+        public void ATapAdvancesUnlessTheMenuTookItOnce()
+        {
+            using (var game = new Game(server: false))
+            {
+                Open(game);
+                StartChapter(game);
+                TapUntil(game, () => Novel.WordId == 2);
+                NovelProceedingGatekeeper.Instance.OnceOnPressOverride = () => { };
+                game.Click("Novel");
+                game.Frames(30);
+                Assert.Equal(2, Novel.WordId);
+                Assert.Null(game.Find("SelectionPanel(Clone)"));
+                TapUntil(game, () => game.Find("SelectionPanel(Clone)") != null);
+            }
+        }
+
+        [Fact]
+        public void AChoiceOpensOnePanelWhoseItemGoesOn()
+        {
+            using (var game = new Game(server: false))
+            {
+                Open(game);
+                StartChapter(game);
+                TapUntil(game, () => game.Find("SelectionPanel(Clone)") != null);
+                var items = Object.FindObjectsOfType<Text>().Where(t => t.transform.parent.name == "SelectionItem(Clone)").Select(t => t.text);
+                Assert.Equal(new[] { "By the station", "Through the park" }, items);
+                Assert.True(game.Until(() => Object.FindObjectsOfType<ralviRenTouchBlockScreen>().Length == 0));
+                ClickAndClose(game, "SelectionPanel(Clone)", "Through the park");
+                Assert.True(game.Until(() => Novel.WordId == 4));
+            }
+        }
+    
+        /// <summary>The prologue through the park, up to its chapter-end panel.</summary>
+        static void ToPrologueEnd(Game game)
+        {
+            Open(game);
+            StartChapter(game);
+            TapUntil(game, () => game.Find("SelectionPanel(Clone)") != null);
+            Assert.True(game.Until(() => Object.FindObjectsOfType<ralviRenTouchBlockScreen>().Length == 0));
+            ClickAndClose(game, "SelectionPanel(Clone)", "Through the park");
+            TapUntil(game, () => game.Find("ChapterEndPanel(Clone)") != null);
+        }
+
+        [Fact]
+        public void APassportStartsTheChapterFree()
+        {
+            using (var game = new Game(server: false))
+            {
+                SaveManager.Instance.OnBoughtNonConsumable("passport1");
+                Open(game);
+                StartChapter(game);
+                Assert.Equal(SaveStructure.GeneralSaveData.InitialLife, SaveManager.Instance.CurrentLife);
+            }
+        }
+
+        [Fact]
+        public void ShortOfLifeWithTheBonusDueOffersTheRoulette()
+        {
+            using (var game = new Game(server: false))
+            {
+                SaveManager.Instance.ConsumptLife(SaveManager.Instance.CurrentLife - 49);
+                Open(game);
+                game.Click("ChapterStartPanel(Clone)/StartButton");
+                Assert.True(game.Until(() => game.Find("DailyBonusPanel(Clone)/StartButton") != null));
+                Assert.NotNull(game.Find("ChapterStartPanel(Clone)"));
+                Assert.Equal(49, SaveManager.Instance.CurrentLife);
+            }
+        }
+
+        [Fact]
+        public void ShortOfLifeWithoutTheBonusDueSaysNoJewel()
+        {
+            using (var game = new Game(server: false))
+            {
+                SaveManager.Instance.GainDailyBonusInLife(0);
+                SaveManager.Instance.ConsumptLife(SaveManager.Instance.CurrentLife - 49);
+                Open(game);
+                game.Click("ChapterStartPanel(Clone)/StartButton");
+                Assert.True(game.Until(() => Object.FindObjectsOfType<Text>().Any(t => t.text == LULocalization.Get("no_jewel"))));
+                Assert.Null(game.Find("DailyBonusPanel(Clone)"));
+                Assert.NotNull(game.Find("ChapterStartPanel(Clone)"));
+            }
+        }
+
+        [Fact]
+        public void TheChapterEndShowsTheShareOfTheWordCountRead()
+        {
+            using (var game = new Game(server: false))
+            {
+                ToPrologueEnd(game);
+                Assert.Equal(4, SaveManager.Instance.ReadCount());
+                Assert.Equal("33", TextOf("ChapterEndPanel(Clone)/Progress"));
+                Assert.Equal(0.33f, Engine.Find("ChapterEndPanel(Clone)/ProgressBar").GetComponent<Slider>().value);
+            }
+        }
+
+        [Fact]
+        public void CharacterSelectSavesSlotMinus2ThatTheEndingReturnsTo()
+        {
+            using (var game = new Game(server: false))
+            {
+                ToPrologueEnd(game);
+                Assert.True(game.Until(() => Object.FindObjectOfType<TaltalioDialogBase>().GetComponent<CanvasGroup>().alpha == 1));
+                ClickAndClose(game, "ChapterEndPanel(Clone)", "ChapterEndPanel(Clone)/NextButton");
+                TapUntil(game, () => game.Find("CharacterSelection(Clone)") != null);
+                Assert.True(SaveManager.Instance.IsIndividualDataExist(-2));
+                Assert.True(game.Until(() => Object.FindObjectsOfType<ralviRenTouchBlockScreen>().Length == 0));
+                game.Click("Yuie");
+                Assert.True(game.Until(() => game.Find("CharacterSelectionDetail(Clone)/Name") != null));
+                Assert.Equal("A character of the story.", TextOf("CharacterSelectionDetail(Clone)/Description"));
+                game.Frames(30);
+                ClickAndClose(game, "CharacterSelection(Clone)", "CharacterSelectionDetail(Clone)/SelectButton");
+                Assert.True(game.Until(() => game.Find("ChapterStartPanel(Clone)") != null));
+                Assert.Equal("Yuie, chapter 1", TextOf("ChapterStartPanel(Clone)/Title"));
+                Assert.Equal(1, Object.FindObjectOfType<TaltalioSelectionExtension>().currentSelectingCharacterIndex);
+
+                Assert.True(game.Until(() => Object.FindObjectOfType<TaltalioDialogBase>().GetComponent<CanvasGroup>().alpha == 1));
+                StartChapter(game);
+                TapUntil(game, () => game.Find("ChapterEndPanel(Clone)") != null);
+                Assert.True(game.Until(() => Object.FindObjectOfType<TaltalioDialogBase>().GetComponent<CanvasGroup>().alpha == 1));
+                ClickAndClose(game, "ChapterEndPanel(Clone)", "ChapterEndPanel(Clone)/NextButton");
+                Assert.True(game.Until(() => game.Find("EndingPanel(Clone)") != null));
+                var controller = MultiLanguageNovelController.Instance;
+                game.Click("Character select");
+                Assert.True(BaseNovelController.Load);
+                Assert.Equal(-2, BaseNovelController.SaveSlot);
+                Assert.True(game.Until(() => !controller && MultiLanguageNovelController.Instance != null && Novel != null));
+                Assert.False(BaseNovelController.Load);
+                Assert.True(game.Until(() => Novel.ScenarioId == "common"));
+            }
+        }
+    }
+}
