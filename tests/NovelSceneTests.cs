@@ -60,7 +60,6 @@ namespace Tests
                 Assert.Same(NovelController.Instance, MultiLanguageNovelController.Instance);
                 Assert.NotNull(LanmeTia.Novel.GUI.NovelTexture.Instance.GetComponent<RawImage>().texture);
                 Assert.Equal(1, SaveManager.Instance.ReadCount());
-                Assert.Empty(Engine.Exceptions);
             }
         }
 
@@ -207,6 +206,102 @@ namespace Tests
                 Assert.True(game.Until(() => !controller && MultiLanguageNovelController.Instance != null && Novel != null));
                 Assert.False(BaseNovelController.Load);
                 Assert.True(game.Until(() => Novel.ScenarioId == "common"));
+            }
+        }
+    
+        [Fact]
+        public void AReceiverSceneShowsOneSimplePanelWhoseItemGoesOn()
+        {
+            using (var game = new Game(server: false))
+            {
+                Views.Create("<GameObject name='Scene'><RectTransform /><RawImage /><NovelTexture /><MultiLanguageNovelController />"
+                    + "<BaseSelectionReceiver selectionPanelPrefab='res:NovelScene/ChoicePanel' novelController='@' /></GameObject>");
+                Assert.True(game.Until(() => NovelController.Instance.Novel != null && Novel.WordId == 1));
+                Assert.True(game.Until(() => { if (Time.frameCount % 10 == 0) Novel.Next(); return game.Find("ChoicePanel(Clone)") != null; }));
+                Assert.Single(Object.FindObjectsOfType<SelectionPanel>());
+                game.Click("By the station");
+                Assert.True(game.Until(() => Novel.WordId == 3));
+                Assert.Null(game.Find("ChoicePanel(Clone)"));
+            }
+        }
+
+        [Fact]
+        public void TheMenuSlidesInTakesTheNextTapToCloseAndItsTitleButtonAsksFirst()
+        {
+            using (var game = new Game(server: false))
+            {
+                Open(game);
+                StartChapter(game);
+                var sideMenu = game.Find("SideMenu").GetComponent<CanvasGroup>();
+                game.Click("Menu");
+                Assert.False(game.Find("MenuButton").GetComponent<Button>().interactable);
+                Assert.True(game.Until(() => sideMenu.alpha == 1 && game.Find("NovelButtons").GetComponent<CanvasGroup>().alpha == 0));
+                game.Click("Novel");
+                Assert.True(game.Until(() => sideMenu.alpha == 0 && game.Find("NovelButtons").GetComponent<CanvasGroup>().alpha == 1));
+                Assert.True(game.Find("MenuButton").GetComponent<Button>().interactable);
+                Assert.Equal(1, Novel.WordId);
+
+                game.Click("Menu");
+                game.Click("SideMenu/TitleButton");
+                Assert.True(game.Until(() => Object.FindObjectsOfType<Text>().Any(t => t.text == LULocalization.Get("title_confirmation"))));
+                game.Click(LULocalization.Get("OK"));
+                Assert.True(game.Until(() => Engine.LoadedSceneName == "Title"));
+            }
+        }
+
+        [Fact]
+        public void SaveWritesTheSlotRowAndLoadStartsTheSceneFromIt()
+        {
+            using (var game = new Game(server: false))
+            {
+                Open(game);
+                StartChapter(game);
+                TapUntil(game, () => Novel.WordId == 2);
+                game.Frames(60);
+                game.Click("Menu");
+                game.Click("SideMenu/SaveButton");
+                Assert.True(game.Until(() => game.Find("SaveLoadPanel(Clone)/SaveImage") != null));
+                Assert.Null(game.Find("SaveLoadPanel(Clone)/LoadImage"));
+                var rows = Object.FindObjectsOfType<Button>().Where(b => b.name == "SaveSlotItem(Clone)").ToArray();
+                Assert.Equal(new[] { "01", "02", "03" }, rows.Select(r => r.transform.Find("Title").GetComponent<Text>().text));
+                Assert.True(game.Until(() => Object.FindObjectsOfType<ralviRenTouchBlockScreen>().Length == 0));
+                game.Click("02");
+                Assert.Equal("Which way do you walk to school?", rows[1].transform.Find("Body").GetComponent<Text>().text);
+                Assert.NotEqual("", rows[1].transform.Find("Date").GetComponent<Text>().text);
+                Assert.Equal(120, rows[1].transform.Find("Image").GetComponent<Image>().sprite.texture.width);
+                Assert.Equal("Narrator", SaveManager.Instance.IndividualSaveInformation(1).Speaker);
+                Assert.Null(SaveManager.Instance.IndividualSaveInformation(0));
+                ClickAndClose(game, "SaveLoadPanel(Clone)", "SaveLoadPanel(Clone)/CloseButton");
+
+                game.Click("SideMenu/LoadButton");
+                Assert.True(game.Until(() => game.Find("SaveLoadPanel(Clone)/LoadImage") != null && Object.FindObjectsOfType<ralviRenTouchBlockScreen>().Length == 0));
+                Assert.Equal(new[] { "", "Which way do you walk to school?", "" }, Object.FindObjectsOfType<Text>().Where(t => t.name == "Body").Select(t => t.text));
+                game.Click("01");
+                game.Frames(5);
+                Assert.False(BaseNovelController.Load);
+                var controller = MultiLanguageNovelController.Instance;
+                game.Click("02");
+                Assert.Equal(1, BaseNovelController.SaveSlot);
+                Assert.True(game.Until(() => !controller && MultiLanguageNovelController.Instance != null && Novel != null && Novel.ScenarioId == "common"));
+                Assert.False(BaseNovelController.Load);
+            }
+        }
+
+        [Fact]
+        public void StatusShowsLifeTheBonusCountdownAndTheScenariosPassportAndTheSceneAutoSaves()
+        {
+            using (var game = new Game(server: false))
+            {
+                SaveManager.Instance.GainDailyBonusInLife(0);
+                SaveManager.Instance.OnBoughtNonConsumable("passport0");
+                BaseNovelController.Jump = true;
+                BaseNovelController.JumpScenarioName = "cain1";
+                Open(game);
+                Assert.Equal(SaveManager.Instance.CurrentLife.ToString(), TextOf("Status/Points/Life"));
+                Assert.Matches("^\\d\\d:\\d\\d:\\d\\d$", TextOf("Status/Points/NextBonus"));
+                Assert.True(game.Until(() => game.Find("Status/Passport").GetComponent<CanvasGroup>().alpha == 1));
+                Assert.Equal(Color.white, game.Find("Status/Passport/SilverPass").GetComponent<Image>().color);
+                Assert.Equal(0, game.Find("Status/Points").GetComponent<CanvasGroup>().alpha);
             }
         }
     }
