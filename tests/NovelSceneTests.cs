@@ -77,6 +77,23 @@ namespace Tests
         }
 
         [Fact]
+        public void ALanguageChangeReloadsThatLanguagesIndexAtTheSameLine()
+        {
+            using (var game = new Game(server: false))
+            {
+                Open(game);
+                StartChapter(game);
+                TapUntil(game, () => Novel.WordId == 2);
+                var controller = MultiLanguageNovelController.Instance;
+                ConfigCenter.Instance.SetStringField(ConfigCenter.Language, "ja");
+                controller.ChangeLaunguageAndReload();
+                Assert.True(game.Until(() => !controller && MultiLanguageNovelController.Instance != null && Novel != null && Novel.WordId == 2));
+                Assert.Equal("タルタリオ", Novel.Meta["title"]);
+                Assert.Equal("どの道で学校へ行く？", Novel.Text);
+            }
+        }
+
+        [Fact]
         public void ATapAdvancesUnlessTheMenuTookItOnce()
         {
             using (var game = new Game(server: false))

@@ -55,7 +55,8 @@ public class NovelProceedingGatekeeper : MonoBehaviour
     void Update()
     {
         var novel = NovelController.Instance.Novel;
-        if (novel == null) {
+        // A loading novel has no message window until its state is restored.
+        if (novel == null || novel.WindowSet.MainLayer() == null) {
             return;
         }
         var hidden = !novel.WindowVisible;
