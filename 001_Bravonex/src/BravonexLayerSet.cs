@@ -77,8 +77,8 @@ public class BravonexLayerSet : BravonexBehaviour, Bravonex.Prefabable
 
 	public virtual void Load(Bravonex.Record.LayerSet layerSet, Bravonex.Class.ConstantValueTable table, Action onFinish)
 	{
-		// Loading replaces all existing layers.
-		gameObject.DestroyChildren();
+		// Loading replaces all existing layers; they are renamed at once, so the new ones are found by name this frame.
+		foreach(var old in GetComponentsInChildren<BravonexLayer>()) old.DestorySelf();
 		
 		var synch = new Synchronize();
 		BravonexLayer mainLayer = null;
@@ -97,7 +97,7 @@ public class BravonexLayerSet : BravonexBehaviour, Bravonex.Prefabable
 				
 				foreach(var sprite in layer.Sprites)
 				{
-					var sprAtrr = new SpriteAttribute(sprite.Name, sprite.SortingIndex, bravonexLayer);
+					var sprAtrr = new SpriteAttribute(sprite.Name, sprite.SortingIndex * 3, bravonexLayer);
 					sprAtrr.Origin = sprite.Origin;
 					sprite.WriteTo(sprAtrr.Variables);
 					
@@ -125,7 +125,7 @@ public class BravonexLayerSet : BravonexBehaviour, Bravonex.Prefabable
 				throw new System.Exception("No main layer.");
 			}
 			
-			foreach(var layer in GetComponents<BravonexLayer>())
+			foreach(var layer in GetComponentsInChildren<BravonexLayer>())
 			{
 				layer.EnableRendering();
 			}

@@ -75,7 +75,7 @@ public class BravonexWindowLayerSet : BravonexLayerSet
 	
 	public override void Load(Bravonex.Record.LayerSet layerSet, Bravonex.Class.ConstantValueTable table, Action onFinish)
 	{
-		gameObject.DestroyChildren();
+		foreach(var old in GetComponentsInChildren<BravonexLayer>()) old.DestorySelf();
 		
 		var synch = new Synchronize();
 		BravonexLayer mainLayer = null;

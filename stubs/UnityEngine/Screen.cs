@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public static class ScreenText
     {
-        /// <summary>Each active object that shows something, by path: texts (UI and 3D), buttons, images, fields.</summary>
+        /// <summary>Each active object that shows something, by path: texts (UI and 3D), buttons, images, sprites and textured quads, fields.</summary>
         public static string Describe()
         {
             var sb = new StringBuilder();
@@ -32,12 +32,22 @@ namespace UnityEngine
                 else if (c is Toggle) parts.Add(((Toggle)c).isOn ? "[x]" : "[ ]");
                 else if (c is Image && ((Image)c).sprite != null) parts.Add("<" + ((Image)c).sprite.name + ">");
                 else if (c is RawImage && ((RawImage)c).texture != null) parts.Add("<" + ((RawImage)c).texture.name + " " + ((RawImage)c).texture.width + "x" + ((RawImage)c).texture.height + ">");
+                else if (c is SpriteRenderer && ((SpriteRenderer)c).enabled && ((SpriteRenderer)c).sprite != null) parts.Add(Picture((SpriteRenderer)c));
+                else if (c is MeshRenderer && ((MeshRenderer)c).enabled && go.GetComponent<TextMesh>() == null && ((MeshRenderer)c).material.mainTexture != null) parts.Add("<" + (((MeshRenderer)c).material.mainTexture.name + " ").TrimStart() + ((MeshRenderer)c).material.mainTexture.width + "x" + ((MeshRenderer)c).material.mainTexture.height + ">");
                 else if (c is CanvasGroup && ((CanvasGroup)c).alpha < 1) parts.Add("(alpha " + ((CanvasGroup)c).alpha.ToString("0.##") + ")");
             }
             sb.Append(new string(' ', depth * 2)).Append(go.name);
             if (parts.Count > 0) sb.Append(" ").Append(string.Join(" ", parts));
             sb.AppendLine();
             foreach (Transform t in go.transform) Walk(t.gameObject, depth + 1, sb);
+        }
+
+        /// <summary>A sprite as drawn: its name, size in pixels, place (local units) and opacity below 1.</summary>
+        static string Picture(SpriteRenderer r)
+        {
+            var p = r.transform.localPosition;
+            return "<" + (r.sprite.name + " ").TrimStart() + r.sprite.rect.width + "x" + r.sprite.rect.height + " at " + p.x.ToString("0.##") + "," + p.y.ToString("0.##")
+                + (r.color.a < 1 ? " alpha " + r.color.a.ToString("0.##") : "") + ">";
         }
 
         /// <summary>Clicks an object as a tap on it would: pointer handlers up the hierarchy (Button.onClick among them).</summary>

@@ -51,10 +51,10 @@ namespace Bravonex.XML.Action {
     }
 
     internal static class ActionFactory {
-	static ActionInterface CreateAction(XElement e, IImageManager manager) {
+	static ActionInterface CreateAction(XElement e, IImageManager manager, Bravonex.Class.ConstantValueTable table) {
 	    switch(e.Name.LocalName) {
 	    case "show":
-		return new Show(e, manager);
+		return new Show(e, manager, table);
 	    case "hide":
 		return new Hide(e);
 	    case "move":
@@ -77,9 +77,9 @@ namespace Bravonex.XML.Action {
 	    }
 	}
 
-	public static IEnumerable<ActionInterface> Create(IEnumerable<XElement> list, IImageManager manager) {
+	public static IEnumerable<ActionInterface> Create(IEnumerable<XElement> list, IImageManager manager, Bravonex.Class.ConstantValueTable table) {
 	    return list
-		.Select(e => CreateAction(e, manager))
+		.Select(e => CreateAction(e, manager, table))
 		.Where(action => action != null);
 	   }
     }

@@ -15,7 +15,7 @@ namespace Bravonex.XML.Action
 		private XElement xImage;
 		private IImageManager manager;
 
-		public Show(XElement e, IImageManager manager)
+		public Show(XElement e, IImageManager manager, Bravonex.Class.ConstantValueTable table)
 			: base(e)
 		{
 			String name = e.AttributeStrictString("image");
@@ -30,7 +30,7 @@ namespace Bravonex.XML.Action
 					throw new Exception("Image is not assigned on show action.");
 				}
 			} else {
-				this.xImage = Singleton<BravonexXMLImages>.Instance.FindImage(name, tagName);
+				this.xImage = table.FindImage(name, tagName);
 				if (null == this.xImage) {
 					throw new Exception("Undefined image " + tagName + ":" + name);
 				}

@@ -136,7 +136,7 @@ namespace Bravonex.XML.Scenario
 			// The "layer" attribute takes precedence, and "set" is used when it is absent.
 			this.parentName = e.AttributeStrictString("layer") ?? e.AttributeStrictString("set");
 			this.duration = new EvaluateInt(e.AttributeString("duration"), 0);
-			this.actions = Action.ActionFactory.Create(e.Elements(), manager).ToList();
+			this.actions = Action.ActionFactory.Create(e.Elements(), manager, table).ToList();
 		}
 
 		public IContent CreateContent()
