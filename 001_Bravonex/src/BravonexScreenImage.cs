@@ -32,6 +32,7 @@ public class BravonexScreenImage : BravonexImage, IImageController, Prefabable
 			{
 				layer.Variables = variables;
 			}
+			variablesReady.Call();
 		}
 	}
 
@@ -135,7 +136,7 @@ public class BravonexScreenImage : BravonexImage, IImageController, Prefabable
 		counter.CallBack = () =>
 		{
 			screen.TransitionTime = 0;
-			UnityEngine.Object.Destroy(screen.MainLayer);
+			screen.MainLayer.DestorySelf();
 			// The old main layer is destroyed and the new layer becomes the main layer, with time
 			// reset to 0.
 			screen.Swap( layer );

@@ -20,7 +20,7 @@ public class AnimeSprite : BaseImage, ImageInterface
 	
 	public AnimeSprite(XElement e, IImageManager manager) : base(e)
 	{
-		duration = e.AttributeFloat("duration");
+		duration = e.AttributeFloat("duration", default(float?));
 		
 		// image
 		var items = GraphicFactory.CreateGraphics(this, e.Elements(), manager.RemoteRoot);
