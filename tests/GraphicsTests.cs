@@ -24,8 +24,8 @@ namespace Tests
             "<define type='style'><text key='default'/><charset key='default' font='Fonts/Novel' size='20'/>"
             + "<window key='default' x='640' y='560'><message x='-400' y='0' width='800' height='150'/><speaker x='-400' y='-40'/></window></define>";
 
-        /// <summary>A data folder of its own (the sample's pictures, an index with the given images and styles) playing the given script up to its first line.</summary>
-        static NovelManager Play(Game game, string images, string script, string styles = Styles)
+        /// <summary>A data folder of its own (the sample's pictures, an index with the given images and styles) playing the given script up to its first line (or another point).</summary>
+        static NovelManager Play(Game game, string images, string script, string styles = Styles, Func<NovelManager, bool> until = null)
         {
             var data = Directory.CreateDirectory(Path.Combine(game.SaveDir, "data")).FullName;
             foreach (var f in Directory.GetFiles(Path.Combine(Application.dataPath, "images"))) File.Copy(f, Path.Combine(data, Path.GetFileName(f)));
@@ -36,7 +36,7 @@ namespace Tests
             File.WriteAllText(Path.Combine(data, "s.xml"), "<script>" + script + "</script>");
             NovelManager novel = null;
             NovelManager.New("file://" + data, "index.xml", new Bravonex.Lib.Xkomachi.VarTable(), n => novel = n);
-            var ok = game.Until(() => novel != null && novel.Text != null, 300);
+            var ok = game.Until(() => novel != null && (until ?? (n => n.Text != null))(novel), 300);
             if (!ok) Console.WriteLine(ScreenText.Describe());
             Assert.True(ok);
             return novel;
@@ -103,6 +103,55 @@ namespace Tests
                 var wide = novel.ObjectSet.FindLayer("wide");
                 Assert.Equal(2, wide.AllImages().Count());
                 Assert.Same(wide.Texture, ((Component)novel.ObjectSet.MainLayer().FindSprite("e")).GetComponent<Renderer>().material.mainTexture);
+                Assert.Empty(Engine.Exceptions);
+            }
+        }
+
+        static SpriteRenderer Drawing(NovelManager novel, string name)
+        {
+            var image = novel.ObjectSet.MainLayer().FindSprite(name) as Component;
+            return image == null ? null : image.GetComponent<SpriteRenderer>();
+        }
+
+        [Fact]
+        public void ActsEffectsAndTransitionsRunOverTheirDurations()
+        {
+            using (var game = new Game(server: false))
+            {
+                var novel = Play(game, "<image key='plain'><picture src='rule.png'/></image>",
+                    "<layer name='__main__'><sprite name='a' x='640' y='360' index='0'/></layer>"
+                    + "<act target='a' layer='__main__' duration='300'><show image='plain'/></act>"
+                    + "<act target='a' layer='__main__' duration='300'><move x='100' y='50'/><enlarge x='2' y='2'/><blend alpha='0.5'/></act><wait duration='100'/>"
+                    + "<act target='a' layer='__main__' duration='300'><wave x='10' frequency='2'/><quake amplitude='5' frequency='4'/></act>"
+                    + "<effect target='__main__' duration='300'><quake amplitude='6' frequency='2'/></effect>"
+                    + "<act target='a' layer='__main__' duration='100'><hide/></act><layer name='__main__'><sprite name='z' index='1'/></layer><act target='z' layer='__main__'><hide/></act>"
+                    + "<layer name='next'><sprite name='b' x='640' y='360' index='0'/></layer><act target='b' layer='next'><show image='plain'/></act>"
+                    + "<transition target='next' duration='300'><fade/></transition>"
+                    + "<layer name='rule'/><transition target='rule' duration='300'><universal rule='rule.png' smoothness='0.2'/></transition>"
+                    + "<layer name='blur'/><transition target='blur' duration='300'><nnblur pivotx='0.5' pivoty='0.5'/></transition>"
+                    + "<window/><word id='1'>Done.</word>", until: n => Drawing(n, "a") != null && Drawing(n, "a").color.a > 0 && Drawing(n, "a").color.a < 1);
+                var a = Drawing(novel, "a");
+                Assert.InRange(a.color.a, 0.01f, 0.99f);
+                Assert.True(game.Until(() => a.transform.localPosition.x > 0));
+                Assert.InRange(a.transform.localPosition.x, 0.01f, 0.99f);
+                Assert.True(game.Until(() => a.transform.localScale.x >= 2));
+                Assert.Equal(new Vector3(1, -0.5f, 0), a.transform.localPosition);
+                Assert.Equal(0.5f, a.color.a, 3);
+
+                Assert.True(game.Until(() => a.transform.localPosition.x != 1));
+                Assert.True(game.Until(() => novel.ObjectSet.MainLayer().GetComponent<Bravonex.Layers.BravonexMove>() != null));
+                Assert.Equal(new Vector3(1, -0.5f, 0), a.transform.localPosition);
+                Assert.True(game.Until(() => Drawing(novel, "a") == null));
+                var screen = novel.MainScreen.Material;
+                Assert.True(game.Until(() => screen.shader.name == "Bravonex/Transition/CrossFade" && screen.GetFloat("_TransitionTime") > 0));
+                Assert.True(game.Until(() => screen.shader.name == "Bravonex/Transition/Universal" && screen.GetTexture("_RuleTex") != null));
+                Assert.Equal(0.2f, screen.GetFloat("_Smoothness"));
+                Assert.True(game.Until(() => screen.shader.name == "Bravonex/Transition/NNBlur"));
+                Assert.Equal(new Vector4(0.5f, 0.5f), screen.GetVector("_Pivot"));
+
+                Assert.True(game.Until(() => novel.Text != null));
+                Assert.Equal(new[] { "__main__" }, novel.ObjectSet.transform.Cast<Transform>().Select(t => t.name).Where(n => n != "__trashed__"));
+                Assert.Same(novel.ObjectSet.MainLayer().Texture, screen.mainTexture);
                 Assert.Empty(Engine.Exceptions);
             }
         }

@@ -104,8 +104,8 @@ namespace Bravonex.XML.Scenario
 					Counters = this.steps.Select(step =>
 					{
 						var counter = step.play(sprite);
-						// Negative durations are clamped to zero.
-						counter.Duration = Math.Max(this.duration, 0f);
+						// Negative durations are clamped to zero; a slot with no image has nothing to hide.
+						if (counter != null) counter.Duration = Math.Max(this.duration, 0f);
 						return counter;
 					})
 				};
