@@ -155,5 +155,42 @@ namespace Tests
                 Assert.Empty(Engine.Exceptions);
             }
         }
+
+        [Fact]
+        public void TheWindowOfAStyleStreamsWordsWithTheCharsetsEffectAndCloses()
+        {
+            using (var game = new Game(server: false))
+            {
+                var novel = Play(game, "<patcheryt key='frame' sizex='960' sizey='200' offset='16'><picture src='window.png'/></patcheryt>",
+                    "<window style='plain'/><word id='1' charset='border'>Hello there.</word><word id='2' charset='shadow'>Again.</word><window close='true' duration='100'/><wait duration='100'/>",
+                    "<define type='style'><text key='default' color='#ffffffff' effect_color='#ff000000'/><charset key='default' font='Fonts/Novel' size='20'/>"
+                    + "<charset key='border' font='Fonts/Novel' size='20' effect='border' width='2'/><charset key='shadow' font='Fonts/Novel' size='20' effect='shadow' radius='3' shadowx='2' shadowy='2'/>"
+                    + "<window key='plain' x='640' y='560' image='frame'><message x='-400' y='0' width='800' height='150' line_height='30'/><speaker x='-400' y='-40' align='left'/></window></define>");
+                var window = novel.WindowSet.MainLayer().FindSprite(Utility.MainWindowName) as BravonexTextContainer;
+                Assert.Equal(new Vector3(-4, -2, 0), window.transform.localPosition); // the window at (640,560), its message box 400 to the left
+                var text = window.GetComponentInChildren<BravonexText>();
+                Assert.Equal("Hello there.", text.GetComponent<TextMesh>().text);
+                var material = text.GetComponent<Renderer>().material;
+                var shown = Enumerable.Range(0, 40).Select(i => { game.Frames(1); return material.GetVector("_Variable").x; }).Distinct().ToList();
+                Assert.True(shown.Count > 5);
+                Assert.Equal(shown.OrderBy(x => x), shown);
+                Assert.Equal(50, shown.Last());
+                Assert.IsType<RenderTexture>(material.GetTexture("_SubTex"));
+
+                novel.WindowOpacity = 0.5f;
+                var back = novel.WindowSet.MainLayer().GetComponentsInChildren<BravonexBackImage>().Single();
+                Assert.Equal(0.5f, back.GetComponent<SpriteRenderer>().color.a);
+
+                novel.Next();
+                Assert.True(game.Until(() => novel.WordId == 2));
+                Assert.NotEqual(Vector4.zero, window.GetComponentInChildren<BravonexText>().GetComponent<Renderer>().material.GetVector("_EffectPosition"));
+                game.Frames(60);
+                novel.Next();
+                game.Frames(2);
+                novel.Next();
+                Assert.True(game.Until(() => window == null));
+                Assert.Empty(Engine.Exceptions);
+            }
+        }
     }
 }
