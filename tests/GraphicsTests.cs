@@ -192,5 +192,32 @@ namespace Tests
                 Assert.Empty(Engine.Exceptions);
             }
         }
+
+        [Fact]
+        public void InlineImagesStreamInTheWordsAndCapturesComeAtTheAskedSize()
+        {
+            using (var game = new Game(server: false))
+            {
+                var novel = Play(game, "<image key='star'><picture src='rule.png'/></image>",
+                    "<layer name='__main__'><sprite name='a' x='640' y='360' index='0'/></layer><act target='a' layer='__main__'><show image='star'/></act>"
+                    + "<window/><word id='1'>A <img key='star' alt='*' width='32' height='18'/> star.</word>");
+                Assert.Equal("A * star.", novel.Text);
+                Assert.True(game.Until(() => Object.FindObjectOfType<BravonexTextImage>() != null));
+                var star = Object.FindObjectOfType<BravonexTextImage>();
+                Assert.Equal(2, star.GetComponentInParent<BravonexTextContainer>().GetComponentsInChildren<BravonexText>().Length);
+
+                Assert.Equal(new Vector2(novel.CreateTexture().width, novel.CreateTexture().height), novel.SaturatedScreenSize);
+                Texture2D thumb = null;
+                novel.SnapScreen(new Vector2(120, 90), t => thumb = t);
+                Assert.Equal(new Vector2(120, 90), new Vector2(thumb.width, thumb.height));
+                RenderTexture preview = null;
+                novel.SnapState(novel.State, novel.Index.Table, t => preview = t);
+                Assert.True(game.Until(() => preview != null));
+                Assert.Equal(novel.SaturatedScreenSize, new Vector2(preview.width, preview.height));
+                game.Frames(2);
+                Assert.Null(novel.transform.Find("__temporary__"));
+                Assert.Empty(Engine.Exceptions);
+            }
+        }
     }
 }
