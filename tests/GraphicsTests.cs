@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
+using Bravonex.Helper;
+using Bravonex.Lib;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -218,6 +221,123 @@ namespace Tests
                 Assert.Null(novel.transform.Find("__temporary__"));
                 Assert.Empty(Engine.Exceptions);
             }
+        }
+
+        /// <summary>Keeps what the variables push to it.</summary>
+        class Pushed : ActionVariables.Setter
+        {
+            public Vector2 Position, Scale; public Color Color; public int Index;
+            public int Identifier { get { return 1; } }
+            public bool SetPosition(Vector2 pos) { Position = pos; return true; }
+            public bool SetScale(Vector2 size) { Scale = size; return true; }
+            public bool SetColor(Color col) { Color = col; return true; }
+            public bool SetIndex(int index) { Index = index; return true; }
+            public void OnVariablesUpdate() { }
+        }
+
+        [Fact]
+        public void ActionVariablesAddPositionsAndMultiplyScalesAndBlendsOverTheirOrigin()
+        {
+            var v = new ActionVariables("v") { PositionOrigin = new Vector2(1, 1), Index = 6 };
+            var pushed = new Pushed();
+            v.SetCallback(pushed);
+            Vector2 was;
+            v.AddPosition("move", out was)(new Vector2(2, 0));
+            v.AddPosition("wave", out was)(new Vector2(0, 3));
+            v.AddScale(null, out was)(new Vector2(2, 3));
+            v.AddScale("other", out was)(new Vector2(0.5f, 1));
+            Color before;
+            v.AddBlend(null, out before)(new Color(1, 0.5f, 1, 0.5f));
+            v.AddBlend("tint", out before)(new Color(0.5f, 1, 1, 1));
+            v.Reflesh();
+            Assert.Equal(new Vector2(3, 4), pushed.Position);
+            Assert.Equal(new Vector2(1, 3), pushed.Scale);
+            Assert.Equal(new Color(0.5f, 0.5f, 1, 0.5f), pushed.Color);
+            Assert.Equal(6, pushed.Index);
+            v.AddPosition("move", out was);
+            Assert.Equal(new Vector2(2, 0), was);
+        }
+
+        static Bravonex.Record.Sprite Forward(string action)
+        {
+            var sprite = new Bravonex.Record.Sprite("s", 0);
+            var xml = XElement.Parse(action);
+            var a = (Bravonex.XML.Action.ActionInterface)Activator.CreateInstance(typeof(Bravonex.XML.Action.Move).Assembly.GetType("Bravonex.XML.Action." + char.ToUpper(xml.Name.LocalName[0]) + xml.Name.LocalName.Substring(1)), xml);
+            var step = a.Eval(sprite);
+            if (step.forward != null) step.forward(sprite);
+            return sprite;
+        }
+
+        [Fact]
+        public void ActionsRecordTheirEasedEndAndCountersRunOverTheirDuration()
+        {
+            Assert.Equal(new Vector2(1, -0.5f), Forward("<move x='100' y='50'/>").Position(ActionVariables.DefaultName));
+            Assert.Null(Forward("<move x='100' easing_type='upward_convex'/>").Position(ActionVariables.DefaultName));
+            Assert.Equal(new Vector2(2, 2), Forward("<enlarge x='2' y='2' easing_type='parabolic'/>").Scale(ActionVariables.DefaultName));
+            Assert.Equal(0.5f, Forward("<blend alpha='0.5'/>").Blend(ActionVariables.DefaultName).Value.a);
+            Assert.ThrowsAny<Exception>(() => Forward("<move easing_type='bounce'/>"));
+            var ease = EasingBuilder.Parabolic(2, 0);
+            Assert.Equal(0f, ease(0));
+            Assert.Equal(1f, ease(1), 4);
+            Assert.InRange(ease(0.25f), 0.25f, 1f);
+
+            using (var game = new Game(server: false))
+            {
+                var seen = new System.Collections.Generic.List<float>();
+                var ended = false;
+                var counter = new UpdateCounter { Duration = 0.1f, CallUpdate = seen.Add, CallBack = () => ended = true };
+                var phases = new System.Collections.Generic.List<float>();
+                var cyclic = new CyclicCounter { Duration = 1, Frequency = 3, CallUpdate = phases.Add };
+                for (int i = 0; i < 40; i++) { game.Frames(1); if (!counter.HasEnded) counter.Update(); if (!cyclic.HasEnded) cyclic.Update(); }
+                Assert.True(ended);
+                Assert.Equal(seen.OrderBy(t => t), seen);
+                Assert.Equal(1f, seen.Last());
+                Assert.Equal(3, phases.Count(t => t == 1)); // each of the three cycles ends at 1
+            }
+        }
+
+        [Fact]
+        public void StylesParseTextCharsetsPositionsWindowsAndTemplates()
+        {
+            using (var game = new Game(server: false))
+            {
+                var table = new Bravonex.Class.ConstantValueTable(null) { Resolution = new Vector2(1280, 720) };
+                table.ParseStyle(XElement.Parse("<define type='style'><text key='t' color='#80ff0000' separating='space'/>"
+                    + "<charset key='c' font='Fonts/Novel' size='24' effect='shadow' radius='2' shadowx='3' shadowy='4'/>"
+                    + "<position key='p' top='10' left='20'/>"
+                    + "<window key='w' x='640' y='560' image='frame'><message x='-400' y='10' width='700' height='120' line_height='30'/><speaker x='-400' y='-40' align='left'/></window>"
+                    + "<template key='m'><speaker>Guide</speaker><body/><br/></template></define>"));
+                Assert.Equal(new Color(1, 0, 0, 128 / 255f), table.FindTextStyle("t").Color);
+                Assert.Equal(Bravonex.Class.StyleTable.Separating.space, table.FindTextStyle("t").Separating);
+                Assert.IsType<Bravonex.Lib.RenderedFont.ShadowFontHoge>(table.FindCharStyle("c").Font);
+                Assert.Equal(10f, table.FindTextPosition("p").Top);
+                Assert.Null(table.FindTextPosition("p").Bottom);
+                var w = table.FindWindowStyle("w");
+                Assert.Equal(new Vector2(0, -2), w.Position);
+                Assert.Equal(new Vector2(-4, -0.1f), w.Message.Position);
+                Assert.Equal(700, w.Message.Width);
+                Assert.Equal(TextAnchor.UpperLeft, w.Speaker.Anchor);
+                Assert.Equal("speaker", ((XElement)table.FindTemplate("m").Before.Single()).Name.LocalName);
+                Assert.ThrowsAny<Exception>(() => table.ParseStyle(XElement.Parse("<define><text key='t'/></define>")));
+                Assert.ThrowsAny<Exception>(() => table.ParseStyle(XElement.Parse("<define><window key='v' x='0' y='0'><speaker/></window></define>")));
+            }
+        }
+
+        [Fact]
+        public void AWebPFileDecodesThroughLibwebpIntoATextureOfItsSize()
+        {
+            byte[] bytes;
+            using (new Game(server: false)) bytes = File.ReadAllBytes(Path.Combine(Application.dataPath, "images", "guide.webp"));
+            int w, h;
+            WebPDecoder.WebPGetInfo(bytes, out w, out h);
+            Assert.Equal(new[] { 320, 480 }, new[] { w, h });
+            var tex = new WebPDecoder(bytes).Convert();
+            Assert.Equal(TextureFormat.RGBA32, tex.format);
+            var raw = tex.GetRawTextureData();
+            Assert.Equal(320 * 480 * 4, raw.Length);
+            Assert.InRange(raw[0], 220, 240);
+            Assert.Equal(255, raw[3]);
+            Assert.Throws<WebPDecodeException>(() => new WebPDecoder(new byte[64]));
         }
     }
 }
