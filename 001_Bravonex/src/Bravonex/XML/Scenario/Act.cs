@@ -104,8 +104,8 @@ namespace Bravonex.XML.Scenario
 					Counters = this.steps.Select(step =>
 					{
 						var counter = step.play(sprite);
-						// Negative durations are clamped to zero.
-						counter.Duration = Math.Max(this.duration, 0f);
+						// Negative durations are clamped to zero; a slot with no image has nothing to hide.
+						if (counter != null) counter.Duration = Math.Max(this.duration, 0f);
 						return counter;
 					})
 				};
@@ -136,7 +136,7 @@ namespace Bravonex.XML.Scenario
 			// The "layer" attribute takes precedence, and "set" is used when it is absent.
 			this.parentName = e.AttributeStrictString("layer") ?? e.AttributeStrictString("set");
 			this.duration = new EvaluateInt(e.AttributeString("duration"), 0);
-			this.actions = Action.ActionFactory.Create(e.Elements(), manager).ToList();
+			this.actions = Action.ActionFactory.Create(e.Elements(), manager, table).ToList();
 		}
 
 		public IContent CreateContent()
