@@ -277,7 +277,7 @@ namespace Tests
                 var data = novel.Save();
                 var scripts = XDocument.Parse(data).Root.Element("Scenario").Elements("Script").ToList();
                 Assert.Equal(new[] { "opening", "garden", "library" }, scripts.Select(s => s.Attribute("id").Value));
-                Assert.Equal("5", scripts[0].Attribute("contentId").Value);
+                Assert.Equal("9", scripts[0].Attribute("contentId").Value);
                 Assert.Equal("garden", scripts[1].Attribute("scriptId").Value);
                 Assert.Equal("true", scripts[2].Attribute("isTerminal").Value);
 
