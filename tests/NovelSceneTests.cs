@@ -321,5 +321,47 @@ namespace Tests
                 Assert.Equal(0, game.Find("Status/Points").GetComponent<CanvasGroup>().alpha);
             }
         }
+
+        const string Morning = "Narrator\r\nGood morning, . Today the new term begins.", WhichWay = "Narrator\r\nWhich way do you walk to school?";
+
+        [Fact]
+        public void TheMenusBacklogListsTheLinesReadPreviewsTheCurrentOneAndATapJumpsBack()
+        {
+            using (var game = new Game(server: false))
+            {
+                Open(game);
+                StartChapter(game);
+                TapUntil(game, () => Novel.WordId == 2);
+                game.Click("Menu");
+                game.Click("Backlog");
+                var preview = game.Find("BacklogPreview").GetComponent<RawImage>();
+                Assert.True(game.Until(() => preview.texture != null && Object.FindObjectsOfType<ralviRenTouchBlockScreen>().Length == 0));
+                var items = Object.FindObjectsOfType<Button>().Where(b => b.name == "BackLogItem(Clone)").OrderByDescending(b => b.GetComponent<RectTransform>().anchoredPosition.y);
+                Assert.Equal(new[] { Morning, WhichWay }, items.Select(b => b.GetComponent<Text>().text));
+                game.Click(Morning);
+                Assert.True(game.Until(() => game.Find("BackLogPanel(Clone)") == null && Novel.WordId == 1 && Novel.MainThread.Backlog == null));
+                Assert.Null(preview.texture);
+            }
+        }
+
+        [Fact]
+        public void TheLogListsTheLinesReadInOrderAndHoldsTheStoryUntilClosed()
+        {
+            using (var game = new Game(server: false))
+            {
+                Open(game);
+                StartChapter(game);
+                TapUntil(game, () => Novel.WordId == 2);
+                game.Click("Log");
+                Assert.True(game.Until(() => game.Find("PastOnlyBacklogPanel(Clone)") != null && Object.FindObjectsOfType<ralviRenTouchBlockScreen>().Length == 0));
+                var content = game.Find("PastOnlyBacklogPanel(Clone)/ScrollView/Content").transform;
+                Assert.Equal(new[] { Morning, WhichWay }, content.Cast<Transform>().Select(t => t.GetComponent<Text>().text));
+                game.Click("Novel");
+                game.Frames(30);
+                Assert.Null(game.Find("SelectionPanel(Clone)"));
+                ClickAndClose(game, "PastOnlyBacklogPanel(Clone)", "PastOnlyBacklogPanel(Clone)/CloseButton");
+                TapUntil(game, () => game.Find("SelectionPanel(Clone)") != null);
+            }
+        }
     }
 }
