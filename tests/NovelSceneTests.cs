@@ -363,5 +363,22 @@ namespace Tests
                 TapUntil(game, () => game.Find("SelectionPanel(Clone)") != null);
             }
         }
+
+        [Fact]
+        public void ALoadedBacklogStillListsTheLinesOfTheScenariosBefore()
+        {
+            using (var game = new Game(server: false))
+            {
+                NovelManager novel = null;
+                NovelManager.New("http://localhost", "taltalio/index_en.xml", new Bravonex.Lib.Xkomachi.VarTable(), (n, initial) => { n.OnSelectStart = o => o.ElementAt(1).Call(); novel = n; return initial; });
+                Assert.True(game.Until(() => { if (novel != null && Time.frameCount % 10 == 0) novel.Next(); return novel != null && novel.WordId == 9; }));
+                var loaded = false;
+                novel.Load(novel.Save(), () => loaded = true);
+                Assert.True(game.Until(() => loaded));
+                var lines = novel.CallBacklog().CurrentLog.Items.Select(i => i.Text);
+                Assert.Equal(6, lines.Count());
+                Assert.Equal("Good morning, . Today the new term begins.", lines.First());
+            }
+        }
     }
 }

@@ -348,7 +348,7 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager
         };
         onFinish += _onFinish;
         MainThread.Clear();
-        MainThread.JumpTo(rec, point.ContentId, onFinish);
+        BacklogManager.Replay(this, rec, 0, () => MainThread.JumpTo(rec, point.ContentId, onFinish));
         
     }
 
