@@ -1,4 +1,4 @@
-// Stand-in game server for the game's API: answers NovelAPI's POST api_<name>.php calls from memory and data.json, and serves the news icons and the gallery's asset files.
+// Stand-in game server for the game's API: answers NovelAPI's POST api_<name>.php calls from memory and data.json (comments kept per scenario and word), and serves the news icons and the gallery's asset files.
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using Microsoft.Extensions.FileProviders;
@@ -31,6 +31,17 @@ namespace GameServer
         public int point { get; set; }
     }
 
+    /// <summary>A comment on one word of a scenario; secret is its poster's (none for those of the data file).</summary>
+    public class CommentItem
+    {
+        public int comment_id { get; set; }
+        public string scenario_id { get; set; }
+        public int word_id { get; set; }
+        public string body { get; set; }
+        public string style { get; set; }
+        public string secret { get; set; }
+    }
+
     /// <summary>The data file. URLs starting with "/" are answered on the server's own host.</summary>
     public class GameData
     {
@@ -40,6 +51,7 @@ namespace GameServer
         public List<Product> products { get; set; } = new List<Product>();
         public List<NewsItem> news { get; set; } = new List<NewsItem>();
         public List<PresentItem> presents { get; set; } = new List<PresentItem>();
+        public List<CommentItem> comments { get; set; } = new List<CommentItem>();
     }
 
     public static class GameServerHost
@@ -95,7 +107,7 @@ namespace GameServer
 
     class Server
     {
-        static readonly HashSet<string> Endpoints = new HashSet<string> { "register", "hardware", "resume", "device_id", "purchase_list", "daily_check", "start", "contact", "purchase" };
+        static readonly HashSet<string> Endpoints = new HashSet<string> { "register", "hardware", "resume", "device_id", "purchase_list", "daily_check", "start", "contact", "purchase", "comment_view", "comment_post", "comment_ban" };
 
         readonly GameData data;
         readonly Dictionary<string, User> users = new Dictionary<string, User>();
@@ -227,6 +239,28 @@ namespace GameServer
                         }
                         purchases[receipt] = new Purchase { Secret = secret, ProductId = productId, Signature = Field(form, "body2") };
                         return Ok();
+                    case "comment_view":
+                        // global "1": everyone's comments on the scenario; otherwise the user's own.
+                        var scenario = Field(form, "scenario_id");
+                        var all = Field(form, "global") == "1";
+                        var comments = data.comments.Where(c => c.scenario_id == scenario && (all || c.secret == secret));
+                        return Ok("comment", comments.Select(c => new { c.comment_id, c.word_id, c.body, c.style }).ToList());
+                    case "comment_post":
+                        var text = (Field(form, "body") ?? "").Trim();
+                        if (string.IsNullOrEmpty(Field(form, "scenario_id")) || !int.TryParse(Field(form, "word_id"), out var wordId))
+                        {
+                            return Fail("scenario_id or word_id missing");
+                        }
+                        if (text.Length == 0)
+                        {
+                            return Fail("empty comment");
+                        }
+                        var id = data.comments.Count == 0 ? 1 : data.comments.Max(c => c.comment_id) + 1;
+                        data.comments.Add(new CommentItem { comment_id = id, scenario_id = Field(form, "scenario_id"), word_id = wordId, body = text, style = Field(form, "style"), secret = secret });
+                        return Ok();
+                    case "comment_ban":
+                        int.TryParse(Field(form, "comment_id"), out var commentId);
+                        return data.comments.RemoveAll(c => c.comment_id == commentId) > 0 ? Ok() : Fail("unknown comment");
                     default: // start
                         user.Language = Field(form, "language") ?? user.Language;
                         var news = data.news.Select(n => new NewsItem { name = n.name, message = n.message, icon_link = Url(n.icon_link, host), published = n.published });
