@@ -88,7 +88,7 @@ public class CommentController : MonoBehaviour, IConfigObserver {
 
   void OnScenarioStart(string scriptId, string label) {
     // Fetch failures are swallowed; commentArray keeps its previous value, possibly null.
-    LanmeTia.Networking.NovelAPI.GetComment(scriptId, true, s => commentArray = s.comment, e => { });
+    LanmeTia.Networking.NovelAPI.GetComment(novelController.Novel.ScenarioId, true, s => commentArray = s.comment, e => { });
   }
 
   public void OnFloatValueChange(string field, float value) {

@@ -52,6 +52,7 @@ public class CommentInputPanelController : MonoBehaviour {
     } else {
       cell.GetComponentInChildren<Text>().text = text;
     }
+    cell.tag = tag;
     if (isMine) {
       cell.GetComponent<Button>().enabled = false;
       cell.GetComponent<Text>().color = myCommentColor;
@@ -83,7 +84,7 @@ public class CommentInputPanelController : MonoBehaviour {
                       .AddCancelButton(LULocalization.Get("OK"))
                       .Build();
 
-                    // Removes the cell only if an object carries a tag equal to the comment id.
+                    // Removes the cell, which AddCommentCell tagged with the comment id.
                     if (GameObject.FindWithTag(tag) != null)
                       Destroy(GameObject.FindWithTag(tag));
                   },

@@ -1,6 +1,6 @@
 /*
- * One comment of api_comment_view: its id (for api_comment_ban), the word it belongs to and its
- * text.
+ * One comment of api_comment_view: its id (for api_comment_ban), the word it belongs to, its
+ * text and its style (how CommentPanel moves it).
  */
 namespace LanmeTia.Json
 {
@@ -9,5 +9,6 @@ namespace LanmeTia.Json
         public int comment_id;
         public int word_id;
         public string body;
+        public string style;
     }
 }
