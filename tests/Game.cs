@@ -16,6 +16,7 @@ namespace Tests
     /// </summary>
     public sealed class Game : IDisposable
     {
+        // Kept after the test: loads the engine started on worker threads may still read from it.
         public readonly string SaveDir = Path.Combine(Path.GetTempPath(), "taltalio-test-" + Guid.NewGuid().ToString("N"));
         public WebApplication Server;
         public string ServerUrl;
@@ -78,7 +79,6 @@ namespace Tests
         {
             Engine.Reset();
             if (Server != null) { Server.StopAsync().Wait(); ((IDisposable)Server).Dispose(); }
-            try { Directory.Delete(SaveDir, true); } catch (IOException) { }
         }
     }
 }
