@@ -19,6 +19,9 @@ namespace Tests
         static void Open(Game game)
         {
             game.Load("Novel");
+            // Frames at the player's pace while the story loads on worker threads, as the scene's
+            // one-second status check expects.
+            Assert.True(Engine.StepUntil(() => MultiLanguageNovelController.Instance != null && MultiLanguageNovelController.Instance.Novel != null, 300, 1 / 30f, 33));
             Assert.True(game.Until(() => game.Find("ChapterStartPanel(Clone)") != null && Object.FindObjectOfType<TaltalioDialogBase>().GetComponent<CanvasGroup>().alpha == 1));
         }
 
