@@ -193,28 +193,33 @@ namespace Tests
             }
         }
 
+        /// <summary>The prologue, then Yuie from the character select, up to her chapter's start.</summary>
+        static void ToYuiesChapter(Game game)
+        {
+            ToPrologueEnd(game);
+            Assert.True(game.Until(() => Object.FindObjectOfType<TaltalioDialogBase>().GetComponent<CanvasGroup>().alpha == 1));
+            ClickAndClose(game, "ChapterEndPanel(Clone)", "ChapterEndPanel(Clone)/NextButton");
+            TapUntil(game, () => game.Find("CharacterSelection(Clone)") != null);
+            Assert.True(SaveManager.Instance.IsIndividualDataExist(-2));
+            Assert.True(game.Until(() => Object.FindObjectsOfType<ralviRenTouchBlockScreen>().Length == 0));
+            game.Click("Yuie");
+            Assert.True(game.Until(() => game.Find("CharacterSelectionDetail(Clone)/Name") != null));
+            Assert.Equal("A character of the story.", TextOf("CharacterSelectionDetail(Clone)/Description"));
+            game.Frames(30);
+            ClickAndClose(game, "CharacterSelection(Clone)", "CharacterSelectionDetail(Clone)/SelectButton");
+            Assert.True(game.Until(() => game.Find("ChapterStartPanel(Clone)") != null));
+            Assert.Equal("Yuie, chapter 1", TextOf("ChapterStartPanel(Clone)/Title"));
+            Assert.Equal(1, Object.FindObjectOfType<TaltalioSelectionExtension>().currentSelectingCharacterIndex);
+            Assert.True(game.Until(() => Object.FindObjectOfType<TaltalioDialogBase>().GetComponent<CanvasGroup>().alpha == 1));
+            StartChapter(game);
+        }
+
         [Fact]
         public void CharacterSelectSavesSlotMinus2ThatTheEndingReturnsTo()
         {
             using (var game = new Game(server: false))
             {
-                ToPrologueEnd(game);
-                Assert.True(game.Until(() => Object.FindObjectOfType<TaltalioDialogBase>().GetComponent<CanvasGroup>().alpha == 1));
-                ClickAndClose(game, "ChapterEndPanel(Clone)", "ChapterEndPanel(Clone)/NextButton");
-                TapUntil(game, () => game.Find("CharacterSelection(Clone)") != null);
-                Assert.True(SaveManager.Instance.IsIndividualDataExist(-2));
-                Assert.True(game.Until(() => Object.FindObjectsOfType<ralviRenTouchBlockScreen>().Length == 0));
-                game.Click("Yuie");
-                Assert.True(game.Until(() => game.Find("CharacterSelectionDetail(Clone)/Name") != null));
-                Assert.Equal("A character of the story.", TextOf("CharacterSelectionDetail(Clone)/Description"));
-                game.Frames(30);
-                ClickAndClose(game, "CharacterSelection(Clone)", "CharacterSelectionDetail(Clone)/SelectButton");
-                Assert.True(game.Until(() => game.Find("ChapterStartPanel(Clone)") != null));
-                Assert.Equal("Yuie, chapter 1", TextOf("ChapterStartPanel(Clone)/Title"));
-                Assert.Equal(1, Object.FindObjectOfType<TaltalioSelectionExtension>().currentSelectingCharacterIndex);
-
-                Assert.True(game.Until(() => Object.FindObjectOfType<TaltalioDialogBase>().GetComponent<CanvasGroup>().alpha == 1));
-                StartChapter(game);
+                ToYuiesChapter(game);
                 TapUntil(game, () => game.Find("ChapterEndPanel(Clone)") != null);
                 Assert.True(game.Until(() => Object.FindObjectOfType<TaltalioDialogBase>().GetComponent<CanvasGroup>().alpha == 1));
                 ClickAndClose(game, "ChapterEndPanel(Clone)", "ChapterEndPanel(Clone)/NextButton");
@@ -368,19 +373,23 @@ namespace Tests
         }
 
         [Fact]
-        public void ALoadedBacklogStillListsTheLinesOfTheScenariosBefore()
+        public void ContinueTwiceKeepsTheAutoSavesLineAndChargesNothing()
         {
             using (var game = new Game(server: false))
             {
-                NovelManager novel = null;
-                NovelManager.New("http://localhost", "taltalio/index_en.xml", new Bravonex.Lib.Xkomachi.VarTable(), (n, initial) => { n.OnSelectStart = o => o.ElementAt(1).Call(); novel = n; return initial; });
-                Assert.True(game.Until(() => { if (novel != null && Time.frameCount % 10 == 0) novel.Next(); return novel != null && novel.WordId == 9; }));
-                var loaded = false;
-                novel.Load(novel.Save(), () => loaded = true);
-                Assert.True(game.Until(() => loaded));
-                var lines = novel.CallBacklog().CurrentLog.Items.Select(i => i.Text);
-                Assert.Equal(6, lines.Count());
-                Assert.Equal("Good morning, . Today the new term begins.", lines.First());
+                ToYuiesChapter(game);
+                TapUntil(game, () => Novel.WordId == 9);
+                var life = SaveManager.Instance.CurrentLife;
+                for (int i = 0; i < 2; i++)
+                {
+                    BaseNovelController.Load = true;
+                    BaseNovelController.SaveSlot = SaveManager.AutoSaveLoadNumber;
+                    game.Load("Novel");
+                    Assert.True(game.Until(() => Novel != null && Novel.WordId == 9));
+                    game.Frames(60);
+                    Assert.Null(game.Find("ChapterStartPanel(Clone)"));
+                }
+                Assert.Equal(life, SaveManager.Instance.CurrentLife);
             }
         }
     }

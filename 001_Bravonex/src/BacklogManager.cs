@@ -40,25 +40,6 @@ namespace Bravonex
 			manager.MainThread.CloseBacklog();
 		}
 
-		/// <summary>
-		/// Replays every script node of the groups before the last, from group on, so that after a
-		/// load they carry the steps whose lines the log lists; the last group is the play's own.
-		/// </summary>
-		public static void Replay(NovelManager manager, List<Record.Scenario> records, int group, Action onDone)
-		{
-			if (group >= records.Count - 1)
-			{
-				onDone();
-				return;
-			}
-			manager.IsReplaying = true;
-			manager.GetInitialState(records[group], records[group].NodesCount, (table, state) =>
-			{
-				manager.IsReplaying = false;
-				Replay(manager, records, group + 1, onDone);
-			});
-		}
-
 		public class Log
 		{
 			List<BacklogManager.Item> items = new List<BacklogManager.Item>();

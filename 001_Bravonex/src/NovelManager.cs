@@ -348,7 +348,7 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager
         };
         onFinish += _onFinish;
         MainThread.Clear();
-        BacklogManager.Replay(this, rec, 0, () => MainThread.JumpTo(rec, point.ContentId, onFinish));
+        MainThread.JumpTo(rec, point.ContentId, onFinish);
         
     }
 
