@@ -69,6 +69,16 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void ExampleWindowFrameOpensAtTheOpacityTheControllerSets()
+        {
+            using (var game = new Game(server: false))
+            {
+                Example(game);
+                Assert.Contains("__main_window____back__ <960x200 at 0,-2 alpha 0.7>", ScreenText.Describe());
+            }
+        }
+
         /// <summary>The size of the sprite an image of the main layer draws.</summary>
         static string Drawn(NovelManager novel, string name)
         {

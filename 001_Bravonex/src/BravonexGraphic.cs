@@ -21,6 +21,16 @@ public class BravonexGraphic : BravonexBehaviour, IGraphicController
 	public float WindowOpacity { set { windowOpacity = value; Apply(); } }
 	public int Index { set { index = value; } }
 
+	void Awake()
+	{
+		// A graphic made on a window layer takes that layer's opacity.
+		var layer = GetComponentInParent<BravonexWindowLayer>();
+		if (layer != null)
+		{
+			windowOpacity = layer.Opacity;
+		}
+	}
+
 	protected Color AppliedColor
 	{
 		get
