@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Reflection;
+using System.Xml.Linq;
 using Bravonex.Lib.Xkomachi;
 using NovelData;
 using UnityEngine;
@@ -117,6 +118,21 @@ namespace Tests
                 game.Frames(2);
                 Assert.Null(game.Find("CGViewPanel(Clone)"));
                 Assert.Empty(Engine.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void APictureTheServerLacksIsADownloadError()
+        {
+            using (var game = new Game())
+            {
+                BravonexAssetManager manager = null;
+                BravonexAssetManager.New(game.ServerUrl + "/sakuya_resource", "index.gallery.xml", m => manager = m);
+                Assert.True(game.Until(() => manager != null));
+                bool loaded = false, failed = false;
+                manager.GetImage(XElement.Parse("<image key='ev_lost'><picture src='cg/ev_lost.png'/></image>")).Download(true, () => loaded = true, () => failed = true);
+                Assert.True(game.Until(() => failed || loaded));
+                Assert.False(loaded);
             }
         }
 

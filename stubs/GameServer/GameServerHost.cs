@@ -121,6 +121,12 @@ namespace GameServer
         public async Task Handle(HttpContext context)
         {
             var request = context.Request;
+            // Outside the API only files are served: a file the server lacks is not found.
+            if (!request.Path.StartsWithSegments("/novel/api"))
+            {
+                context.Response.StatusCode = StatusCodes.Status404NotFound;
+                return;
+            }
             IFormCollection form = FormCollection.Empty;
             Dictionary<string, object> reply;
             try
