@@ -11,7 +11,8 @@ namespace Player
 {
     public static class Program
     {
-        const string Help = "commands: screen | click PATH | type PATH TEXT | slide PATH VALUE | key KEYCODE | hold KEYCODE | release KEYCODE | tap | wait SECONDS | quit";
+        static bool paused;
+        const string Help = "commands: screen | click PATH | type PATH TEXT | slide PATH VALUE | key KEYCODE | hold KEYCODE | release KEYCODE | tap | pause | resume | wait SECONDS | quit";
 
         public static int Main(string[] args)
         {
@@ -36,7 +37,7 @@ namespace Player
             while (!Application.QuitRequested)
             {
                 var start = clock.Elapsed.TotalSeconds;
-                Engine.Step(frame);
+                if (!paused) Engine.Step(frame);
                 string line;
                 if (clock.Elapsed.TotalSeconds >= waitUntil && lines.TryTake(out line))
                 {
@@ -90,6 +91,12 @@ namespace Player
                         break;
                     }
                 case "tap": Input.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f)); break;
+                case "pause":
+                case "resume":
+                    // In the background a device runs no frames.
+                    paused = parts[0] == "pause";
+                    Engine.Pause(paused);
+                    break;
                 case "wait":
                     {
                         double s;
