@@ -60,6 +60,18 @@ namespace Tests
         }
 
         [Fact]
+        public void AValueSetWhileThePanelIsOpenIsSavedWhenTheGameQuits()
+        {
+            using (var game = new Game(server: false))
+            {
+                OpenSettings(game);
+                Assert.True(ScreenText.Slide("BGM/Slider", 0.3f));
+                Engine.Quit();
+                Assert.Equal(0.3f, SavedFloat(ConfigCenter.BGMVolume), 3);
+            }
+        }
+
+        [Fact]
         public void LanguageListSwitchesTheTextsAndResetAsksThenRestoresDefaultsKeepingNameAndLanguage()
         {
             using (var game = new Game(server: false))

@@ -149,8 +149,12 @@ namespace UnityEngine
             if (pendingScene != null) LoadScene(pendingScene);
         }
 
-        /// <summary>The application quits: every active behaviour gets OnApplicationQuit.</summary>
-        public static void Quit() { foreach (var b in Behaviours()) if (b.Alive) Message(b, "OnApplicationQuit"); }
+        /// <summary>The application quits: every active behaviour gets OnApplicationQuit, then every object is destroyed.</summary>
+        public static void Quit()
+        {
+            foreach (var b in Behaviours()) if (b.Alive) Message(b, "OnApplicationQuit");
+            foreach (var go in sceneObjects.Where(g => g.transform.parent == null).ToArray()) go.DestroyNow();
+        }
 
         /// <summary>The application goes to the background (true) or comes back (false): OnApplicationPause.</summary>
         public static void Pause(bool paused) { foreach (var b in Behaviours()) if (b.Alive) Message(b, "OnApplicationPause", paused, true); }
