@@ -39,7 +39,8 @@ namespace Tests
                 Assert.NotNull(game.Find("PassportButton"));
                 var jewels = game.Find("ShopItems").GetComponentsInChildren<TaltalioJewelItem>().Select(j => j.transform.Find("Amount").GetComponent<Text>().text);
                 Assert.Equal(new[] { "10", "50" }, jewels);
-                Assert.Null(game.Find("TapjoyButton")); // the server is in safe mode
+                game.Click("TapjoyButton");
+                Assert.Equal(1, AdInit.Instance.OfferWallShows);
             }
         }
 
