@@ -35,7 +35,7 @@ public class CommentInputPanelController : MonoBehaviour {
     if (CommentController.Instance.CurrentCommentArray == null)
       return;
     foreach (var v in CommentController.Instance.CurrentCommentArray) {
-      // Each cell is tagged with the comment id as text, which ReportComment later matches
+      // Each cell is named after the comment id as text, which ReportComment later matches
       // against.
       AddCommentCell(v.body, ((Comment)v).comment_id.ToString(), false);
     }
@@ -52,7 +52,7 @@ public class CommentInputPanelController : MonoBehaviour {
     } else {
       cell.GetComponentInChildren<Text>().text = text;
     }
-    cell.tag = tag;
+    cell.name = tag;
     if (isMine) {
       cell.GetComponent<Button>().enabled = false;
       cell.GetComponent<Text>().color = myCommentColor;
@@ -84,9 +84,9 @@ public class CommentInputPanelController : MonoBehaviour {
                       .AddCancelButton(LULocalization.Get("OK"))
                       .Build();
 
-                    // Removes the cell, which AddCommentCell tagged with the comment id.
-                    if (GameObject.FindWithTag(tag) != null)
-                      Destroy(GameObject.FindWithTag(tag));
+                    // Removes the cell, which AddCommentCell named after the comment id.
+                    if (GameObject.Find(tag) != null)
+                      Destroy(GameObject.Find(tag));
                   },
                 e => {
                   new ralviRenDialogBuilder()
@@ -115,7 +115,7 @@ public class CommentInputPanelController : MonoBehaviour {
                         commentStyleView.Translation().TranslateToString(),
                         s => {
                           Destroy(blockScreen);
-                          // The cell reads the field before it is cleared; it has no tag, so it
+                          // The cell reads the field before it is cleared; it has no comment id, so it
                           // cannot be reported.
                           AddCommentCell(commentInputField.text, null, true);
                           commentInputField.text = String.Empty;

@@ -117,7 +117,13 @@ namespace UnityEngine
         [NonSerialized] internal bool dontDestroyOnLoad;
         [NonSerialized] bool selfActive = true;
         [NonSerialized] Transform trans;
-        public string tag = "Untagged";
+        string tagName = "Untagged";
+        /// <summary>Only the tags of the project's tag list (here Unity's built-in ones) are accepted, as in Unity.</summary>
+        public string tag
+        {
+            get { return tagName; }
+            set { if (Array.IndexOf(new[] { "Untagged", "Respawn", "Finish", "EditorOnly", "MainCamera", "Player", "GameController" }, value) < 0) throw new UnityException("Tag: " + value + " is not defined."); tagName = value; }
+        }
         public int layer;
 
         public GameObject() : this("New Game Object") { }
