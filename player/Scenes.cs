@@ -71,11 +71,10 @@ namespace Player
             Screen(Canvas(), "NovelScene/NovelScreen");
         }
 
-        /// <summary>The engine's example: its controller with its serialized defaults (index.xml, the index's start script) and a text for the options.</summary>
+        /// <summary>The engine's example: its controller with its serialized defaults (index.xml, the index's start script).</summary>
         static void NovelExample()
         {
-            Views.Create("<GameObject name='NovelExample'><NovelExampleController remoteRoot='http://localhost' indexPath='index.xml' startScript='' loadFromFile='false' optionsText='@Options' />"
-                + "<Canvas /><GameObject name='Options'><Text /></GameObject></GameObject>");
+            Views.Create("<GameObject name='NovelExample'><NovelExampleController remoteRoot='http://localhost' indexPath='index.xml' startScript='' loadFromFile='false' /></GameObject>");
         }
 
         /// <summary>The asset manager's example: its controller on a sprite, pointed at the gallery's remote root on the game server.</summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Lists the staff of the credit XML in the scroll view's content.
+/// Holds the credit XML and the item prefab for the staff list.
 /// </summary>
 public class CreditScrollView : MonoBehaviour
 {

@@ -31,12 +31,6 @@ public class NovelExampleController : MonoBehaviour {
 	[SerializeField]
 	private bool loadFromFile = false;
 	
-	/// <summary>
-	/// Optional text listing the options of the current select, numbered as the keys choose them.
-	/// </summary>
-	[SerializeField]
-	private UnityEngine.UI.Text optionsText;
-	
 	// バックログ管理
 	BacklogManager backlog;
 	
@@ -134,13 +128,10 @@ public class NovelExampleController : MonoBehaviour {
 				Debug.Log("select detected.");
 				// Previous options are cleared so number keys map only to the current choice set.
 				choose.Clear();
-				var lines = new List<string>();
 				foreach (var opt in options) {
 					Debug.Log(opt.Text);
 					choose.Add(opt.Call);
-					lines.Add(choose.Count + ". " + opt.Text + (opt.Enabled ? "" : " (disabled)"));
 				}
-				if (optionsText != null) optionsText.text = string.Join("\n", lines.ToArray());
 			};
 			#endregion
 			
@@ -235,10 +226,8 @@ public class NovelExampleController : MonoBehaviour {
 		#region つまゆびDEMO
 		var keys = new KeyCode[]{KeyCode.Alpha1, KeyCode.Alpha2, KeyCode.Alpha3, KeyCode.Alpha4, KeyCode.Alpha5};
 			for (int i = 0; i < keys.Length; ++i)
-				if (i < choose.Count && Input.GetKeyDown(keys[i])) {
+				if (i < choose.Count && Input.GetKeyDown(keys[i]))
 					choose[i]();
-					if (optionsText != null) optionsText.text = "";
-				}
 		#endregion
 		
 		#region スキップ

@@ -28,8 +28,6 @@ public static class Utility {
 	// Unity allows destroying children while iterating a transform because destruction is deferred
 	// to the end of the frame.
 	foreach(Transform child in parent.transform) {
-	    // Renamed so that finding a child by name this frame gives the one made in its place.
-	    child.name = "__destroyed__";
 	    BravonexBehaviour.Destroy (child.gameObject);
 	}
     }

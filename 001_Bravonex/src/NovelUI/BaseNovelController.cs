@@ -6,7 +6,16 @@ using NovelData;
 using Bravonex.Lib.Xkomachi;
 
 namespace NovelUI {
-  public partial class BaseNovelController : MonoBehaviour, INovelController, IConfigObserver {
+  public class BaseNovelController : MonoBehaviour, INovelController, IConfigObserver {
+
+    #region Static Variable
+
+    public static bool Load = false;
+    public static int SaveSlot = 0;
+    public static bool Jump = false;
+    public static string JumpScenarioName;
+
+    #endregion
 
     #region Private Variable
 
