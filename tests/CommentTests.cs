@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Tests.Game;
 
 namespace Tests
 {
@@ -19,16 +20,10 @@ namespace Tests
 
         static NovelManager Novel { get { return MultiLanguageNovelController.Instance.Novel; } }
 
-        static bool Shows(string path, string text) { return Object.FindObjectsOfType<Text>().Any(t => t.text == text && t.transform.parent.name == path); }
-
         /// <summary>Registers as start-up does, opens the "Novel" scene and starts the chapter up to its first line.</summary>
         static void AtFirstLine(Game game)
         {
-            LULocalization.Init();
-            NovelAPI.Init(NovelConstants.Instance.APIBaseUrl, SystemInfo.deviceUniqueIdentifier, NovelConstants.Instance.NovelId, NovelConstants.Instance.Version);
-            var registered = false;
-            NovelAPI.SendRegister("en", d => registered = true, null);
-            Assert.True(game.Until(() => registered));
+            Register(game);
             game.Load("Novel");
             Assert.True(game.Until(() => game.Find("ChapterStartPanel(Clone)/StartButton") != null && Object.FindObjectOfType<TaltalioDialogBase>().GetComponent<CanvasGroup>().alpha == 1));
             game.Click("ChapterStartPanel(Clone)/StartButton");
@@ -56,7 +51,7 @@ namespace Tests
             using (var game = new Game(serverData: Comments))
             {
                 AtFirstLine(game);
-                Assert.True(game.Until(() => Shows("CommentPanel(Clone)", "Hello") && Shows("CommentPanel(Clone)", "Morning")));
+                Assert.True(game.Until(() => Shows("Hello", "CommentPanel(Clone)") && Shows("Morning", "CommentPanel(Clone)")));
                 game.Click("CommentEnableButton");
                 Assert.False(ConfigCenter.Instance.GetBoolField(ConfigCenter.CommentEnable));
                 Assert.Null(game.Find("CommentPanel(Clone)"));
@@ -73,11 +68,11 @@ namespace Tests
                 AtFirstLine(game);
                 OpenWindow(game);
                 Assert.False(Novel.MainThread.gameObject.activeSelf);
-                Assert.True(Shows("Content", "Hello") && Shows("Content", "Morning"));
+                Assert.True(Shows("Hello", "Content") && Shows("Morning", "Content"));
                 game.Click("Style/Top");
                 ScreenText.Type("InputRow/Field", "Nice day");
                 game.Click("SendButton");
-                Assert.True(game.Until(() => Shows("Content", "Nice day")));
+                Assert.True(game.Until(() => Shows("Nice day", "Content")));
                 Assert.Contains(Fetch(game), c => c.word_id == 1 && c.body == "Nice day" && c.style == "top");
                 game.Click("NovelScreen/TouchBlockScreen(Clone)");
                 Assert.True(game.Until(() => game.Find("CommentInputPanel(Clone)") == null));
@@ -96,8 +91,8 @@ namespace Tests
                 game.Click("Hello");
                 game.Click(LULocalization.Get("OK"));
                 Assert.True(game.Until(() => Object.FindObjectsOfType<Text>().Any(t => t.text == LULocalization.Get("report_comment_success"))));
-                Assert.True(game.Until(() => !Shows("Content", "Hello")));
-                Assert.True(Shows("Content", "Morning"));
+                Assert.True(game.Until(() => !Shows("Hello", "Content")));
+                Assert.True(Shows("Morning", "Content"));
                 Assert.DoesNotContain(Fetch(game), c => c.body == "Hello");
             }
         }

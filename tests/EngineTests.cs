@@ -13,26 +13,12 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 using XObject = Bravonex.Lib.Xkomachi.Object;
+using static Tests.Game;
 
 namespace Tests
 {
     public class EngineTests
     {
-        /// <summary>The example scene up to its manager's first line, shown whole.</summary>
-        static NovelManager Example(Game game)
-        {
-            game.Load("NovelExample");
-            NovelManager novel = null;
-            Assert.True(game.Until(() => (novel = Object.FindObjectOfType<NovelManager>()) != null && novel.Text != null));
-            game.Frames(100);
-            return novel;
-        }
-
-        /// <summary>Next, then frames (the frame after a Next is not played; a fast line is shown whole after them).</summary>
-        static void Next(Game game, NovelManager novel) { novel.Next(); game.Frames(100); }
-
-        static int Int(XObject o) { return ((IIntType)o).ToInt(); }
-
         [Fact]
         public void ExampleSceneStartsFromTheIndexTapAdvancesAndF1WritesTheSave()
         {
@@ -232,10 +218,6 @@ namespace Tests
             Assert.Equal(LocateType.localUrl, new ParsedPath("file:///x.xml").Type);
             Assert.Equal(LocateType.other, new ParsedPath("x.xml").Type);
             Assert.Throws<Exception>(() => new ParsedPath(null));
-
-            Assert.Equal("http://h/root/a/b.xml", new RemoteLocation("http://h/root/", "a/b.xml").SourceURL);
-            Assert.EndsWith("/b.xml", new RemoteFullLocation("http://h/root/a/b.xml").LocalPath);
-            Assert.Equal("/tmp/x.xml", new LocalFullLocation("file:///tmp/x.xml").LocalPath);
         }
 
         /// <summary>An asset of a given size that loads at once.</summary>

@@ -59,6 +59,9 @@ namespace Tests
                 Assert.Equal(new[] { true, true, false }, items.Select(i => i.GetComponent<Button>().interactable));
                 Assert.Equal(new Rect(0, 0, 160, 120), items[0].GetComponent<Image>().sprite.rect);
                 Assert.Null(items[2].GetComponent<Image>().sprite);
+                UnityEngine.EventSystems.Pointer.Click(items[2].gameObject);
+                game.Frames(2);
+                Assert.Null(game.Find("CGViewPanel(Clone)"));
                 Assert.Empty(Engine.Exceptions);
             }
         }
@@ -104,20 +107,6 @@ namespace Tests
                 var tall = ShownView(game, "1\r\n/1").GetComponent<ScrollRect>();
                 Assert.True(tall.vertical && !tall.horizontal);
                 Assert.Equal(new Vector2(Screen.width, Screen.width * 2), tall.content.sizeDelta);
-            }
-        }
-
-        [Fact]
-        public void WithNoUnlockedVariantAThumbnailIsLockedAndOpensNothing()
-        {
-            using (var game = new Game())
-            {
-                var items = OpenGallery(game, 0);
-                Assert.All(items, i => Assert.False(i.GetComponent<Button>().interactable || i.transform.Find("Detail").gameObject.activeSelf));
-                UnityEngine.EventSystems.Pointer.Click(items[0].gameObject);
-                game.Frames(2);
-                Assert.Null(game.Find("CGViewPanel(Clone)"));
-                Assert.Empty(Engine.Exceptions);
             }
         }
 

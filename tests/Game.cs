@@ -5,6 +5,8 @@ using System.Linq;
 using System.Reflection;
 using Microsoft.AspNetCore.Builder;
 using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -73,6 +75,34 @@ namespace Tests
         public void Click(string path)
         {
             if (!ScreenText.Click(path)) throw new InvalidOperationException("nothing to click at " + path + "\n" + ScreenText.Describe());
+        }
+
+        /// <summary>The example scene up to its manager's first line, after the given frames (a fast line is shown whole after 100).</summary>
+        public static NovelManager Example(Game game, int frames = 100)
+        {
+            game.Load("NovelExample");
+            NovelManager novel = null;
+            Assert.True(game.Until(() => (novel = Object.FindObjectOfType<NovelManager>()) != null && novel.Text != null));
+            game.Frames(frames);
+            return novel;
+        }
+
+        /// <summary>Next, then frames (the frame after a Next is not played; a fast line is shown whole after them).</summary>
+        public static void Next(Game game, NovelManager novel) { novel.Next(); game.Frames(100); }
+
+        public static int Int(Bravonex.Lib.Xkomachi.Object o) { return ((Bravonex.Lib.Xkomachi.IIntType)o).ToInt(); }
+
+        /// <summary>Whether a text shows the given words (under an object of the given name, if one is named).</summary>
+        public static bool Shows(string text, string parent = null) { return Object.FindObjectsOfType<UnityEngine.UI.Text>().Any(t => t.text == text && (parent == null || t.transform.parent.name == parent)); }
+
+        /// <summary>Registers on the game server as start-up does.</summary>
+        public static void Register(Game game)
+        {
+            LULocalization.Init();
+            LanmeTia.Networking.NovelAPI.Init(NovelConstants.Instance.APIBaseUrl, SystemInfo.deviceUniqueIdentifier, NovelConstants.Instance.NovelId, NovelConstants.Instance.Version);
+            var registered = false;
+            LanmeTia.Networking.NovelAPI.SendRegister("en", d => registered = true, null);
+            Assert.True(game.Until(() => registered));
         }
 
         public void Dispose()

@@ -7,21 +7,12 @@ using Bravonex.Lib;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Tests.Game;
 
 namespace Tests
 {
     public class GraphicsTests
     {
-        /// <summary>The example scene up to its first line.</summary>
-        static NovelManager Example(Game game)
-        {
-            game.Load("NovelExample");
-            NovelManager novel = null;
-            Assert.True(game.Until(() => (novel = Object.FindObjectOfType<NovelManager>()) != null && novel.Text != null));
-            game.Frames(30);
-            return novel;
-        }
-
 
         const string Styles =
             "<define type='style'><text key='default'/><charset key='default' font='Fonts/Novel' size='20'/>"
@@ -50,7 +41,7 @@ namespace Tests
         {
             using (var game = new Game(server: false))
             {
-                var novel = Example(game);
+                var novel = Example(game, 30);
                 var main = novel.ObjectSet.MainLayer();
                 Assert.Equal(new[] { "bg", "guide" }, main.AllImages().Select(i => i.Name));
                 var guide = main.FindSprite("guide");
@@ -74,7 +65,7 @@ namespace Tests
         {
             using (var game = new Game(server: false))
             {
-                Example(game);
+                Example(game, 30);
                 Assert.Contains("__main_window____back__ <960x200 at 0,-2 alpha 0.7>", ScreenText.Describe());
             }
         }

@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Tests.Game;
 
 namespace Tests
 {
@@ -13,11 +14,7 @@ namespace Tests
         /// <summary>Registers on the game server as start-up does, and makes a canvas with the UI root.</summary>
         static void Registered(Game game)
         {
-            LULocalization.Init();
-            NovelAPI.Init(NovelConstants.Instance.APIBaseUrl, SystemInfo.deviceUniqueIdentifier, NovelConstants.Instance.NovelId, NovelConstants.Instance.Version);
-            var registered = false;
-            NovelAPI.SendRegister("en", d => registered = true, null);
-            Assert.True(game.Until(() => registered));
+            Register(game);
             Views.Create("<GameObject name='Canvas'><RectTransform sizeDelta='720,1280' /><Canvas /><ralviRenRoot /></GameObject>");
         }
 
@@ -27,8 +24,6 @@ namespace Tests
             new GameObject("Shower").AddComponent<TaltalioDialogShower>().ShowDialog(Resources.Load<GameObject>(view));
             return Object.FindObjectsOfType<ModalPanelBase>().Last().gameObject;
         }
-
-        static bool Shows(string text) { return Object.FindObjectsOfType<Text>().Any(t => t.text == text); }
 
         [Fact]
         public void NewsPanelListsTheNewsOfTheStartCall()

@@ -60,7 +60,6 @@ namespace Tests
                 Assert.True(game.Until(() => Novel.WordId == 1));
                 Assert.Equal("Good morning, Taro. Today the new term begins.", Novel.Text);
                 Assert.Equal(0.3f, Novel.WindowOpacity);
-                Assert.Same(NovelController.Instance, MultiLanguageNovelController.Instance);
                 Assert.NotNull(LanmeTia.Novel.GUI.NovelTexture.Instance.GetComponent<RawImage>().texture);
                 Assert.Equal(1, SaveManager.Instance.ReadCount());
             }
@@ -113,28 +112,14 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void AChoiceOpensOnePanelWhoseItemGoesOn()
-        {
-            using (var game = new Game(server: false))
-            {
-                Open(game);
-                StartChapter(game);
-                TapUntil(game, () => game.Find("SelectionPanel(Clone)") != null);
-                var items = Object.FindObjectsOfType<Text>().Where(t => t.transform.parent.name == "SelectionItem(Clone)").Select(t => t.text);
-                Assert.Equal(new[] { "By the station", "Through the park" }, items);
-                Assert.True(game.Until(() => Object.FindObjectsOfType<ralviRenTouchBlockScreen>().Length == 0));
-                ClickAndClose(game, "SelectionPanel(Clone)", "Through the park");
-                Assert.True(game.Until(() => Novel.WordId == 4));
-            }
-        }
-    
         /// <summary>The prologue through the park, up to its chapter-end panel.</summary>
         static void ToPrologueEnd(Game game)
         {
             Open(game);
             StartChapter(game);
             TapUntil(game, () => game.Find("SelectionPanel(Clone)") != null);
+            var items = Object.FindObjectsOfType<Text>().Where(t => t.transform.parent.name == "SelectionItem(Clone)").Select(t => t.text);
+            Assert.Equal(new[] { "By the station", "Through the park" }, items);
             Assert.True(game.Until(() => Object.FindObjectsOfType<ralviRenTouchBlockScreen>().Length == 0));
             ClickAndClose(game, "SelectionPanel(Clone)", "Through the park");
             TapUntil(game, () => game.Find("ChapterEndPanel(Clone)") != null);

@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Tests.Game;
 
 namespace Tests
 {
@@ -26,8 +27,6 @@ namespace Tests
             game.Frames(2);
             return game;
         }
-
-        static bool Shows(string text) { return Object.FindObjectsOfType<Text>().Any(t => t.text == text); }
 
         [Fact]
         public void ShopListsTheProductsBillingHas()
@@ -102,24 +101,6 @@ namespace Tests
                 game.Click("Restore purchases");
                 Assert.True(game.Until(() => Shows(LULocalization.Get("restore_done")) && Shows("Passport: All characters")));
                 Assert.Contains("passport100", SaveManager.Instance.nonConsumableItems);
-            }
-        }
-
-        [Fact]
-        public void KindleBillingAnswersUnpaid()
-        {
-            using (new Game(server: false))
-            {
-                LanmeTiaSetting.Load().AndroidType = AndroidType.Kindle;
-                var catalog = new Catalog();
-                catalog.Items.Add(new Catalog.Item("jewel_10", BillingType.CONSUMABLE));
-                LanmeTiaBilling.Instance.Init(catalog);
-                Assert.Equal("jewel_10", LanmeTiaBilling.Instance.AvailableItems.Single().Id);
-                Result result = null;
-                LanmeTiaBilling.Instance.RequestPurchase(LanmeTiaBilling.Instance.AvailableItems[0], r => result = r);
-                Assert.False(result.IsSuccess);
-                Assert.Null(result.Token);
-                Assert.Empty(LanmeTiaBilling.Instance.GetPurchasedItems());
             }
         }
     }

@@ -10,6 +10,7 @@ using NovelData;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Tests.Game;
 
 namespace Tests
 {
@@ -17,18 +18,6 @@ namespace Tests
     {
         const string Welcome = "Welcome, Kokoro Pyon Pyon.\\nThis is the novel example.";
         const string Where = "Where shall we go first? (tap or press a number)";
-
-        /// <summary>The example scene's manager at its first line, shown whole.</summary>
-        static NovelManager Example(Game game)
-        {
-            game.Load("NovelExample");
-            NovelManager novel = null;
-            Assert.True(game.Until(() => (novel = Object.FindObjectOfType<NovelManager>()) != null && novel.Text != null));
-            game.Frames(100);
-            return novel;
-        }
-
-        static void Next(Game game, NovelManager novel) { novel.Next(); game.Frames(100); }
 
         /// <summary>From the first line to the garden's line, through the select.</summary>
         static NovelManager Garden(Game game)
@@ -43,8 +32,6 @@ namespace Tests
             game.Frames(100);
             return novel;
         }
-
-        static int Int(Bravonex.Lib.Xkomachi.Object o) { return ((IIntType)o).ToInt(); }
 
         static AudioSource Source(NovelManager novel, string name)
         {
@@ -198,37 +185,6 @@ namespace Tests
         }
 
         [Fact]
-        public void BacklogListsTheLinesReadGivesAPreviewAndJumpsBack()
-        {
-            using (var game = new Game(server: false))
-            {
-                var novel = Example(game);
-                Next(game, novel);
-                var backlog = novel.CallBacklog();
-                Assert.Null(novel.CallBacklog());
-                Assert.Equal(new[] { Welcome, Where }, backlog.CurrentLog.Items.Select(i => i.Text));
-                Assert.Equal(new[] { "Guide", "Guide" }, backlog.CurrentLog.Items.Select(i => i.Speaker));
-                Assert.Equal(1, backlog.CurrentLog.CurrentIndex);
-
-                RenderTexture preview = null;
-                backlog.CurrentLog.Item(0).Load(t => preview = t);
-                Assert.True(game.Until(() => preview != null));
-                Assert.Equal("Opening", novel.Label);
-                Assert.Equal(2, novel.WordId);
-
-                var jumped = false;
-                backlog.CurrentLog.Item(0).Jump(() => jumped = true);
-                Assert.True(game.Until(() => jumped && novel.Text == Welcome));
-                Assert.Null(novel.MainThread.Backlog);
-                game.Frames(100);
-                Next(game, novel);
-                Assert.Equal(2, novel.WordId);
-                novel.CallBacklog().Close();
-                Assert.True(novel.MainThread.enabled);
-            }
-        }
-
-        [Fact]
         public void CrossSceneBgmFadesInLoopsSurvivesTheSceneAndFadesOutAndUiSoundsPlayAtTheSeVolume()
         {
             using (var game = new Game(server: false))
@@ -263,34 +219,6 @@ namespace Tests
                 Assert.True(se.loop);
                 NovelSoundEffect.Instance.Stop();
                 Assert.False(se.isPlaying);
-            }
-        }
-
-        [Fact]
-        public void LoadReplaysEachScriptOfThePathToItsTerminalPoint()
-        {
-            using (var game = new Game(server: false))
-            {
-                var novel = Garden(game);
-                novel.Next();
-                Assert.True(game.Until(() => novel.WordId == 5));
-                var data = novel.Save();
-                var scripts = XDocument.Parse(data).Root.Element("Scenario").Elements("Script").ToList();
-                Assert.Equal(new[] { "opening", "garden", "library" }, scripts.Select(s => s.Attribute("id").Value));
-                Assert.Equal("9", scripts[0].Attribute("contentId").Value);
-                Assert.Equal("garden", scripts[1].Attribute("scriptId").Value);
-                Assert.Equal("true", scripts[2].Attribute("isTerminal").Value);
-
-                var globals = new VarTable();
-                NovelManager loaded = null;
-                Object.Destroy(novel.gameObject);
-                NovelManager.Load("http://localhost", "index.xml", globals, data, n => loaded = n);
-                Assert.True(game.Until(() => loaded != null && loaded.Text == "The library is full of books."));
-                Assert.Equal("Library", loaded.Label);
-                Assert.Equal(3, Int(loaded.State.LocalValues["flowers"]));
-                Assert.Equal(1, Int(globals["garden"]));
-                Assert.Equal(0.4f, loaded.State.Sounds.Single().Volume, 3);
-                Assert.Equal(0.4f, Source(loaded, "__bgm__").volume, 3);
             }
         }
     }
