@@ -22,7 +22,6 @@ namespace UnityEngine
         public virtual int height { get { return h; } set { h = value; } }
         public FilterMode filterMode;
         public TextureWrapMode wrapMode;
-        public int anisoLevel;
     }
 
     public class Texture2D : Texture
@@ -32,7 +31,6 @@ namespace UnityEngine
         public TextureFormat format { get; private set; }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) { w = width; h = height; this.format = format; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap) { }
         Color32[] Pixels { get { if (pixels == null || pixels.Length != w * h) pixels = new Color32[w * h]; return pixels; } }
 
         /// <summary>Reads the size from a PNG or JPEG header and keeps the bytes.</summary>
@@ -73,31 +71,9 @@ namespace UnityEngine
             b[24] = 8; b[25] = 6;
             return b;
         }
-        public byte[] EncodeToJPG() { return EncodeToPNG(); }
-        public bool Resize(int width, int height) { w = width; h = height; pixels = null; return true; }
-        public bool Resize(int width, int height, TextureFormat f, bool mip) { format = f; return Resize(width, height); }
-        public Color GetPixel(int x, int y) { return Pixels[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)]; }
-        public Color GetPixelBilinear(float u, float v) { return GetPixel((int)(u * w), (int)(v * h)); }
-        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < w && y < h) Pixels[y * w + x] = c; }
-        public Color[] GetPixels() { return Pixels.Select(c => (Color)c).ToArray(); }
-        public Color[] GetPixels(int x, int y, int bw, int bh)
-        {
-            var r = new Color[bw * bh];
-            for (int j = 0; j < bh; j++) for (int i = 0; i < bw; i++) r[j * bw + i] = GetPixel(x + i, y + j);
-            return r;
-        }
         public void SetPixels(Color[] c) { pixels = c.Select(x => (Color32)x).ToArray(); }
-        public void SetPixels(int x, int y, int bw, int bh, Color[] c) { for (int j = 0; j < bh; j++) for (int i = 0; i < bw; i++) SetPixel(x + i, y + j, c[j * bw + i]); }
-        public Color32[] GetPixels32() { return (Color32[])Pixels.Clone(); }
-        public void SetPixels32(Color32[] c) { pixels = (Color32[])c.Clone(); }
         public void ReadPixels(Rect source, int destX, int destY) { }
-        public void ReadPixels(Rect source, int destX, int destY, bool mip) { }
         public void Apply() { }
-        public void Apply(bool mip) { }
-        public void Apply(bool mip, bool makeNoLongerReadable) { }
-        public void Compress(bool highQuality) { }
-        public static Texture2D whiteTexture { get { return new Texture2D(4, 4) { name = "white" }; } }
-        public static Texture2D blackTexture { get { return new Texture2D(4, 4) { name = "black" }; } }
     }
 
     public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Default = 7, ARGBFloat = 11 }
@@ -106,11 +82,9 @@ namespace UnityEngine
         public static RenderTexture active;
         public int depth;
         public RenderTextureFormat format;
-        public bool useMipMap, isPowerOfTwo;
         public RenderTexture(int width, int height, int depth) { w = width; h = height; this.depth = depth; }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { this.format = format; }
         public bool Create() { return true; }
-        public bool IsCreated() { return true; }
         public void Release() { }
         public void DiscardContents() { }
         public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
@@ -126,23 +100,19 @@ namespace UnityEngine
         public Rect textureRect { get { return rect; } }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
-        public Vector4 border { get; private set; }
         public Bounds bounds { get { return new Bounds(new Vector3((0.5f - pivot.x / Math.Max(rect.width, 1)) * rect.width / pixelsPerUnit, (0.5f - pivot.y / Math.Max(rect.height, 1)) * rect.height / pixelsPerUnit), new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit)); } }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100); }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
             return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture == null ? "" : texture.name };
         }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float ppu, uint extrude) { return Create(texture, rect, pivot, ppu); }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float ppu, uint extrude, SpriteMeshType t) { return Create(texture, rect, pivot, ppu); }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float ppu, uint extrude, SpriteMeshType t, Vector4 border) { var s = Create(texture, rect, pivot, ppu); s.border = border; return s; }
     }
     public enum SpriteMeshType { FullRect, Tight }
 
     public class Shader : Object
     {
         public static Shader Find(string name) { return new Shader { name = name }; }
-        public static int PropertyToID(string name) { return name.GetHashCode(); }
         public bool isSupported { get { return true; } }
     }
 
@@ -154,23 +124,14 @@ namespace UnityEngine
         public Material(Material source) { shader = source.shader; name = source.name; foreach (var p in source.props) props[p.Key] = p.Value; }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public int renderQueue { get; set; }
         public void SetTexture(string n, Texture t) { props[n] = t; }
         public Texture GetTexture(string n) { object v; return props.TryGetValue(n, out v) ? v as Texture : null; }
         public void SetFloat(string n, float f) { props[n] = f; }
         public float GetFloat(string n) { object v; return props.TryGetValue(n, out v) && v is float ? (float)v : 0; }
-        public void SetInt(string n, int i) { props[n] = (float)i; }
-        public int GetInt(string n) { return (int)GetFloat(n); }
         public void SetColor(string n, Color c) { props[n] = c; }
         public Color GetColor(string n) { object v; return props.TryGetValue(n, out v) && v is Color ? (Color)v : Color.white; }
         public void SetVector(string n, Vector4 v) { props[n] = v; }
         public Vector4 GetVector(string n) { object v; return props.TryGetValue(n, out v) && v is Vector4 ? (Vector4)v : Vector4.zero; }
-        public void SetTextureOffset(string n, Vector2 o) { props[n + "_ST_off"] = o; }
-        public void SetTextureScale(string n, Vector2 s) { props[n + "_ST_scale"] = s; }
-        public bool HasProperty(string n) { return props.ContainsKey(n); }
-        public void SetPass(int pass) { }
-        public void EnableKeyword(string k) { props["kw:" + k] = true; }
-        public void DisableKeyword(string k) { props.Remove("kw:" + k); }
     }
 
     public static class Graphics
@@ -178,27 +139,21 @@ namespace UnityEngine
         /// <summary>Keeps the size only: the plain renderer draws nothing.</summary>
         public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { }
         public static void BlitMultiTap(Texture source, RenderTexture dest, Material mat, params Vector2[] offsets) { }
-        public static void DrawTexture(Rect r, Texture t) { }
-        public static void DrawTexture(Rect r, Texture t, Material m) { }
     }
 
     public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
     public class Camera : Behaviour
     {
-        public static Camera main { get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.tag == "MainCamera"); } }
         public static Camera current;
         public RenderTexture targetTexture;
         public bool orthographic = true;
-        public float orthographicSize = 5, depth, nearClipPlane = 0.3f, farClipPlane = 1000, fieldOfView = 60, aspect = 1;
+        public float orthographicSize = 5, depth, nearClipPlane = 0.3f, farClipPlane = 1000;
         public int cullingMask = -1;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public bool useOcclusionCulling = true;
         public Color backgroundColor = Color.black;
         public Rect rect = new Rect(0, 0, 1, 1);
-        public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
-        public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
         public int RenderCount { get; private set; }
         public void Render() { RenderNow(); }
         internal void RenderNow()
@@ -208,16 +163,12 @@ namespace UnityEngine
             foreach (var mb in gameObject.GetComponents<MonoBehaviour>()) if (mb.enabled) { Engine.Message(mb, "OnPreRender"); Engine.Message(mb, "OnPostRender"); }
             current = null;
         }
-        public Vector3 ScreenToWorldPoint(Vector3 p) { return p; }
-        public Vector3 WorldToScreenPoint(Vector3 p) { return p; }
-        public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z); }
     }
 
     public class Renderer : Component
     {
         public bool enabled = true;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
         public Material sharedMaterial;
         [NonSerialized] Material instanced;
         /// <summary>This renderer's own copy of its shared material (a default one when it has none).</summary>
@@ -228,17 +179,14 @@ namespace UnityEngine
         }
         public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
         public bool receiveShadows = true, useLightProbes = true;
-        public Material[] materials = new Material[0];
-        public bool isVisible { get { return enabled; } }
     }
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
     }
     public class MeshRenderer : Renderer { }
-    public class MeshFilter : Component { public Mesh mesh, sharedMesh; }
+    public class MeshFilter : Component { }
 
     public enum TextAlignment { Left, Center, Right }
     /// <summary>3D text: keeps its text and settings; the screen lists it like a UI text while its renderer is on.</summary>
@@ -248,22 +196,14 @@ namespace UnityEngine
         public Font font;
         public int fontSize;
         public FontStyle fontStyle;
-        public float characterSize = 1, lineSpacing = 1, offsetZ, tabSize = 4;
+        public float characterSize = 1;
         public TextAnchor anchor;
-        public TextAlignment alignment;
         public bool richText = true;
         public Color color = Color.white;
     }
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
-        public void Clear() { }
-        public float startDelay, startLifetime = 5, startSpeed = 5, startSize = 1;
-        public Color startColor = Color.white;
-        public bool loop = true;
     }
 
     public class Font : Object
@@ -271,24 +211,17 @@ namespace UnityEngine
         public int fontSize = 16;
         /// <summary>The font's material; its main texture stands for the glyph atlas.</summary>
         public Material material = new Material((Shader)null) { name = "Font Material", mainTexture = new Texture2D(256, 256) { name = "Font Texture" } };
-        public Font() { }
         public Font(string name) { this.name = name; }
         public string[] fontNames = new string[0];
         /// <summary>The glyphs requested so far (RequestCharactersInTexture), with their metrics.</summary>
         public CharacterInfo[] characterInfo { get { lock (requested) return requested.Values.ToArray(); } }
         [NonSerialized] readonly Dictionary<int, CharacterInfo> requested = new Dictionary<int, CharacterInfo>();
-        public static Font CreateDynamicFontFromOSFont(string name, int size) { return new Font(name) { fontSize = size }; }
-        public static string[] GetOSInstalledFontNames() { return new[] { "Arial" }; }
         public static event Action<Font> textureRebuilt;
-        public bool dynamic { get { return true; } }
-        public void RequestCharactersInTexture(string chars) { RequestCharactersInTexture(chars, 0, FontStyle.Normal); }
-        public void RequestCharactersInTexture(string chars, int size) { RequestCharactersInTexture(chars, size, FontStyle.Normal); }
         public void RequestCharactersInTexture(string chars, int size, FontStyle style)
         {
             CharacterInfo info;
             foreach (var ch in chars ?? "") { GetCharacterInfo(ch, out info, size, style); lock (requested) requested[ch | (info.size << 16) | ((int)style << 28)] = info; }
         }
-        public bool HasCharacter(char c) { return true; }
         /// <summary>Fixed metrics: each glyph is as wide as 0.6 of the size (full width 1.0 past U+2E80) and as tall as the size.</summary>
         public bool GetCharacterInfo(char ch, out CharacterInfo info, int size = 0, FontStyle style = FontStyle.Normal)
         {
@@ -304,9 +237,7 @@ namespace UnityEngine
     public struct CharacterInfo
     {
         public int index, size, advance, glyphWidth, glyphHeight, minX, maxX, minY, maxY, bearing;
-        public float width { get { return advance; } set { advance = (int)value; } }
         public FontStyle style;
-        public bool flipped;
         public Vector2 uvBottomLeft, uvBottomRight, uvTopLeft, uvTopRight;
         public Rect vert, uv;
     }
@@ -317,11 +248,6 @@ namespace UnityEngine
         public int samples { get; internal set; }
         public int channels { get; internal set; }
         public int frequency { get; internal set; }
-        public bool isReadyToPlay { get { return true; } }
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / Math.Max(1, frequency) };
-        }
         /// <summary>The clip's length comes from the WAV header.</summary>
         internal static AudioClip FromWav(byte[] d, string name)
         {
@@ -342,15 +268,12 @@ namespace UnityEngine
         }
     }
 
-    public class AudioListener : Behaviour { public static float volume = 1; }
-
     /// <summary>Plays nothing: reports isPlaying until the clip's length has passed.</summary>
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1, pitch = 1, panStereo, spatialBlend;
-        public bool loop, playOnAwake = true, mute, ignoreListenerVolume;
-        public int priority = 128;
+        public float volume = 1, pitch = 1;
+        public bool loop, playOnAwake = true;
         [NonSerialized] float startedAt = -1, pausedAt = -1, scheduledAt = -1, pending;
         public bool isPlaying
         {
@@ -366,18 +289,10 @@ namespace UnityEngine
             get { if (startedAt < 0 || clip == null) return 0; var t = (pausedAt >= 0 ? pausedAt : Time.time) - startedAt; return loop && clip.length > 0 ? t % clip.length : Math.Min(t, clip.length); }
             set { if (startedAt < 0) pending = value; else startedAt = Time.time - value; }
         }
-        public int timeSamples { get { return clip == null ? 0 : (int)(time * clip.frequency); } set { if (clip != null) time = (float)value / clip.frequency; } }
         public void Play() { startedAt = Time.time - pending; pending = 0; pausedAt = -1; scheduledAt = -1; }
-        public void Play(ulong delay) { Play(); }
-        public void PlayDelayed(float delay) { startedAt = Time.time + delay; pausedAt = -1; }
         public void PlayScheduled(double t) { startedAt = (float)t; scheduledAt = (float)t; pausedAt = -1; }
         public void SetScheduledEndTime(double t) { }
         public void Stop() { startedAt = -1; pausedAt = -1; }
-        public void Pause() { if (startedAt >= 0) pausedAt = Time.time; }
-        public void UnPause() { if (pausedAt >= 0) { startedAt += Time.time - pausedAt; pausedAt = -1; } }
-        public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float v) { }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 p) { }
     }
     public static class AudioSettings { public static double dspTime { get { return Time.time; } } }
 
@@ -385,8 +300,6 @@ namespace UnityEngine
     {
         internal string state;
         public bool IsName(string name) { return state == name; }
-        public float normalizedTime { get { return 1; } }
-        public float length { get { return 0; } }
     }
 
     /// <summary>
@@ -398,45 +311,21 @@ namespace UnityEngine
     {
         [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public string state = "";
-        public RuntimeAnimatorController runtimeAnimatorController;
-        public float speed = 1;
         static string Off(string name) { return "In" + char.ToLowerInvariant(name[0]) + name.Substring(1); }
         public void SetTrigger(string name) { parameters[name] = true; state = name; }
-        public void ResetTrigger(string name) { parameters.Remove(name); }
         public void SetBool(string name, bool value) { parameters[name] = value; state = value ? name : Off(name); }
-        public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
-        public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) && v is float ? (float)v : 0; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) && v is int ? (int)v : 0; }
-        public void Play(string stateName) { state = stateName; }
-        public void Play(string stateName, int layer) { state = stateName; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { state = state }; }
-    }
-    public class RuntimeAnimatorController : Object { }
-    public class Animation : Behaviour
-    {
-        public bool isPlaying { get { return false; } }
-        public bool Play() { return true; }
-        public bool Play(string n) { return true; }
     }
 
     public class CanvasGroup : Component
     {
         public float alpha = 1;
-        public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
+        public bool interactable = true, ignoreParentGroups;
     }
-
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode;
-        public Camera worldCamera;
         public int sortingOrder;
-        public bool overrideSorting, pixelPerfect;
-        public float scaleFactor = 1, planeDistance = 100;
-        public string sortingLayerName = "Default";
-        public static void ForceUpdateCanvases() { }
+        public bool overrideSorting;
     }
 
     /// <summary>A bundle made from the bytes of one WAV file holds that clip, under the name it is asked for.</summary>
@@ -444,10 +333,8 @@ namespace UnityEngine
     {
         [NonSerialized] internal Dictionary<string, Object> assets = new Dictionary<string, Object>();
         [NonSerialized] byte[] wav;
-        public Object mainAsset { get { return assets.Values.FirstOrDefault(); } }
         public Object LoadAsset(string name) { Object o; if (wav != null && !assets.ContainsKey(name)) assets[name] = AudioClip.FromWav(wav, name); return assets.TryGetValue(name, out o) ? o : null; }
         public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name) as T; }
-        public Object LoadAsset(string name, Type t) { return LoadAsset(name); }
         public void Unload(bool all) { }
         public static AssetBundle LoadFromMemory(byte[] b) { return new AssetBundle { wav = b != null && b.Length >= 12 && b[0] == 'R' && b[8] == 'W' ? b : null }; }
         public static AssetBundle CreateFromMemoryImmediate(byte[] b) { return LoadFromMemory(b); }
@@ -457,16 +344,11 @@ namespace UnityEngine
     public class TouchScreenKeyboard
     {
         public string text = "";
-        public bool done, active = true, wasCanceled;
-        public static bool hideInput;
-        public static bool isSupported { get { return false; } }
+        public bool done, active = true;
         /// <summary>The keyboard opened last: the host types into it.</summary>
         internal static TouchScreenKeyboard Last;
         public static TouchScreenKeyboard Open(string text) { return Last = new TouchScreenKeyboard { text = text ?? "" }; }
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType t) { return Open(text); }
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType t, bool autocorrection, bool multiline, bool secure, bool alert, string placeholder) { return Open(text); }
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType t, bool autocorrection, bool multiline) { return Open(text); }
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType t, bool autocorrection) { return Open(text); }
     }
 
     /// <summary>Java classes of Android plug-ins, answered by C# stand-ins registered under the Java class's name.</summary>
@@ -491,9 +373,6 @@ namespace UnityEngine
         }
         public void CallStatic(string method, params object[] args) { Invoke(method, args); }
         public T CallStatic<T>(string method, params object[] args) { return (T)Invoke(method, args); }
-        public void Call(string method, params object[] args) { Invoke(method, args); }
-        public T Call<T>(string method, params object[] args) { return (T)Invoke(method, args); }
-        public T GetStatic<T>(string field) { return (T)(impl as Type).GetField(field).GetValue(null); }
     }
     public class AndroidJavaClass : AndroidJavaObject
     {
