@@ -29,8 +29,8 @@ namespace Tests
                 var sprites = opening.transform.Find("Sprites");
                 // The tweens run on the clock, the cluster waits on frames: both have to end.
                 Assert.True(game.Until(() => !opening.GetComponent<Button>().interactable && opening.transform.Find("Widget").GetComponent<CanvasGroup>().alpha == 1
-                    && sprites.childCount == 4 && Alpha(sprites.GetChild(1)) == 1 && Alpha(sprites.GetChild(2)) == 1
-                    && sprites.GetChild(2).GetComponent<RectTransform>().anchoredPosition == new Vector2(0, -80)));
+                    && sprites.Cast<Transform>().Count() == 4 && Alpha(sprites.Cast<Transform>().ElementAt(1)) == 1 && Alpha(sprites.Cast<Transform>().ElementAt(2)) == 1
+                    && sprites.Cast<Transform>().ElementAt(2).GetComponent<RectTransform>().anchoredPosition == new Vector2(0, -80)));
                 Assert.Equal(new[] { "TouchBlockScreen(Clone)", "FitImage(Clone)", "Image(Clone)", "Copyright(Clone)" }, sprites.Cast<Transform>().Select(t => t.name));
                 Assert.Empty(Engine.Exceptions);
             }
@@ -44,13 +44,13 @@ namespace Tests
                 var sprites = Opening(game).transform.Find("Sprites");
                 game.Frames(1);
                 game.Click("Opening");
-                Assert.True(game.Until(() => sprites.childCount > 1 && sprites.GetChild(1).GetComponent<TweenAlpha>() != null));
-                Assert.Equal(3, sprites.childCount);
+                Assert.True(game.Until(() => sprites.Cast<Transform>().Count() > 1 && sprites.Cast<Transform>().ElementAt(1).GetComponent<TweenAlpha>() != null));
+                Assert.Equal(3, sprites.Cast<Transform>().Count());
 
                 game.Click("Opening");
-                Assert.Equal(1, Alpha(sprites.GetChild(1)));
+                Assert.Equal(1, Alpha(sprites.Cast<Transform>().ElementAt(1)));
                 game.Frames(2);
-                Assert.NotNull(sprites.GetChild(2).GetComponent<TweenAlpha>());
+                Assert.NotNull(sprites.Cast<Transform>().ElementAt(2).GetComponent<TweenAlpha>());
             }
         }
 

@@ -30,7 +30,7 @@ namespace Tests
             NovelAPI.SendRegister("en", d => registered = true, null);
             Assert.True(game.Until(() => registered));
             game.Load("Novel");
-            Assert.True(game.Until(() => game.Find("ChapterStartPanel(Clone)/StartButton") != null && Object.FindObjectOfType<TaltalioDialogBase>().GetComponent<CanvasGroup>().alpha == 1));
+            Assert.True(game.Until(() => game.Find("ChapterStartPanel(Clone)/StartButton") != null && Object.FindObjectsOfType<TaltalioDialogBase>().FirstOrDefault().GetComponent<CanvasGroup>().alpha == 1));
             game.Click("ChapterStartPanel(Clone)/StartButton");
             Assert.True(game.Until(() => game.Find("ChapterStartPanel(Clone)") == null && Novel.WordId == 1));
         }
@@ -61,7 +61,7 @@ namespace Tests
                 Assert.False(ConfigCenter.Instance.GetBoolField(ConfigCenter.CommentEnable));
                 Assert.Null(game.Find("CommentPanel(Clone)"));
                 game.Frames(2);
-                Assert.Empty(Object.FindObjectsOfType<CommentPanel>().SelectMany(p => p.GetComponentsInChildren<Text>(true)));
+                Assert.Empty(Object.FindObjectsOfType<CommentPanel>().SelectMany(p => p.gameObject.GetComponentsInChildren<Text>(true)));
             }
         }
 
@@ -111,7 +111,7 @@ namespace Tests
                 OpenWindow(game);
                 game.Click("SendButton");
                 Assert.True(game.Until(() => Object.FindObjectsOfType<Text>().Any(t => t.text == "ネットワークエラー")));
-                Assert.Equal(2, game.Find("Content").transform.childCount);
+                Assert.Equal(2, game.Find("Content").transform.Cast<Transform>().Count());
                 Assert.Equal(3, Fetch(game).Length);
             }
         }

@@ -23,7 +23,7 @@ namespace Tests
         {
             game.Load("NovelExample");
             NovelManager novel = null;
-            Assert.True(game.Until(() => (novel = Object.FindObjectOfType<NovelManager>()) != null && novel.Text != null));
+            Assert.True(game.Until(() => (novel = Object.FindObjectsOfType<NovelManager>().FirstOrDefault()) != null && novel.Text != null));
             game.Frames(100);
             return novel;
         }

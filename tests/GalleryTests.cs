@@ -33,7 +33,7 @@ namespace Tests
             game.Load("Album");
             game.Frames(1);
             game.Click("CGTab");
-            Assert.True(game.Until(() => Object.FindObjectsOfType<CGItem>().Count(i => i.GetComponent<Image>().sprite != null) == unlocked && Engine.Find("Content").transform.childCount == 3));
+            Assert.True(game.Until(() => Object.FindObjectsOfType<CGItem>().Count(i => i.GetComponent<Image>().sprite != null) == unlocked && Engine.Find("Content").transform.Cast<Transform>().Count() == 3));
             game.Frames(2);
             return Object.FindObjectsOfType<CGItem>();
         }
@@ -126,8 +126,8 @@ namespace Tests
             using (var game = new Game())
             {
                 game.Load("GalleryExample");
-                PointAtServer(game, Object.FindObjectOfType<GalleryExampleController>(), "remoteRoot");
-                var sprite = Object.FindObjectOfType<SpriteRenderer>();
+                PointAtServer(game, Object.FindObjectsOfType<GalleryExampleController>().FirstOrDefault(), "remoteRoot");
+                var sprite = Object.FindObjectsOfType<SpriteRenderer>().FirstOrDefault();
                 Assert.True(game.Until(() => sprite.sprite != null));
                 Assert.Equal(new Rect(0, 0, 400, 300), sprite.sprite.rect);
             }

@@ -17,7 +17,7 @@ namespace Tests
         {
             game.Load("NovelExample");
             NovelManager novel = null;
-            Assert.True(game.Until(() => (novel = Object.FindObjectOfType<NovelManager>()) != null && novel.Text != null));
+            Assert.True(game.Until(() => (novel = Object.FindObjectsOfType<NovelManager>().FirstOrDefault()) != null && novel.Text != null));
             game.Frames(30);
             return novel;
         }
@@ -205,8 +205,8 @@ namespace Tests
                     "<layer name='__main__'><sprite name='a' x='640' y='360' index='0'/></layer><act target='a' layer='__main__'><show image='star'/></act>"
                     + "<window/><word id='1'>A <img key='star' alt='*' width='32' height='18'/> star.</word>");
                 Assert.Equal("A * star.", novel.Text);
-                Assert.True(game.Until(() => Object.FindObjectOfType<BravonexTextImage>() != null));
-                var star = Object.FindObjectOfType<BravonexTextImage>();
+                Assert.True(game.Until(() => Object.FindObjectsOfType<BravonexTextImage>().FirstOrDefault() != null));
+                var star = Object.FindObjectsOfType<BravonexTextImage>().FirstOrDefault();
                 Assert.Equal(2, star.GetComponentInParent<BravonexTextContainer>().GetComponentsInChildren<BravonexText>().Length);
 
                 Assert.Equal(new Vector2(novel.CreateTexture().width, novel.CreateTexture().height), novel.SaturatedScreenSize);

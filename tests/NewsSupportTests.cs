@@ -41,9 +41,9 @@ namespace Tests
                 Registered(game);
                 var content = Show("News/NewsPanel").transform.Find("ScrollView/Content");
                 game.Frames(5);
-                Assert.Equal(0, content.childCount);
+                Assert.Equal(0, content.Cast<Transform>().Count());
                 Views.Create("<GameObject name='Start'><StartAPI /></GameObject>");
-                Assert.True(game.Until(() => content.childCount == 2 && content.Cast<Transform>().All(i => i.Find("Image").GetComponent<Image>().sprite != null)));
+                Assert.True(game.Until(() => content.Cast<Transform>().Count() == 2 && content.Cast<Transform>().All(i => i.Find("Image").GetComponent<Image>().sprite != null)));
 
                 var items = content.Cast<Transform>().ToList();
                 Func<string, string> text = n => items[0].Find(n).GetComponent<Text>().text;

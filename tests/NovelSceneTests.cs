@@ -22,7 +22,7 @@ namespace Tests
             // Frames at the player's pace while the story loads on worker threads, as the scene's
             // one-second status check expects.
             Assert.True(Engine.StepUntil(() => MultiLanguageNovelController.Instance != null && MultiLanguageNovelController.Instance.Novel != null, 300, 1 / 30f, 33));
-            Assert.True(game.Until(() => game.Find("ChapterStartPanel(Clone)") != null && Object.FindObjectOfType<TaltalioDialogBase>().GetComponent<CanvasGroup>().alpha == 1));
+            Assert.True(game.Until(() => game.Find("ChapterStartPanel(Clone)") != null && Object.FindObjectsOfType<TaltalioDialogBase>().FirstOrDefault().GetComponent<CanvasGroup>().alpha == 1));
         }
 
         /// <summary>Taps the story (no panel open) until the condition holds.</summary>
@@ -31,7 +31,7 @@ namespace Tests
             Assert.True(game.Until(() =>
             {
                 if (condition()) return true;
-                if (Object.FindObjectOfType<ModalPanelBase>() == null && Time.frameCount % 10 == 0) game.Click("Novel");
+                if (Object.FindObjectsOfType<ModalPanelBase>().FirstOrDefault() == null && Time.frameCount % 10 == 0) game.Click("Novel");
                 return false;
             }));
         }
@@ -199,7 +199,7 @@ namespace Tests
             using (var game = new Game(server: false))
             {
                 ToPrologueEnd(game);
-                Assert.True(game.Until(() => Object.FindObjectOfType<TaltalioDialogBase>().GetComponent<CanvasGroup>().alpha == 1));
+                Assert.True(game.Until(() => Object.FindObjectsOfType<TaltalioDialogBase>().FirstOrDefault().GetComponent<CanvasGroup>().alpha == 1));
                 ClickAndClose(game, "ChapterEndPanel(Clone)", "ChapterEndPanel(Clone)/NextButton");
                 TapUntil(game, () => game.Find("CharacterSelection(Clone)") != null);
                 Assert.True(SaveManager.Instance.IsIndividualDataExist(-2));
@@ -211,12 +211,12 @@ namespace Tests
                 ClickAndClose(game, "CharacterSelection(Clone)", "CharacterSelectionDetail(Clone)/SelectButton");
                 Assert.True(game.Until(() => game.Find("ChapterStartPanel(Clone)") != null));
                 Assert.Equal("Yuie, chapter 1", TextOf("ChapterStartPanel(Clone)/Title"));
-                Assert.Equal(1, Object.FindObjectOfType<TaltalioSelectionExtension>().currentSelectingCharacterIndex);
+                Assert.Equal(1, Object.FindObjectsOfType<TaltalioSelectionExtension>().FirstOrDefault().currentSelectingCharacterIndex);
 
-                Assert.True(game.Until(() => Object.FindObjectOfType<TaltalioDialogBase>().GetComponent<CanvasGroup>().alpha == 1));
+                Assert.True(game.Until(() => Object.FindObjectsOfType<TaltalioDialogBase>().FirstOrDefault().GetComponent<CanvasGroup>().alpha == 1));
                 StartChapter(game);
                 TapUntil(game, () => game.Find("ChapterEndPanel(Clone)") != null);
-                Assert.True(game.Until(() => Object.FindObjectOfType<TaltalioDialogBase>().GetComponent<CanvasGroup>().alpha == 1));
+                Assert.True(game.Until(() => Object.FindObjectsOfType<TaltalioDialogBase>().FirstOrDefault().GetComponent<CanvasGroup>().alpha == 1));
                 ClickAndClose(game, "ChapterEndPanel(Clone)", "ChapterEndPanel(Clone)/NextButton");
                 Assert.True(game.Until(() => game.Find("EndingPanel(Clone)") != null));
                 var controller = MultiLanguageNovelController.Instance;

@@ -36,7 +36,7 @@ namespace Tests
                 Assert.StartsWith(prefix, LanmeTiaPushNotification.Instance.RegistrationID);
                 Assert.Equal(LanmeTiaPushNotification.Instance.RegistrationID, server.Form("device_id")["device_id"]);
 
-                LanmeTiaEventDispatcher.Instance.SendMessage("OnApplicationPause", false);
+                Engine.Pause(false);
                 Assert.True(game.Until(() => server.Form("resume") != null));
                 Assert.Equal(playServicesChecks, GcmUtility.PlayServicesChecks);
             }

@@ -20,7 +20,8 @@ namespace Tests
             ConfigCenter.Instance.SetStringField(ConfigCenter.UserName, "Aki");
             game.Load("Title");
             game.Frames(1);
-            var menu = new GameObject("TitlePopupMenuPanel", typeof(RectTransform));
+            var menu = new GameObject("TitlePopupMenuPanel");
+            menu.AddComponent<RectTransform>();
             menu.transform.SetParent(ralviRenRoot.Root.transform);
             menu.AddComponent<TitlePopupMenuPanel>().OnSettingsButton();
             var panel = game.Find("SettingsPanel(Clone)");

@@ -54,11 +54,11 @@ namespace Tests
             {
                 game.Load("Splash");
                 Assert.True(game.Until(() => Object.FindObjectsOfType<Text>().Any(t => t.text == LULocalization.Get("dialog_networkerror_body"))));
-                var startUp = Object.FindObjectOfType<TaltalioStartUp>();
+                var startUp = Object.FindObjectsOfType<TaltalioStartUp>().FirstOrDefault();
                 game.Click(LULocalization.Get("OK"));
                 Assert.True(game.Until(() => !startUp));
                 Assert.Equal("Splash", Engine.LoadedSceneName);
-                Assert.NotNull(Object.FindObjectOfType<TaltalioStartUp>());
+                Assert.NotNull(Object.FindObjectsOfType<TaltalioStartUp>().FirstOrDefault());
             }
         }
 

@@ -17,7 +17,7 @@ namespace Tests
         {
             ConfigCenter.Instance.SetStringField(ConfigCenter.UserName, "Taro");
             game.Load("Title");
-            Assert.True(game.Until(() => Object.FindObjectOfType<ralviRenScreenFading>() == null));
+            Assert.True(game.Until(() => Object.FindObjectsOfType<ralviRenScreenFading>().FirstOrDefault() == null));
         }
 
         [Fact]
@@ -27,7 +27,7 @@ namespace Tests
             {
                 if (!Engine.SceneNames.Contains("Album")) Engine.RegisterScene("Album", () => { });
                 game.Load("Title");
-                Assert.NotNull(Object.FindObjectOfType<ralviRenScreenFading>());
+                Assert.NotNull(Object.FindObjectsOfType<ralviRenScreenFading>().FirstOrDefault());
                 Assert.True(game.Until(() => game.Find("NameInputPanel(Clone)/NameInput/Text") != null));
                 Assert.Equal(LULocalization.Get("default_name"), game.Find("NameInput/Text").GetComponent<Text>().text);
                 Assert.True(ScreenText.Type("NameInput", "Taro"));
@@ -73,13 +73,13 @@ namespace Tests
                 game.Click("NewGameButton");
                 Assert.True(game.Until(() => Object.FindObjectsOfType<Text>().Any(t => t.text == LULocalization.Get("newgame_confirm_title"))));
                 game.Click(LULocalization.Get("Cancel"));
-                Assert.True(game.Until(() => Object.FindObjectOfType<ralviRenDialog>() == null));
+                Assert.True(game.Until(() => Object.FindObjectsOfType<ralviRenDialog>().FirstOrDefault() == null));
                 Assert.False(BaseNovelController.Load);
 
                 game.Click("ContinueButton");
                 Assert.True(BaseNovelController.Load);
                 Assert.Equal(SaveManager.AutoSaveLoadNumber, BaseNovelController.SaveSlot);
-                Pointer.Click(Object.FindObjectOfType<ralviRenScreenFading>().gameObject);
+                Pointer.Click(Object.FindObjectsOfType<ralviRenScreenFading>().FirstOrDefault().gameObject);
                 Assert.True(game.Until(() => Engine.LoadedSceneName == "Novel"));
                 Assert.Empty(Engine.Exceptions);
             }
