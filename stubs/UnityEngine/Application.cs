@@ -9,8 +9,6 @@ namespace UnityEngine
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, WSAPlayerX86 = 18, WSAPlayerX64 = 19, WSAPlayerARM = 20 }
     public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Icelandic = 19, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
     public enum DeviceType { Unknown, Handheld, Console, Desktop }
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Application
@@ -22,14 +20,8 @@ namespace UnityEngine
         public static RuntimePlatform platform = RuntimePlatform.Android;
         public static SystemLanguage systemLanguage = SystemLanguage.English;
         public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static int targetFrameRate = 30;
-        public static bool runInBackground;
-        public static string version = "1.0";
-        public static string unityVersion { get { return "5.3.4f1"; } }
         public static string bundleIdentifier = "jp.co.lanmetia.taltalio";
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         /// <summary>URLs opened and quit requests, in order (the host prints them).</summary>
         public static readonly List<string> OpenedURLs = new List<string>();
         public static bool QuitRequested { get; private set; }
@@ -40,11 +32,8 @@ namespace UnityEngine
         public static void Quit() { QuitRequested = true; Debug.Log("[Application] Quit"); }
         public static int loadedLevel { get { return Engine.LoadedSceneIndex; } }
         public static string loadedLevelName { get { return Engine.LoadedSceneName; } }
-        public static int levelCount { get { return Engine.SceneNames.Count(); } }
         public static void LoadLevel(string name) { Engine.RequestScene(name); }
         public static void LoadLevel(int index) { Engine.RequestScene(Engine.SceneName(index)); }
-        public static AsyncOperation LoadLevelAsync(string name) { Engine.RequestScene(name); return new AsyncOperation { isDone = true }; }
-        public static void CaptureScreenshot(string file) { }
         internal static void Log(string msg, string trace, LogType type) { var h = logMessageReceived; if (h != null) h(msg, trace, type); }
     }
 
@@ -59,13 +48,8 @@ namespace UnityEngine
         public static int width = 640;
         public static int height = 960;
         public static float dpi = 160;
-        public static bool fullScreen = true;
-        public static int sleepTimeout;
-        public static ScreenOrientation orientation = ScreenOrientation.Portrait;
-        public static bool autorotateToPortrait, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft, autorotateToLandscapeRight;
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
         public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
 
     public enum NPOTSupport { None, Restricted, Full }
@@ -116,13 +100,11 @@ namespace UnityEngine
         public static int supportsStencil { get { return 1; } }
         public static bool supportsVibration { get { return false; } }
         public static int systemMemorySize { get { return 2048; } }
-        public static int maxTextureSize { get { return 4096; } }
     }
 
     public static class Debug
     {
         public static bool Quiet;
-        public static bool isDebugBuild { get { return true; } }
         static void Write(LogType type, object message)
         {
             var s = message == null ? "Null" : message.ToString();
@@ -131,21 +113,9 @@ namespace UnityEngine
             Console.Error.WriteLine((type == LogType.Log ? "" : "[" + type + "] ") + s);
         }
         public static void Log(object message) { Write(LogType.Log, message); }
-        public static void Log(object message, Object context) { Write(LogType.Log, message); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
-        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
         public static void LogError(object message) { Write(LogType.Error, message); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
         public static void LogException(Exception e) { Write(LogType.Exception, e); }
-        public static void LogException(Exception e, Object context) { Write(LogType.Exception, e); }
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-        public static void DrawLine(Vector3 a, Vector3 b) { }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-        public static void Break() { }
     }
 
     /// <summary>Preferences in one file under persistentDataPath.</summary>
@@ -170,31 +140,14 @@ namespace UnityEngine
         }
         internal static void Forget() { values = null; }
         public static void SetString(string key, string value) { Values[key] = value; Save(); }
-        public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string def) { string v; return Values.TryGetValue(key, out v) ? v : def; }
         public static void SetInt(string key, int value) { SetString(key, value.ToString()); }
-        public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int def) { int v; return int.TryParse(GetString(key, null), out v) ? v : def; }
-        public static void SetFloat(string key, float value) { SetString(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
-        public static float GetFloat(string key) { return GetFloat(key, 0); }
-        public static float GetFloat(string key, float def) { float v; return float.TryParse(GetString(key, null), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : def; }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllLines(File_, Values.Select(p => Uri.EscapeDataString(p.Key) + "\t" + Uri.EscapeDataString(p.Value)));
         }
-    }
-
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public struct Touch
-    {
-        public int fingerId;
-        public Vector2 position, deltaPosition;
-        public TouchPhase phase;
-        public int tapCount;
     }
 
     /// <summary>Keys and taps fed by the host; each lasts one frame.</summary>
@@ -203,8 +156,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), holding = new HashSet<KeyCode>();
         static bool mouseDown, mouseUp;
         public static Vector3 mousePosition { get; set; }
-        public static bool multiTouchEnabled { get; set; }
-        public static Vector3 acceleration { get { return Vector3.zero; } }
 
         public static void PressKey(KeyCode k) { down.Add(k); held.Add(k); }
         /// <summary>A key pressed now and held down until ReleaseKey.</summary>
@@ -220,19 +171,8 @@ namespace UnityEngine
             mouseUp = mouseDown; mouseDown = false;
         }
         public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
-        public static bool GetKey(KeyCode k) { return held.Contains(k); }
         public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }
-        public static bool GetKeyDown(string k) { KeyCode c; return Enum.TryParse(k, true, out c) && GetKeyDown(c); }
         public static bool GetMouseButtonDown(int b) { return b == 0 && mouseDown; }
-        public static bool GetMouseButton(int b) { return b == 0 && mouseDown; }
-        public static bool GetMouseButtonUp(int b) { return b == 0 && mouseUp; }
-        public static bool anyKeyDown { get { return down.Count > 0 || mouseDown; } }
-        public static bool anyKey { get { return held.Count > 0 || mouseDown; } }
-        public static int touchCount { get { return mouseDown ? 1 : 0; } }
-        public static Touch GetTouch(int i) { return new Touch { position = mousePosition, phase = TouchPhase.Began, tapCount = 1 }; }
-        public static Touch[] touches { get { return mouseDown ? new[] { GetTouch(0) } : new Touch[0]; } }
-        public static float GetAxis(string a) { return 0; }
-        public static bool GetButtonDown(string b) { return false; }
     }
 
     public enum KeyCode
@@ -253,6 +193,5 @@ namespace UnityEngine.SceneManagement
     /// <summary>The scene manager (the game imports the namespace; it loads scenes through Application).</summary>
     public static class SceneManager
     {
-        public static void LoadScene(string sceneName) { Application.LoadLevel(sceneName); }
     }
 }

@@ -24,7 +24,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -32,34 +31,16 @@ namespace UnityEngine
         public bool MoveNext() { return keepWaiting; }
         public void Reset() { }
     }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        Func<bool> p;
-        public WaitUntil(Func<bool> predicate) { p = predicate; }
-        public override bool keepWaiting { get { return !p(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        Func<bool> p;
-        public WaitWhile(Func<bool> predicate) { p = predicate; }
-        public override bool keepWaiting { get { return p(); } }
-    }
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1 : 0; } }
-        public bool allowSceneActivation { get; set; }
     }
 
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float fixedDeltaTime { get; set; }
         public static float time { get; internal set; }
-        public static float unscaledTime { get { return time; } }
-        public static float timeSinceLevelLoad { get { return time - Engine.levelLoadTime; } }
         public static float realtimeSinceStartup { get { return Engine.realTime ? (float)Engine.clock.Elapsed.TotalSeconds : time; } }
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; }
@@ -77,7 +58,6 @@ namespace UnityEngine
         internal static List<KeyValuePair<float, Object>> delayedDestroys = new List<KeyValuePair<float, Object>>();
         internal static List<Coroutine> coroutines = new List<Coroutine>();
         internal static bool creatingAsset;
-        internal static float levelLoadTime;
         internal static bool realTime;
         internal static System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
@@ -110,7 +90,6 @@ namespace UnityEngine
             pendingScene = null;
             foreach (var go in sceneObjects.Where(g => g.transform.parent == null && !g.dontDestroyOnLoad).ToArray()) go.DestroyNow();
             LoadedSceneName = name;
-            levelLoadTime = Time.time;
             scenes[name]();
         }
 
@@ -303,17 +282,6 @@ namespace UnityEngine
                 if (cur is WaitForSeconds) c.waitUntil = Time.time + ((WaitForSeconds)cur).seconds;
                 return;
             }
-        }
-
-        internal static IEnumerator InvokeLater(MonoBehaviour owner, string methodName, float time, float repeat)
-        {
-            yield return new WaitForSeconds(time);
-            do
-            {
-                var m = FindMethod(owner.GetType(), methodName, 0);
-                if (m != null) m.Invoke(owner, null);
-                if (repeat >= 0) yield return new WaitForSeconds(repeat);
-            } while (repeat >= 0);
         }
 
         public static string PathOf(GameObject go)

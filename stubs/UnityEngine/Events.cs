@@ -16,9 +16,6 @@ namespace UnityEngine.Events
         internal List<KeyValuePair<Object, string>> persistent = new List<KeyValuePair<Object, string>>();
         internal List<object> persistentArgs = new List<object>();
         protected readonly List<Delegate> listeners = new List<Delegate>();
-        public int GetPersistentEventCount() { return persistent.Count; }
-        public string GetPersistentMethodName(int i) { return persistent[i].Value; }
-        public Object GetPersistentTarget(int i) { return persistent[i].Key; }
         public void RemoveAllListeners() { listeners.Clear(); }
         internal void AddPersistent(Object target, string method, object arg) { persistent.Add(new KeyValuePair<Object, string>(target, method)); persistentArgs.Add(arg); }
         internal UnityEventBase CloneWith(Func<Object, Object> remap)
@@ -55,21 +52,12 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
         public void Invoke() { InvokeAll(new object[0]); }
     }
     [Serializable]
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
         public void Invoke(T0 arg0) { InvokeAll(new object[] { arg0 }); }
-    }
-    [Serializable]
-    public abstract class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { listeners.Remove(call); }
-        public void Invoke(T0 a, T1 b) { InvokeAll(new object[] { a, b }); }
     }
 }
