@@ -22,7 +22,7 @@ namespace Tests
             Assert.True(game.Until(() => Engine.LoadedSceneName == "Title" && LanmeTiaBilling.Instance.AvailableItems != null));
             NovelAPI.SendStart("en", null, null);
             Assert.True(game.Until(() => NovelAPI.CachedDataStart != null));
-            new GameObject().AddComponent<TaltalioDialogShower>().ShowDialog(Resources.Load<GameObject>("Shop/ShopPanel"));
+            new GameObject("New Game Object").AddComponent<TaltalioDialogShower>().ShowDialog(Resources.Load<GameObject>("Shop/ShopPanel"));
             game.Frames(2);
             return game;
         }

@@ -134,22 +134,7 @@ namespace UnityEngine
         public Vector3 size { get { return extents * 2; } set { extents = value * 0.5f; } }
     }
 
-    public struct Matrix4x4
-    {
-        public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
-        public float this[int i]
-        {
-            get { return this[i % 4, i / 4]; }
-            set { this[i % 4, i / 4] = value; }
-        }
-        public float this[int row, int col]
-        {
-            get { var a = ToArray(); return a[row * 4 + col]; }
-            set { var a = ToArray(); a[row * 4 + col] = value; FromArray(a); }
-        }
-        float[] ToArray() { return new[] { m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33 }; }
-        void FromArray(float[] a) { m00 = a[0]; m01 = a[1]; m02 = a[2]; m03 = a[3]; m10 = a[4]; m11 = a[5]; m12 = a[6]; m13 = a[7]; m20 = a[8]; m21 = a[9]; m22 = a[10]; m23 = a[11]; m30 = a[12]; m31 = a[13]; m32 = a[14]; m33 = a[15]; }
-    }
+    public struct Matrix4x4 { }
 
     public static class Mathf
     {

@@ -94,7 +94,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Engine.creatingAsset) { }
         internal GameObject(string name, bool asset)
         {
