@@ -204,8 +204,8 @@ namespace Tests
                     "<layer name='__main__'><sprite name='a' x='640' y='360' index='0'/></layer><act target='a' layer='__main__'><show image='star'/></act>"
                     + "<window/><word id='1'>A <img key='star' alt='*' width='32' height='18'/> star.</word>");
                 Assert.Equal("A * star.", novel.Text);
-                Assert.True(game.Until(() => Object.FindObjectOfType<BravonexTextImage>() != null));
-                var star = Object.FindObjectOfType<BravonexTextImage>();
+                Assert.True(game.Until(() => Object.FindObjectsOfType<BravonexTextImage>().FirstOrDefault() != null));
+                var star = Object.FindObjectsOfType<BravonexTextImage>().FirstOrDefault();
                 Assert.Equal(2, star.GetComponentInParent<BravonexTextContainer>().GetComponentsInChildren<BravonexText>().Length);
 
                 Assert.Equal(new Vector2(novel.CreateTexture().width, novel.CreateTexture().height), novel.SaturatedScreenSize);
