@@ -147,6 +147,11 @@ namespace Tests
                 NovelManager.New("file://" + remote, "index.xml", new VarTable(), n => novel = n);
                 Assert.True(game.Until(() => novel != null && novel.Text == "From afar."));
                 Assert.True(File.Exists(new RemoteLocation("file://" + remote, "s.xml").LocalPath));
+
+                File.WriteAllText(Path.Combine(remote, "empty.xml"), "");
+                var failed = false;
+                BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(CreateText.New("file://" + remote, "empty.xml")).Download(true, null, () => failed = true);
+                Assert.True(game.Until(() => failed));
             }
         }
 

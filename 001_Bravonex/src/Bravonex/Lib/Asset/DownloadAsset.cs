@@ -54,11 +54,12 @@ namespace Bravonex.Lib.Asset {
             dlitem.url = this.url;
             dlitem.onFinish = (www) => {
                 var data = www.bytes;
-                // An empty response is not written and the callback never fires, so the caller
-                // keeps waiting.
+                // An empty response is not written and counts as a failed download.
                 if (data.Length > 0) {
                     FileUtils.WriteAllBytes(path, data);
                     callback.Call();
+                } else {
+                    onError.Call();
                 }
             };
             dlitem.onError = (String message) => {

@@ -46,7 +46,7 @@ namespace Bravonex.Lib.Asset
 
 			item.url = url;
 
-			// An empty response writes nothing and calls neither callback nor onError.
+			// An empty response writes nothing and counts as a failed download.
 			item.onFinish = www => {
 				byte[] writted = www.bytes;
 				if (writted.Length > 0) {
@@ -54,6 +54,8 @@ namespace Bravonex.Lib.Asset
 					// Load can read it.
 					FileUtils.WriteAllBytes (path, writted);
 					callback.Call ();
+				} else {
+					onError.Call ();
 				}
 			};
 			item.onError = message => {
