@@ -155,6 +155,38 @@ namespace Tests
             }
         }
 
+        /// <summary>A novel started on the given scripts (s0, s1...; s0 first) in a data folder of its own.</summary>
+        static NovelManager Start(Game game, params string[] scripts)
+        {
+            var data = Directory.CreateDirectory(Path.Combine(game.SaveDir, "data")).FullName;
+            Application.dataPath = data;
+            File.WriteAllText(Path.Combine(data, "index.xml"), "<index><meta name='initialScenario' content='s0'/><define type='script'><scenario id='a'>"
+                + string.Concat(scripts.Select((s, i) => "<script id='s" + i + "' src='s" + i + ".xml'/>")) + "</scenario></define>" + Styles + "</index>");
+            for (int i = 0; i < scripts.Length; i++) File.WriteAllText(Path.Combine(data, "s" + i + ".xml"), scripts[i]);
+            NovelManager novel = null;
+            NovelManager.New("file://" + data, "index.xml", new VarTable(), n => novel = n);
+            Assert.True(game.Until(() => novel != null));
+            return novel;
+        }
+
+        [Fact]
+        public void BatchesConvertInFileOrderAfterAnIncludeAndABrokenScriptStillEndsItsLoad()
+        {
+            using (var game = new Game(server: false))
+            {
+                File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(game.SaveDir, "data")).FullName, "inc.xml"), "<inc/>");
+                // The window and 59 words fill the include's batch of 60; the last word is a batch of its own.
+                var words = string.Concat(Enumerable.Range(1, 59).Select(i => "<word id='" + i + "'>w" + i + "</word>"));
+                var novel = Start(game, "<script><include src='remote:inc.xml'/><window/>" + words + "<word id='99'>Last</word></script>", "<script><word id='1'>Cut");
+                Assert.True(game.Until(() => novel.Text != null));
+                Assert.Equal("w1", novel.Text);
+
+                var loaded = false;
+                novel.Index.Table.FindScenarioScript("s1", novel).Load(0, () => loaded = true);
+                Assert.True(game.Until(() => loaded));
+            }
+        }
+
         [Fact]
         public void IndexDefinesAndNestedIncludesFillTheTablesAndScriptsFallBackToTheIndex()
         {

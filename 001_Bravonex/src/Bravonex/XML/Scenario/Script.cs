@@ -155,6 +155,10 @@ namespace Bravonex.XML.Scenario {
       contentId = 0;
       ai.AddLoadCallback((xml) => {
         MainThreadQueue.Instance.AddToSubThread(() => {
+          // Each batch starts after the one before it has converted, so contents keep the file's
+          // order even when preprocesses finish later.
+          var converted = new Callback();
+          converted.Call();
           try {
             var queue = new List<XElement>();
             var preProcesses = new List<IPreProcess>();
@@ -164,21 +168,25 @@ namespace Bravonex.XML.Scenario {
               // scheduling, while the main thread runs later.
               var _queue = new List<XElement>(queue);
               var _preProcesses = new List<IPreProcess>(preProcesses);
+              var previous = converted;
+              var next = converted = new Callback();
 
               // Preprocesses are evaluated before the batch is converted, so the batch's elements
               // see their table changes.
               if(_preProcesses.Count > 0) { 
-                MainThreadQueue.Instance.AddToMainThread(Priority.low, () => {
+                MainThreadQueue.Instance.AddToMainThread(Priority.low, () => previous.AddAction(() => {
                   EvalPreProcess(_preProcesses, () => {
                     ConvertXML(_queue, nest);
                     _onFinish.Call();
+                    next.Call();
                   });
-                });
+                }));
               } else {
-                MainThreadQueue.Instance.AddToMainThread(Priority.low, () => {
+                MainThreadQueue.Instance.AddToMainThread(Priority.low, () => previous.AddAction(() => {
                   ConvertXML(_queue, nest);
                   _onFinish.Call();
-                });
+                  next.Call();
+                }));
               }
 
               queue.Clear();
@@ -209,6 +217,8 @@ namespace Bravonex.XML.Scenario {
             });
           } catch(Exception e) {
             Debug.LogException(e);
+            // The load still completes after the batches already sent, so its waiters go on.
+            MainThreadQueue.Instance.AddToMainThread(Priority.low, () => converted.AddAction(callback.Call));
           }
         });
       });
