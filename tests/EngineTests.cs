@@ -71,6 +71,22 @@ namespace Tests
         }
 
         [Fact]
+        public void EmptySpansAndIgnoresAddNoTextAndAnOptionWithoutTextHasNone()
+        {
+            using (var game = new Game(server: false))
+            {
+                var novel = Start(game, "<script><window/><word id='1'>Quiet<span/><ignore/></word><select><option target='s0'/></select></script>");
+                List<Option> options = null;
+                novel.OnSelectStart = o => options = o.ToList();
+                Assert.True(game.Until(() => novel.Text == "Quiet"));
+                game.Frames(100);
+                Next(game, novel);
+                Assert.True(game.Until(() => options != null));
+                Assert.Null(options.Single().Text);
+            }
+        }
+
+        [Fact]
         public void SelectListsTheVisibleOptionsAndTheChosenOneGoesOnAtItsTarget()
         {
             using (var game = new Game(server: false))

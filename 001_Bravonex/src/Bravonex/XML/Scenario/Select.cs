@@ -101,7 +101,7 @@ namespace Bravonex.XML.Scenario
                 }
 
                 // text
-                text = (e.Nodes().FirstOrDefault(node => node is XText) as XText).Value;
+                text = e.Nodes().OfType<XText>().Select(node => node.Value).FirstOrDefault();
             }
 
             public string Target

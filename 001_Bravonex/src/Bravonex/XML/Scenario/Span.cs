@@ -12,11 +12,10 @@ namespace Bravonex.XML.Scenario {
 			private string text;
 
 			public MyStepContent( Span content, Record.State state): base( content, state) {
-				// Aggregate without a seed throws when every child text is null or there are no
-				// children, so a span needs at least one text-bearing child.
+				// A span with no text-bearing child gives an empty text.
 				this.text = Steps				.Select( ( Bravonex.Scenario.ITextStepContent c) => c.Text)
 												.Where( ( string s) => s != null)
-												.Aggregate( ( string a, string b) => a + b)
+												.Aggregate( string.Empty, ( string a, string b) => a + b)
 												;
 			}
 

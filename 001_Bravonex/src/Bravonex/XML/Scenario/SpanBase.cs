@@ -79,7 +79,7 @@ namespace Bravonex.XML.Scenario {
 
       public MyStepContent(Ignore content, Bravonex.Record.State state)
         : base(content, state) {
-        text = Steps.Select(c => c.Text).Where(s => s != null).Aggregate((a, b) => a + b);
+        text = Steps.Select(c => c.Text).Where(s => s != null).Aggregate(string.Empty, (a, b) => a + b);
       }
       
       public string Speaker {

@@ -12,7 +12,7 @@ namespace Bravonex.XML.Scenario {
 			private string speaker;
 
 			public MyStepContent( Speaker content, Record.State state): base( content, state) {
-				// As in Span, Aggregate throws if no child yields text.
+				// Aggregate throws if no child yields text.
 				this.speaker = Steps			.Select( ( Bravonex.Scenario.ITextStepContent c) => c.Text)
 												.Where( ( string s) => s != null)
 												.Aggregate( ( string a, string b) => a + b)
