@@ -270,11 +270,18 @@ namespace Tests
         [Fact]
         public void ActionsRecordTheirEasedEndAndCountersRunOverTheirDuration()
         {
-            Assert.Equal(new Vector2(1, -0.5f), Forward("<move x='100' y='50'/>").Position(ActionVariables.DefaultName));
-            Assert.Null(Forward("<move x='100' easing_type='upward_convex'/>").Position(ActionVariables.DefaultName));
-            Assert.Equal(new Vector2(2, 2), Forward("<enlarge x='2' y='2' easing_type='parabolic'/>").Scale(ActionVariables.DefaultName));
-            Assert.Equal(0.5f, Forward("<blend alpha='0.5'/>").Blend(ActionVariables.DefaultName).Value.a);
-            Assert.ThrowsAny<Exception>(() => Forward("<move easing_type='bounce'/>"));
+            // A comma-decimal locale reads "0.5" as 0.5 too.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(new Vector2(1, -0.5f), Forward("<move x='100' y='50'/>").Position(ActionVariables.DefaultName));
+                Assert.Null(Forward("<move x='100' easing_type='upward_convex'/>").Position(ActionVariables.DefaultName));
+                Assert.Equal(new Vector2(2, 2), Forward("<enlarge x='2' y='2' easing_type='parabolic'/>").Scale(ActionVariables.DefaultName));
+                Assert.Equal(0.5f, Forward("<blend alpha='0.5'/>").Blend(ActionVariables.DefaultName).Value.a);
+                Assert.ThrowsAny<Exception>(() => Forward("<move easing_type='bounce'/>"));
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
             var ease = EasingBuilder.Parabolic(2, 0);
             Assert.Equal(0f, ease(0));
             Assert.Equal(1f, ease(1), 4);
@@ -319,6 +326,7 @@ namespace Tests
                 Assert.Equal("speaker", ((XElement)table.FindTemplate("m").Before.Single()).Name.LocalName);
                 Assert.ThrowsAny<Exception>(() => table.ParseStyle(XElement.Parse("<define><text key='t'/></define>")));
                 Assert.ThrowsAny<Exception>(() => table.ParseStyle(XElement.Parse("<define><window key='v' x='0' y='0'><speaker/></window></define>")));
+                Assert.Throws<InvalidOperationException>(() => table.ParseStyle(XElement.Parse("<define><position key='p q' top='10' left='20'/></define>")));
             }
         }
 

@@ -74,7 +74,7 @@ public class EvaluateFloat : Evaluate<float>
 	public float Eval()
 	{
 		float value = 0f;
-		if (str != null && float.TryParse(str, out value))
+		if (str != null && float.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
 			return value;
 
 		return preset;
@@ -92,7 +92,7 @@ public class EvaluateNNFloat : Evaluate<float>
 
 	public float Eval()
 	{
-		return float.Parse(str);
+		return float.Parse(str, CultureInfo.InvariantCulture);
 	}
 }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -35,7 +36,7 @@ public static class XElementExtensions
 		if (str == null)
 			throw new InvalidOperationException(x.Name + " must have attribute:" + key.ToString());
 
-		if (!Regex.IsMatch(str, @"[0-9a-zA-Z_]*"))
+		if (!Regex.IsMatch(str, @"^[0-9a-zA-Z_]*$"))
 			throw new InvalidOperationException(x.Name + " must be stict:" + key.ToString());
 		
 		return str;
@@ -49,7 +50,7 @@ public static class XElementExtensions
 	public static string AttributeStrictString(this XElement x, XName key, string defaultValue)
 	{
 		string str = x.AttributeString (key, defaultValue);
-		if (str != null && !Regex.IsMatch(str, @"[0-9a-zA-Z_]*"))
+		if (str != null && !Regex.IsMatch(str, @"^[0-9a-zA-Z_]*$"))
 			throw new InvalidOperationException(x.Name + " must be stict:" + key.ToString());
 		
 		return str;
@@ -74,7 +75,7 @@ public static class XElementExtensions
 	private static float AttributeFloat_(this XElement x, XName key, float? defaultValue)
 	{
 		var attr = x.Attribute (key);
-		return (attr != null) ? float.Parse (attr.Value) : defaultValue.Value;
+		return (attr != null) ? float.Parse (attr.Value, CultureInfo.InvariantCulture) : defaultValue.Value;
 	}
 
 	public static float AttributeFloat(this XElement x, XName key)
@@ -90,7 +91,7 @@ public static class XElementExtensions
 	public static float? AttributeFloat(this XElement x, XName key, float? defaultValue)
 	{
 		var attr = x.Attribute (key);
-		return (attr != null) ? (float?)float.Parse (attr.Value) : defaultValue;
+		return (attr != null) ? (float?)float.Parse (attr.Value, CultureInfo.InvariantCulture) : defaultValue;
 	}
 
 	public static bool AttributeBool(this XElement x, XName key, bool defaultValue)
