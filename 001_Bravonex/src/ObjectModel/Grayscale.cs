@@ -46,7 +46,7 @@ namespace ObjectModel
 			{
 				// The gamma vector is the cache key; differently tuned grayscales get separate
 				// assets.
-				return "Grayscale:" + this.gamma.ToString();
+				return "Grayscale:" + this.gamma.x + ":" + this.gamma.y + ":" + this.gamma.z;
 			}
 		}
 

@@ -57,7 +57,7 @@ namespace ObjectModel
 			{
 				// Color, brightness and contrast join the cache key, so any difference gives a new
 				// merged asset.
-				return this._Identifier + ":" + this.color.ToCode() + this.brightness.ToString() + this.contrast.ToString();
+				return this._Identifier + ":" + this.color.ToCode() + ":" + this.brightness.ToString() + ":" + this.contrast.ToString();
 			}
 		}
 
