@@ -164,6 +164,27 @@ namespace Tests
         }
 
         [Fact]
+        public void FailedParallelWorkAndATimedOutWaitEndTheirTasks()
+        {
+            using (var game = new Game(server: false))
+            {
+                Application.targetFrameRate = -1;
+                var tasks = new Task[]
+                {
+                    new ParallelTask(() => { throw new InvalidOperationException("no"); }),
+                    new ParallelTask<int>(() => { throw new InvalidOperationException("no"); }),
+                    Task.Return(1).ContinueWith<int>(x => { throw new InvalidOperationException("no"); }),
+                    new WaitTask<NeverDone>(new NeverDone(), 10),
+                };
+                foreach (var task in tasks) task.Start(BackgroundTaskRunner.Instance);
+                Assert.True(game.Until(() => tasks.All(t => t.IsDone), 100));
+                Assert.All(tasks.Take(3), t => Assert.Equal("no", t.Error.Message));
+            }
+        }
+
+        class NeverDone : IIsDone { public bool IsDone { get { return false; } } }
+
+        [Fact]
         public void CancelledTokenCancelsTheTask()
         {
             using (var game = new Game(server: false))

@@ -2,8 +2,8 @@
  * Concrete task kinds built on Task and Task<T>, each setting Routine to an iterator that the task
  * loop steps. Action and func tasks run their delegate inline on the first step, and wait tasks
  * poll a frame count or an IIsDone flag. Parallel tasks hand work to a thread-pool thread and poll
- * a volatile done flag each step until it is set, then copy any result back on the thread that
- * steps the routine.
+ * a volatile done flag each step until it is set, then copy any result back, or throw the error the
+ * work threw, on the thread that steps the routine.
  */
 using System;
 using System.Collections;
@@ -130,12 +130,13 @@ namespace LanmeTia
         static IEnumerator watch(T obj, ulong timeout)
         {
             ulong time = 0;
-            ulong timetick = (ulong)Application.targetFrameRate;
+            ulong timetick = (ulong)Mathf.Max(Application.targetFrameRate, 0);
             timetick += 1;                                          // magic number
 
             // Each step adds targetFrameRate plus one to time until it reaches timeout; with a
             // frame rate of 30 and timeout 100, time goes 31, 62, 93, 124, so the loop yields four
-            // times unless the object finishes first.
+            // times unless the object finishes first. The default rate of -1 counts as 0, so each
+            // step adds one.
             while (!obj.IsDone && time < timeout)
             {
                 time += timetick;
@@ -162,6 +163,7 @@ namespace LanmeTia
         class Wait
         {
             public Action action;
+            public Exception error;
             public volatile bool done;
         }
 
@@ -177,7 +179,14 @@ namespace LanmeTia
             var wait = obj as Wait;
             if (wait != null)
             {
-                wait.action();
+                try
+                {
+                    wait.action();
+                }
+                catch (Exception e)
+                {
+                    wait.error = e;
+                }
             }
             wait.done = true;
         }
@@ -221,6 +230,10 @@ namespace LanmeTia
             {
                 yield return null;
             }
+            if (wait.error != null)
+            {
+                throw wait.error;
+            }
 
             // Dropping the state lets the action and anything it captured be collected once the
             // work is done.
@@ -239,6 +252,7 @@ namespace LanmeTia
         {
             public Func<T> func;
             public T result;
+            public Exception error;
             public volatile bool done;
         }
 
@@ -252,7 +266,14 @@ namespace LanmeTia
             {
                 // The return value is stored on the pool thread; the routine copies it into
                 // _result only after it sees done.
-                wait.result = wait.func();
+                try
+                {
+                    wait.result = wait.func();
+                }
+                catch (Exception e)
+                {
+                    wait.error = e;
+                }
             }
             wait.done = true;
         }
@@ -294,6 +315,10 @@ namespace LanmeTia
             {
                 yield return null;
             }
+            if (wait.error != null)
+            {
+                throw wait.error;
+            }
 
             // Copied on the stepping thread, so Result is filled only once the work has finished.
             _result = wait.result;
@@ -313,6 +338,7 @@ namespace LanmeTia
         {
             public T data;
             public Action<T> action;
+            public Exception error;
             public volatile bool done;
         }
 
@@ -324,7 +350,14 @@ namespace LanmeTia
             var wait = obj as Wait;
             if (wait != null)
             {
-                wait.action(wait.data);
+                try
+                {
+                    wait.action(wait.data);
+                }
+                catch (Exception e)
+                {
+                    wait.error = e;
+                }
             }
             wait.done = true;
         }
@@ -367,6 +400,10 @@ namespace LanmeTia
             {
                 yield return null;
             }
+            if (wait.error != null)
+            {
+                throw wait.error;
+            }
 
             wait = null;
 
@@ -385,6 +422,7 @@ namespace LanmeTia
             public T data;
             public TResult result;
             public Func<T, TResult> func;
+            public Exception error;
             public volatile bool done;
         }
 
@@ -396,7 +434,14 @@ namespace LanmeTia
             var wait = obj as Wait;
             if (wait != null)
             {
-                wait.result = wait.func(wait.data);
+                try
+                {
+                    wait.result = wait.func(wait.data);
+                }
+                catch (Exception e)
+                {
+                    wait.error = e;
+                }
             }
             wait.done = true;
         }
@@ -438,6 +483,10 @@ namespace LanmeTia
             while (!wait.done)
             {
                 yield return null;
+            }
+            if (wait.error != null)
+            {
+                throw wait.error;
             }
 
             // Until this line runs, Result reads default(TResult), even if the pool thread has
