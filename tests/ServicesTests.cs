@@ -58,6 +58,18 @@ namespace Tests
         }
 
         [Fact]
+        public void DispatchedEventReachesItsHandlers()
+        {
+            using (var game = new Game(server: false))
+            {
+                string body = null;
+                LanmeTiaEventDispatcher.Instance.onPause += (sender, a) => body = a.Body;
+                LanmeTiaEventDispatcher.Instance.DispatchEvent("onPause", null, (CustomEventArgs<string>)"pause");
+                Assert.Equal("pause", body);
+            }
+        }
+
+        [Fact]
         public void ShareItemSharesTextOrImageAndOpenUrlOpens()
         {
             using (var game = new Game(server: false))

@@ -18,7 +18,12 @@ public class LanmeTiaEventDispatcher : MonoBehaviour, ILanmeTiaEventDispatcher
 
     public void DispatchEvent(string eventName, params object[] args)
     {
-        this.LUGetType().GetEvent(eventName).GetRaiseMethod().Invoke(this, args);
+        // A field-like event has no raise method, so its delegate is read from the field of its name.
+        var handler = (System.Delegate)this.LUGetType().GetField(eventName, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this);
+        if (handler != null)
+        {
+            handler.DynamicInvoke(args);
+        }
     }
 
     public static LanmeTiaEventDispatcher Instance
