@@ -132,6 +132,17 @@ namespace Tests
         }
 
         [Fact]
+        public void FirstRunTakesTheSystemsTraditionalChinese()
+        {
+            using (new Game(server: false))
+            {
+                Application.systemLanguage = SystemLanguage.ChineseTraditional;
+                try { Assert.Equal("zh-TW", LULocalization.GetLanguage()); }
+                finally { Application.systemLanguage = SystemLanguage.English; }
+            }
+        }
+
+        [Fact]
         public void UnknownKeyReadsAsItself()
         {
             using (new Game(server: false))

@@ -64,10 +64,12 @@ public static class LULocalization {
         switch (Application.systemLanguage) {
             case SystemLanguage.English: return "en";
             case SystemLanguage.Chinese: return "zh-CN";
+            case SystemLanguage.ChineseSimplified: return "zh-CN";
+            case SystemLanguage.ChineseTraditional: return "zh-TW";
             case SystemLanguage.Japanese: return "ja";
             case SystemLanguage.Korean: return "ko";
             case SystemLanguage.French: return "fr";
-            // Unlisted languages fall back to English; Chinese always maps to simplified.
+            // Unlisted languages fall back to English; Chinese without a variant maps to simplified.
             default: return "en";
         }
     }
