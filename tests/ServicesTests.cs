@@ -118,6 +118,7 @@ namespace Tests
             Assert.Empty(released);
             Assert.Equal("efef", cache.Get("ef"));
             Assert.Equal(new[] { "cdcd" }, released);
+            Assert.DoesNotContain(cache.Get("abcdef"), released);
         }
 
         [Fact]

@@ -8,8 +8,8 @@ using System.Linq;
 namespace LanmeTia.Caching
 {
 	/// <summary>
-	/// Cache evicts least recently used entries until total size is within CacheLimit; cacheLimit
-	/// starts at 0.
+	/// Cache evicts least recently used entries until total size is within CacheLimit or only the
+	/// most recent entry is left; cacheLimit starts at 0.
 	/// </summary>
 	public class LruCache<TKey, T> : ICache<TKey, T>
 	{
@@ -74,7 +74,7 @@ namespace LanmeTia.Caching
 		}
 		void Trim()
 		{
-			while (totalSize > cacheLimit)
+			while (totalSize > cacheLimit && cachedData.Count > 1)
 			{
 				uint minAccess = cachedData.Min(p => p.Value.lastAccess);
 				// Counters are shifted down by the oldest stamp, so the oldest becomes 0 and is
