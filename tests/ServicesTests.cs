@@ -155,6 +155,12 @@ namespace Tests
                 LanmeTiaEventDispatcher.Instance.StartCoroutine(task);
                 Assert.True(game.Until(() => task.IsDone));
                 Assert.True(length > 0);
+
+                var missing = WWWTaskFactory.Text(game.ServerUrl + "/novel/missing.txt");
+                LanmeTiaEventDispatcher.Instance.StartCoroutine(missing);
+                Assert.True(game.Until(() => missing.IsDone));
+                Assert.Equal(TaskStatus.Faulted, missing.Status);
+                Assert.StartsWith("404", missing.Error.Message);
             }
         }
 

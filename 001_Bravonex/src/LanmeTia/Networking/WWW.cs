@@ -168,8 +168,12 @@ namespace LanmeTia.Networking
         /// <param name="www"></param>
         /// <param name="onComplete"></param>
         private static IEnumerator assetBundle(WWW www, Action<AssetBundle> onComplete) {
-            // Reads one property of the finished WWW and hands it to the callback in a single
-            // step; the trailing yield gives the routine one more step before it ends.
+            // A failed request throws its error, so the task ends faulted; otherwise reads one
+            // property of the finished WWW and hands it to the callback in a single step; the
+            // trailing yield gives the routine one more step before it ends.
+            if (!string.IsNullOrEmpty(www.error)) {
+                throw new Exception(www.error);
+            }
             onComplete(www.assetBundle);
             yield return null;
         }
@@ -180,6 +184,9 @@ namespace LanmeTia.Networking
         /// <param name="www"></param>
         /// <param name="onComplete"></param>
         private static IEnumerator audioClip(WWW www, Action<AudioClip> onComplete) {
+            if (!string.IsNullOrEmpty(www.error)) {
+                throw new Exception(www.error);
+            }
             onComplete(www.audioClip);
             yield return null;
         }
@@ -190,6 +197,9 @@ namespace LanmeTia.Networking
         /// <param name="www"></param>
         /// <param name="onComplete"></param>
         private static IEnumerator bytes(WWW www, Action<byte[]> onComplete) {
+            if (!string.IsNullOrEmpty(www.error)) {
+                throw new Exception(www.error);
+            }
             onComplete(www.bytes);
             yield return null;
         }
@@ -200,6 +210,9 @@ namespace LanmeTia.Networking
         /// <param name="www"></param>
         /// <param name="onComplete"></param>
         private static IEnumerator text(WWW www, Action<string> onComplete) {
+            if (!string.IsNullOrEmpty(www.error)) {
+                throw new Exception(www.error);
+            }
             onComplete(www.text);
             yield return null;
         }
@@ -210,6 +223,9 @@ namespace LanmeTia.Networking
         /// <param name="www"></param>
         /// <param name="onComplete"></param>
         private static IEnumerator texture(WWW www, Action<Texture2D> onComplete) {
+            if (!string.IsNullOrEmpty(www.error)) {
+                throw new Exception(www.error);
+            }
             onComplete(www.texture);
             yield return null;
         }
