@@ -6,8 +6,8 @@ using ralviRen;
 using UnityEngine;
 
 /// <summary>
-/// Registers with the server, then runs onFinish. On error it shows the message and goes back to
-/// the Splash scene.
+/// Registers with the server, then runs onFinish unless an update is required. On error it shows
+/// the message and goes back to the Splash scene.
 /// </summary>
 public static class RegisterAPICaller
 {
@@ -18,7 +18,10 @@ public static class RegisterAPICaller
                               (data) =>
         {
             StartAPISuccessCallback(data);
-            onFinish();
+            if (!data.update)
+            {
+                onFinish();
+            }
         }, 
                               delegate(string e)
         {
@@ -35,16 +38,12 @@ public static class RegisterAPICaller
 
     private static void StartAPISuccessCallback(DataRegister data)
     {
-        // These handlers add to the event each time, so calling Call more than once sends resume
-        // and notification IDs more than once.
-        LanmeTiaEventDispatcher.Instance.onResume += delegate
-        {
-            NovelAPI.SendResume();
-        };
-        LanmeTiaPushNotification.Instance.OnRegisterCompleted += delegate(string notificationID)
-        {
-            NovelAPI.SendNotificationID(notificationID);
-        };
+        // The handlers are removed before they are added, so calling Call more than once still
+        // sends each resume and notification ID once.
+        LanmeTiaEventDispatcher.Instance.onResume -= OnResume;
+        LanmeTiaEventDispatcher.Instance.onResume += OnResume;
+        LanmeTiaPushNotification.Instance.OnRegisterCompleted -= OnRegisterCompleted;
+        LanmeTiaPushNotification.Instance.OnRegisterCompleted += OnRegisterCompleted;
         LanmeTiaPushNotification.Instance.Register();
         NovelAPI.SendHardwareInformation();
         NovelAPI.SendPurchaseList(delegate(DataPurchase d)
@@ -103,6 +102,16 @@ public static class RegisterAPICaller
             {
             });
         }
+    }
+
+    private static void OnResume(object sender, CustomEventArgs<string> a)
+    {
+        NovelAPI.SendResume();
+    }
+
+    private static void OnRegisterCompleted(string notificationID)
+    {
+        NovelAPI.SendNotificationID(notificationID);
     }
 
 }
