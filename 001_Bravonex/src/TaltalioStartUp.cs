@@ -30,11 +30,12 @@ public class TaltalioStartUp : MonoBehaviour
     /// </summary>
     private void OnRegister(DataRegister data)
     {
-        LanmeTiaEventDispatcher.Instance.onResume += (a, b) =>
-        {
-            NovelAPI.SendResume(null, null);
-        };
-        LanmeTiaPushNotification.Instance.OnRegisterCompleted += notificationID => NovelAPI.SendNotificationID(notificationID, null,null);
+        // Removed before they are added, so a second registration (back on this scene) does not
+        // send each resume and notification ID twice.
+        LanmeTiaEventDispatcher.Instance.onResume -= OnResume;
+        LanmeTiaEventDispatcher.Instance.onResume += OnResume;
+        LanmeTiaPushNotification.Instance.OnRegisterCompleted -= OnNotificationID;
+        LanmeTiaPushNotification.Instance.OnRegisterCompleted += OnNotificationID;
         LanmeTiaPushNotification.Instance.Register();
         NovelAPI.SendHardwareInformation(null, null);
         // Setup billing
@@ -91,6 +92,16 @@ public class TaltalioStartUp : MonoBehaviour
             bonusPanel.GetComponent<TaltalioRouletteController>().OnDialogDestroy = () => { Application.LoadLevel(TitleSceneName); };
         }
         else Application.LoadLevel(TitleSceneName);
+    }
+
+    static void OnResume(object a, CustomEventArgs<string> b)
+    {
+        NovelAPI.SendResume(null, null);
+    }
+
+    static void OnNotificationID(string notificationID)
+    {
+        NovelAPI.SendNotificationID(notificationID, null,null);
     }
 
     void Start()
