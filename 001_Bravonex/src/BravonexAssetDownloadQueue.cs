@@ -70,13 +70,16 @@ public class BravonexAssetDownloadQueue : MonoBehaviour {
         var www = new UnityEngine.WWW(item.url);
         yield return www;
         if (!string.IsNullOrEmpty(www.error)){
+            // The failed request is released before a retry or the error report.
+            var error = www.error;
+            www.Dispose();
             // The counter is decremented before the test. With retry 1 there is one more attempt,
             // and then onError fires.
             if (--item.retry >= 0) {
                 yield return this.Run(item);
             } else {
                 this.downloading.Remove(item.url);
-                item.onError.Call(www.error);
+                item.onError.Call(error);
             }
         } else {
             this.downloading.Remove(item.url);

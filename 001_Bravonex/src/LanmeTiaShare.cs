@@ -15,10 +15,12 @@ public class LanmeTiaShare {
     /// <param name="type">シェア先のSNS:Android端末では使用しない</param>
     public static void ShareText(string text, DalreVan.ShareType type = DalreVan.ShareType.Facebook) {
 
-        AndroidJavaClass cls = new AndroidJavaClass("jp.co.lanmetia.unity.Utility");
-        // The share type is ignored; the call always passes the text with null and an empty string
-        // as its other two arguments.
-        cls.CallStatic("startShareIntent", text, null, string.Empty);
+        using (AndroidJavaClass cls = new AndroidJavaClass("jp.co.lanmetia.unity.Utility"))
+        {
+            // The share type is ignored; the call always passes the text with null and an empty
+            // string as its other two arguments.
+            cls.CallStatic("startShareIntent", text, null, string.Empty);
+        }
     }
     
     /// <summary>

@@ -33,13 +33,14 @@ public class NewsScrollViewItemFeeder : ScrollItemFeeder<News> {
         SetString(target, "Body", item.message);
         SetString(target, "Date", dateTime.ToString("g"));
         // The "New" badge shows for items published less than 7 days ago.
-        target.transform.FindChild("New").gameObject.SetActive((DateTime.Now - dateTime).TotalDays < 7);
+        target.transform.FindChild("New").gameObject.SetActive((DateTime.UtcNow - dateTime).TotalDays < 7);
     }
 
     private IEnumerator SetIcon(GameObject target, string link) {
         WWW www = new WWW(link);
         yield return www;
         SetTexture(target, "Image", www.texture);
+        www.Dispose();
     }
 
     /// <summary>

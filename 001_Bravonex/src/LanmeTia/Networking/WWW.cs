@@ -73,6 +73,8 @@ namespace LanmeTia.Networking
                 if ( _retry > 0 ) {
                     _retry--;
                 }
+                // The failed request is released before the next one is built.
+                www.Dispose();
                 return true;
             } 
             
