@@ -58,6 +58,18 @@ namespace Tests
         }
 
         [Fact]
+        public void DispatchedEventReachesItsHandlers()
+        {
+            using (var game = new Game(server: false))
+            {
+                string body = null;
+                LanmeTiaEventDispatcher.Instance.onPause += (sender, a) => body = a.Body;
+                LanmeTiaEventDispatcher.Instance.DispatchEvent("onPause", null, (CustomEventArgs<string>)"pause");
+                Assert.Equal("pause", body);
+            }
+        }
+
+        [Fact]
         public void ShareItemSharesTextOrImageAndOpenUrlOpens()
         {
             using (var game = new Game(server: false))
@@ -106,6 +118,7 @@ namespace Tests
             Assert.Empty(released);
             Assert.Equal("efef", cache.Get("ef"));
             Assert.Equal(new[] { "cdcd" }, released);
+            Assert.DoesNotContain(cache.Get("abcdef"), released);
         }
 
         [Fact]
@@ -142,6 +155,12 @@ namespace Tests
                 LanmeTiaEventDispatcher.Instance.StartCoroutine(task);
                 Assert.True(game.Until(() => task.IsDone));
                 Assert.True(length > 0);
+
+                var missing = WWWTaskFactory.Text(game.ServerUrl + "/novel/missing.txt");
+                LanmeTiaEventDispatcher.Instance.StartCoroutine(missing);
+                Assert.True(game.Until(() => missing.IsDone));
+                Assert.Equal(TaskStatus.Faulted, missing.Status);
+                Assert.StartsWith("404", missing.Error.Message);
             }
         }
 
@@ -162,6 +181,27 @@ namespace Tests
                 Assert.False(ran);
             }
         }
+
+        [Fact]
+        public void FailedParallelWorkAndATimedOutWaitEndTheirTasks()
+        {
+            using (var game = new Game(server: false))
+            {
+                Application.targetFrameRate = -1;
+                var tasks = new Task[]
+                {
+                    new ParallelTask(() => { throw new InvalidOperationException("no"); }),
+                    new ParallelTask<int>(() => { throw new InvalidOperationException("no"); }),
+                    Task.Return(1).ContinueWith<int>(x => { throw new InvalidOperationException("no"); }),
+                    new WaitTask<NeverDone>(new NeverDone(), 10),
+                };
+                foreach (var task in tasks) task.Start(BackgroundTaskRunner.Instance);
+                Assert.True(game.Until(() => tasks.All(t => t.IsDone), 100));
+                Assert.All(tasks.Take(3), t => Assert.Equal("no", t.Error.Message));
+            }
+        }
+
+        class NeverDone : IIsDone { public bool IsDone { get { return false; } } }
 
         [Fact]
         public void CancelledTokenCancelsTheTask()
