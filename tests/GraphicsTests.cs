@@ -337,6 +337,7 @@ namespace Tests
             Assert.InRange(raw[0], 220, 240);
             Assert.Equal(255, raw[3]);
             Assert.Throws<WebPDecodeException>(() => new WebPDecoder(new byte[64]));
+            Assert.Throws<WebPDecodeException>(() => new WebPDecoder(bytes).Merge(bytes, 10, 0)); // a tile past the canvas's right edge
         }
     }
 }

@@ -192,6 +192,9 @@ public class WebPDecoder {
 		// the tile's row is counted back from the end. With a canvas 512 tall, a tile 256 tall and
 		// offsety 0, this gives row 256, filling rows 256 to 511.
 		offsety = features.height - features2.height - offsety; // Y倒り対策(とりあえずケツにもっていく)
+		if (offsetx < 0 || offsety < 0 || offsetx + features2.width > features.width || offsety + features2.height > features.height) {
+			throw new WebPDecodeException ("Tile outside the canvas.");
+		}
 
 		// Pinning keeps the garbage collector from moving the canvas while the native decoder
 		// writes through the raw pointer.
