@@ -167,7 +167,9 @@ public class WebPDecoder {
 	public static byte[] WebPDecodeRGBAInto(byte[] data, int width, int height) {
 		// Four bytes per pixel: 256x128 gives 131072 bytes with a row stride of 1024.
 		byte[] output = new byte[width * height * 4];
-		WebPDecodeRGBAInto (data, (uint)data.Length, output, (uint)output.Length, width*4);
+		if (WebPDecodeRGBAInto (data, (uint)data.Length, output, (uint)output.Length, width*4) == IntPtr.Zero) {
+			throw new WebPDecodeException ("Decode error.");
+		}
 		return output;
 	}
 
