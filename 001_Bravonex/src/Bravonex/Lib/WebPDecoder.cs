@@ -223,10 +223,10 @@ public class WebPDecoder {
 				features.width * ColorBytes);
 		}
 
+		handle.Free ();
 		if (result == IntPtr.Zero) {
 			throw new WebPDecodeException ("Decode error.");
 		}
-		handle.Free ();
 	}
 
 	public Texture2D Convert() {
