@@ -99,10 +99,13 @@ namespace Bravonex.Lib.Thread {
 		private void RunSubThread (Action worker) {
 			subThreadIsLocked = true;
 			subThread.Add (() => {
-				(worker).Call ();
-				AddToMainThread (Priority.high, ()=>{
-					UnlockSubThread ();
-				});
+				try {
+					(worker).Call ();
+				} finally {
+					AddToMainThread (Priority.high, ()=>{
+						UnlockSubThread ();
+					});
+				}
 			});
 		}
 
