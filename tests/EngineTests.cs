@@ -157,9 +157,10 @@ namespace Tests
             {
                 var data = Directory.CreateDirectory(Path.Combine(game.SaveDir, "data")).FullName;
                 Application.dataPath = data;
-                File.WriteAllText(Path.Combine(data, "index.xml"), "<index><meta name='initialScenario' content='s'/><meta name='resolution' content='640x480'/>"
+                var remote = Directory.CreateDirectory(Path.Combine(game.SaveDir, "remote")).FullName;
+                File.WriteAllText(Path.Combine(data, "index.xml"), "<index><meta name='initialScenario' content='s'/><meta name='resolution' content='640x480'/><meta name='location' content='file://" + remote + "'/>"
                     + "<define type='script'><scenario id='a'><script id='s' src='s.xml'/></scenario></define><include src='one.xml'/></index>");
-                File.WriteAllText(Path.Combine(data, "one.xml"), "<one><include src='two.xml'/>" + Styles + "</one>");
+                File.WriteAllText(Path.Combine(remote, "one.xml"), "<one><include src='two.xml'/>" + Styles + "</one>");
                 File.WriteAllText(Path.Combine(data, "two.xml"), "<two><define type='expression'><expression key='yes'><bool value='true'/></expression></define></two>");
                 File.WriteAllText(Path.Combine(data, "bad.xml"), "<index><meta name='resolution' content='640x480'/></index>");
 

@@ -80,7 +80,7 @@ namespace Bravonex.Class
                     case "location":
                         // Changes the root handed to the preprocess evaluation below, since
                         // RemoteRoot reads this field.
-                        remoteRoot = meta.Content;
+                        this.remoteRoot = meta.Content;
                         break;
                     case "resolution":
                         // The pattern is unanchored, so extra text such as "a1280x720" passes the
