@@ -286,12 +286,14 @@ namespace Tests
                 var ended = false;
                 var counter = new UpdateCounter { Duration = 0.1f, CallUpdate = seen.Add, CallBack = () => ended = true };
                 var phases = new System.Collections.Generic.List<float>();
-                var cyclic = new CyclicCounter { Duration = 1, Frequency = 3, CallUpdate = phases.Add };
+                var fronts = 0;
+                var cyclic = new CyclicCounter { Duration = 1, Frequency = 3, CallUpdate = phases.Add, CallFront = () => fronts++ };
                 for (int i = 0; i < 40; i++) { game.Frames(1); if (!counter.HasEnded) counter.Update(); if (!cyclic.HasEnded) cyclic.Update(); }
                 Assert.True(ended);
                 Assert.Equal(seen.OrderBy(t => t), seen);
                 Assert.Equal(1f, seen.Last());
                 Assert.Equal(3, phases.Count(t => t == 1)); // each of the three cycles ends at 1
+                Assert.Equal(1, fronts);
             }
         }
 

@@ -360,6 +360,7 @@ namespace Bravonex
 			}
 			protected override void _Call(float t)
 			{
+				callFront.Call();
 				callFrontInner.Call();
 				CallUpdate.Call(t);
 			}
