@@ -29,7 +29,7 @@ public static class ActionExtensions
 	}
 	
 	
-	public static void Concat(this Action action, Action other)
+	public static void Concat(ref Action action, Action other)
 	{
 		if (action != null)
 		{
@@ -42,7 +42,7 @@ public static class ActionExtensions
 		}
 	}
 	
-	public static void Concat<T>(this Action<T> action, Action<T> other)
+	public static void Concat<T>(ref Action<T> action, Action<T> other)
 	{
 		if (action != null)
 		{
@@ -55,7 +55,7 @@ public static class ActionExtensions
 		}
 	}
 	
-	public static void Concat<T1, T2>(this Action<T1, T2> action, Action<T1, T2> other)
+	public static void Concat<T1, T2>(ref Action<T1, T2> action, Action<T1, T2> other)
 	{
 		if (action != null)
 		{
@@ -68,7 +68,7 @@ public static class ActionExtensions
 		}
 	}
 	
-	public static void Concat<T1, T2, T3>(this Action<T1, T2, T3> action, Action<T1, T2, T3> other)
+	public static void Concat<T1, T2, T3>(ref Action<T1, T2, T3> action, Action<T1, T2, T3> other)
 	{
 		if (action != null)
 		{
