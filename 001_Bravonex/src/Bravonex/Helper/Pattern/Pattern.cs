@@ -44,7 +44,7 @@ public class Observer : IObserver
 
 	public void Send()
 	{
-		foreach (var recv in callbacks.Values)
+		foreach (var recv in new List<Receiver>(callbacks.Values))
 		{
 			recv.Callback.Call();
 		}
