@@ -117,7 +117,7 @@ public class Observer<Type> : IObserver<Type>
 
 	public void Send(Type message)
 	{
-		foreach (var recv in callbacks.Values)
+		foreach (var recv in new List<Receiver<Type>>(callbacks.Values))
 		{
 			recv.Callback.Call(message);
 		}
