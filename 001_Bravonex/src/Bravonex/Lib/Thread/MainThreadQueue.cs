@@ -135,7 +135,9 @@ namespace Bravonex.Lib.Thread {
 		public void Update() {
 			// BravonexThreadTrigger starts these coroutines before it calls Update, so clearing
 			// here drops only entries that were already handed off.
+			this.mutex.WaitOne ();
 			coroutines.Clear ();
+			this.mutex.ReleaseMutex ();
 			RunMainQueue ();
 		}
 
