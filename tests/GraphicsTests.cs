@@ -164,7 +164,7 @@ namespace Tests
             using (var game = new Game(server: false))
             {
                 var novel = Play(game, "<patcheryt key='frame' sizex='960' sizey='200' offset='16'><picture src='window.png'/></patcheryt>",
-                    "<window style='plain'/><word id='1' charset='border'>Hello there.</word><word id='2' charset='shadow'>Again.</word><window close='true' duration='100'/><wait duration='100'/>",
+                    "<window style='plain'/><word id='1' charset='border'>Hello there.<span charset='shadow'><replace key='nobody'/></span></word><word id='2' charset='shadow'>Again.</word><window close='true' duration='100'/><wait duration='100'/>",
                     "<define type='style'><text key='default' color='#ffffffff' effect_color='#ff000000'/><charset key='default' font='Fonts/Novel' size='20'/>"
                     + "<charset key='border' font='Fonts/Novel' size='20' effect='border' width='2'/><charset key='shadow' font='Fonts/Novel' size='20' effect='shadow' radius='3' shadowx='2' shadowy='2'/>"
                     + "<window key='plain' x='640' y='560' image='frame'><message x='-400' y='0' width='800' height='150' line_height='30'/><speaker x='-400' y='-40' align='left'/></window></define>");

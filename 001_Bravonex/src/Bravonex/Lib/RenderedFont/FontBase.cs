@@ -8,6 +8,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using Bravonex.Helper;
 
 namespace Bravonex.Lib.RenderedFont {
 	public abstract class FontBase {
@@ -136,7 +137,7 @@ namespace Bravonex.Lib.RenderedFont {
 
 			UpdateTexture ();
 
-			FontBuiltCallback (SubTexture);
+			FontBuiltCallback.Call (SubTexture);
 		}
 	}
 }
