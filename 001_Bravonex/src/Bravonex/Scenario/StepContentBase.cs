@@ -56,13 +56,12 @@ namespace Bravonex.Scenario
 
 		public bool BackwardWrapper()
 		{
-			// Backward before any forward, or twice in a row, drops the count below zero and
-			// throws.
-			forwardCount--;
-			if ( forwardCount<0 )
+			// Backward before any forward, or twice in a row, throws and leaves the count at zero.
+			if ( forwardCount<=0 )
 			{
 				throw new Exception();
 			}
+			forwardCount--;
 			return Backward();
 		}
 
