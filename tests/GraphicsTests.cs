@@ -164,7 +164,7 @@ namespace Tests
             using (var game = new Game(server: false))
             {
                 var novel = Play(game, "<patcheryt key='frame' sizex='960' sizey='200' offset='16'><picture src='window.png'/></patcheryt>",
-                    "<window style='plain'/><word id='1' charset='border'>Hello there.</word><word id='2' charset='shadow'>Again.</word><window close='true' duration='100'/><wait duration='100'/>",
+                    "<window style='plain'/><word id='1' charset='border'>Hello there.<span charset='shadow'><replace key='nobody'/></span></word><word id='2' charset='shadow'>Again.</word><window close='true' duration='100'/><wait duration='100'/>",
                     "<define type='style'><text key='default' color='#ffffffff' effect_color='#ff000000'/><charset key='default' font='Fonts/Novel' size='20'/>"
                     + "<charset key='border' font='Fonts/Novel' size='20' effect='border' width='2'/><charset key='shadow' font='Fonts/Novel' size='20' effect='shadow' radius='3' shadowx='2' shadowy='2'/>"
                     + "<window key='plain' x='640' y='560' image='frame'><message x='-400' y='0' width='800' height='150' line_height='30'/><speaker x='-400' y='-40' align='left'/></window></define>");
@@ -293,12 +293,14 @@ namespace Tests
                 var ended = false;
                 var counter = new UpdateCounter { Duration = 0.1f, CallUpdate = seen.Add, CallBack = () => ended = true };
                 var phases = new System.Collections.Generic.List<float>();
-                var cyclic = new CyclicCounter { Duration = 1, Frequency = 3, CallUpdate = phases.Add };
+                var fronts = 0;
+                var cyclic = new CyclicCounter { Duration = 1, Frequency = 3, CallUpdate = phases.Add, CallFront = () => fronts++ };
                 for (int i = 0; i < 40; i++) { game.Frames(1); if (!counter.HasEnded) counter.Update(); if (!cyclic.HasEnded) cyclic.Update(); }
                 Assert.True(ended);
                 Assert.Equal(seen.OrderBy(t => t), seen);
                 Assert.Equal(1f, seen.Last());
                 Assert.Equal(3, phases.Count(t => t == 1)); // each of the three cycles ends at 1
+                Assert.Equal(1, fronts);
             }
         }
 
@@ -345,6 +347,7 @@ namespace Tests
             Assert.InRange(raw[0], 220, 240);
             Assert.Equal(255, raw[3]);
             Assert.Throws<WebPDecodeException>(() => new WebPDecoder(new byte[64]));
+            Assert.Throws<WebPDecodeException>(() => new WebPDecoder(bytes).Merge(bytes, 10, 0)); // a tile past the canvas's right edge
         }
     }
 }

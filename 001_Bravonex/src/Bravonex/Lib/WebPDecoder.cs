@@ -167,7 +167,9 @@ public class WebPDecoder {
 	public static byte[] WebPDecodeRGBAInto(byte[] data, int width, int height) {
 		// Four bytes per pixel: 256x128 gives 131072 bytes with a row stride of 1024.
 		byte[] output = new byte[width * height * 4];
-		WebPDecodeRGBAInto (data, (uint)data.Length, output, (uint)output.Length, width*4);
+		if (WebPDecodeRGBAInto (data, (uint)data.Length, output, (uint)output.Length, width*4) == IntPtr.Zero) {
+			throw new WebPDecodeException ("Decode error.");
+		}
 		return output;
 	}
 
@@ -192,6 +194,9 @@ public class WebPDecoder {
 		// the tile's row is counted back from the end. With a canvas 512 tall, a tile 256 tall and
 		// offsety 0, this gives row 256, filling rows 256 to 511.
 		offsety = features.height - features2.height - offsety; // Y倒り対策(とりあえずケツにもっていく)
+		if (offsetx < 0 || offsety < 0 || offsetx + features2.width > features.width || offsety + features2.height > features.height) {
+			throw new WebPDecodeException ("Tile outside the canvas.");
+		}
 
 		// Pinning keeps the garbage collector from moving the canvas while the native decoder
 		// writes through the raw pointer.
@@ -218,10 +223,10 @@ public class WebPDecoder {
 				features.width * ColorBytes);
 		}
 
+		handle.Free ();
 		if (result == IntPtr.Zero) {
 			throw new WebPDecodeException ("Decode error.");
 		}
-		handle.Free ();
 	}
 
 	public Texture2D Convert() {

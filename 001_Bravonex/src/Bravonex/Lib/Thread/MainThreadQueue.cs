@@ -99,10 +99,13 @@ namespace Bravonex.Lib.Thread {
 		private void RunSubThread (Action worker) {
 			subThreadIsLocked = true;
 			subThread.Add (() => {
-				(worker).Call ();
-				AddToMainThread (Priority.high, ()=>{
-					UnlockSubThread ();
-				});
+				try {
+					(worker).Call ();
+				} finally {
+					AddToMainThread (Priority.high, ()=>{
+						UnlockSubThread ();
+					});
+				}
 			});
 		}
 
@@ -132,7 +135,9 @@ namespace Bravonex.Lib.Thread {
 		public void Update() {
 			// BravonexThreadTrigger starts these coroutines before it calls Update, so clearing
 			// here drops only entries that were already handed off.
+			this.mutex.WaitOne ();
 			coroutines.Clear ();
+			this.mutex.ReleaseMutex ();
 			RunMainQueue ();
 		}
 
