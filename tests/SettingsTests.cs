@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using NovelData;
 using ralviRen;
@@ -128,6 +129,18 @@ namespace Tests
                     Assert.Equal("ジュエルを30個獲得しました！", LULocalization.Get("jewel_gain", "30"));
                 }
                 finally { Application.systemLanguage = SystemLanguage.English; }
+            }
+        }
+
+        [Fact]
+        public void FirstRunDefaultsReadAlikeWhereTheDecimalSeparatorIsAComma()
+        {
+            using (new Game(server: false))
+            {
+                var culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                try { Assert.Equal(0.5f, ConfigCenter.Instance.GetFloatField(ConfigCenter.BGMVolume)); }
+                finally { CultureInfo.CurrentCulture = culture; }
             }
         }
 

@@ -12,6 +12,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace NovelData
@@ -291,7 +292,7 @@ namespace NovelData
 			// NullReferenceException, a repeated key within one kind throws from ToDictionary, and
 			// other kinds are skipped.
 			IEnumerable<XElement> entries = XDocument.Parse( Resources.Load<TextAsset>( DefaultXMLResourcePath ).text ).Descendants( "config" );
-			floatValueDict = entries.Where( element => element.Attribute( "kind" ).Value == "float" ).ToDictionary( element => element.Attribute( "key" ).Value, element => ( float? )float.Parse( element.Value ) );
+			floatValueDict = entries.Where( element => element.Attribute( "kind" ).Value == "float" ).ToDictionary( element => element.Attribute( "key" ).Value, element => ( float? )float.Parse( element.Value, CultureInfo.InvariantCulture ) );
 			boolValueDict = entries.Where( element => element.Attribute( "kind" ).Value == "bool" ).ToDictionary( element => element.Attribute( "key" ).Value, element => ( bool? )bool.Parse( element.Value ) );
 			// Language is added afterwards, so a string entry keyed Language in the XML makes that
 			// Add throw ArgumentException.
