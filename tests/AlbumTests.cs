@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using NovelData;
 using ralviRen;
@@ -33,6 +34,24 @@ namespace Tests
                     && sprites.Cast<Transform>().ElementAt(2).GetComponent<RectTransform>().anchoredPosition == new Vector2(0, -80)));
                 Assert.Equal(new[] { "TouchBlockScreen(Clone)", "FitImage(Clone)", "Image(Clone)", "Copyright(Clone)" }, sprites.Cast<Transform>().Select(t => t.name));
                 Assert.Empty(Engine.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void OpeningTimesReadAlikeWhereTheDecimalSeparatorIsAComma()
+        {
+            using (var game = new Game(server: false))
+            {
+                var culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    var sprites = Opening(game).transform.Find("Sprites");
+                    // The first skippable cluster waits 1.5 s, then the next one fades the image in.
+                    game.Frames(90);
+                    Assert.NotNull(sprites.Cast<Transform>().ElementAt(2).GetComponent<TweenAlpha>());
+                }
+                finally { CultureInfo.CurrentCulture = culture; }
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using UnityEngine;
 
@@ -65,8 +66,8 @@ public class OpeningAnimation : MonoBehaviour
     }
 
     /// <summary>
-    /// Only a "skippable" cluster can be skipped. It reruns in skip mode, advanced one step by a
-    /// single MoveNext, and the next cluster starts on the following frame.
+    /// Only a "skippable" cluster can be skipped. It reruns in skip mode to its end at once, and
+    /// the next cluster starts on the following frame.
     /// </summary>
     public void ClickSkip()
     {
@@ -74,7 +75,8 @@ public class OpeningAnimation : MonoBehaviour
         if (currentClusterType == "skippable")
         {
             StopCoroutine(currentCoroutine);
-            ClusterProcess(currentCluster, true).MoveNext();
+            var skip = ClusterProcess(currentCluster, true);
+            while (skip.MoveNext()) { }
             currentCoroutine = null;
         }
     }
@@ -185,6 +187,10 @@ public class OpeningAnimation : MonoBehaviour
 
             if (item is XElement && (item as XElement).Attribute("type") != null)
             {
+                // Skip mode reruns the cluster from its start, so it makes no object again that the
+                // normal run has made.
+                if (isSkipMode && currentNode != null && !item.IsAfter(currentNode)) continue;
+
                 string nodeType = (item as XElement).Attribute("type").Value;
 
                 switch (nodeType)
@@ -230,14 +236,14 @@ public class OpeningAnimation : MonoBehaviour
 
             #endregion
 
-            if (waitTime > 0)
+            if (cluster == currentCluster) currentNode = item as XElement;
+
+            if (waitTime > 0 && !isSkipMode)
             {
                 float time = 0;
 
                 while (time < waitTime)
                 {
-                    // In skip mode on a skippable cluster the timer stays stopped; the loop is
-                    // left only because skip mode runs just one step.
                     if (currentClusterType != "skippable" || !isSkipMode)
                     {
                         time += Time.deltaTime;
@@ -257,14 +263,14 @@ public class OpeningAnimation : MonoBehaviour
     }
 
     /// <summary>
-    /// Missing attribute gives the default. A present but non-numeric value throws, using the
-    /// current culture's number format.
+    /// Missing attribute gives the default. A present but non-numeric value throws; numbers are
+    /// read with a dot as the decimal separator, whatever the device's locale.
     /// </summary>
     private float ParseFloatAttribute(XElement node, string tag, float defaultValue)
     {
         if (node.Attribute(tag) != null)
         {
-            return float.Parse(node.Attribute(tag).Value);
+            return float.Parse(node.Attribute(tag).Value, CultureInfo.InvariantCulture);
         }
 
         return defaultValue;
@@ -377,7 +383,7 @@ public class OpeningAnimation : MonoBehaviour
     /// </summary>
     private void Action(XElement element, GameObject targetObject, bool isSkipMode = false)
     {
-        float duration =  float.Parse(element.Attribute("duration").Value);
+        float duration =  float.Parse(element.Attribute("duration").Value, CultureInfo.InvariantCulture);
 
         AnimationCurve curve = null;
 
@@ -393,10 +399,10 @@ public class OpeningAnimation : MonoBehaviour
         switch (element.Attribute("name").Value)
         {
             case "alpha":
-                float to = float.Parse(element.Attribute("to").Value);
+                float to = float.Parse(element.Attribute("to").Value, CultureInfo.InvariantCulture);
                 if (!isSkipMode)
                 {
-                    TweenAlpha.Begin(targetObject, duration, to);
+                    TweenAlpha.Begin(targetObject, duration, to).curve = curve;
                 }
                 else
                 {
@@ -425,27 +431,39 @@ public class OpeningAnimation : MonoBehaviour
                 break;
 
             case "position":
-                Vector2 vec = new Vector3(float.Parse(element.Attribute("tox").Value), float.Parse(element.Attribute("toy").Value));
+                Vector2 vec = new Vector3(float.Parse(element.Attribute("tox").Value, CultureInfo.InvariantCulture), float.Parse(element.Attribute("toy").Value, CultureInfo.InvariantCulture));
 
                 if (!isSkipMode)
                 {
-                    TweenPosition.Begin(targetObject, duration, vec);
+                    TweenPosition.Begin(targetObject, duration, vec).curve = curve;
                 }
                 else
                 {
+                    var play = targetObject.GetComponent<TweenPosition>();
+
+                    if (play != null)
+                    {
+                        play.enabled = false;
+                    }
                     targetObject.GetComponent<RectTransform>().anchoredPosition = vec;
                 }
                 break;
 
             case "scale":
-                Vector3 endScale = new Vector3(float.Parse(element.Attribute("tox").Value), float.Parse(element.Attribute("toy").Value), 1);
+                Vector3 endScale = new Vector3(float.Parse(element.Attribute("tox").Value, CultureInfo.InvariantCulture), float.Parse(element.Attribute("toy").Value, CultureInfo.InvariantCulture), 1);
 
                 if (!isSkipMode)
                 {
-                    TweenScale.Begin(targetObject, duration, endScale);
+                    TweenScale.Begin(targetObject, duration, endScale).curve = curve;
                 }
                 else
                 {
+                    var play = targetObject.GetComponent<TweenScale>();
+
+                    if (play != null)
+                    {
+                        play.enabled = false;
+                    }
                     targetObject.transform.localScale = endScale;
                 }
 
