@@ -103,6 +103,7 @@ namespace Tests
                 Assert.Equal(new[] { "320x480", "64x36" }, frames);
 
                 var wide = novel.ObjectSet.FindLayer("wide");
+                Assert.Throws<Exception>(() => novel.ObjectSet.AddLayer("wide view", false));
                 Assert.Equal(2, wide.AllImages().Count());
                 Assert.Same(wide.Texture, ((Component)novel.ObjectSet.MainLayer().FindSprite("e")).GetComponent<Renderer>().material.mainTexture);
                 Assert.Empty(Engine.Exceptions);

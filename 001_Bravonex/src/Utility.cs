@@ -62,7 +62,7 @@ public static class Utility {
 	float diameter = Mathf.Max(-r.xMin, r.xMax);
 	float radius = Mathf.Max(-r.yMin, r.yMax);
 	return new Rect(
-	    r.center.x - diameter, r.center.y - radius,
+	    -diameter, -radius,
 	    diameter * 2.0f, radius * 2.0f);
     }
 
@@ -183,8 +183,8 @@ public static class Utility {
     }
 
     public static bool IsStrictString (string str) {
-	// The pattern has no anchors and allows zero matches, so every string matches.
-	return Regex.IsMatch (str, "[0-9a-zA-Z_]*");
+	// Only letters, digits and underscores, from the first character to the last.
+	return Regex.IsMatch (str, "^[0-9a-zA-Z_]*$");
     }
 
     public static Vector2 ScreenFitSize(Vector2 size, out float ratio) {
