@@ -315,6 +315,19 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void APauseAndResumeWhileTheStoryLoadsThrowNothing()
+        {
+            using (var game = new Game(server: false))
+            {
+                game.Load("Novel");
+                Engine.Pause(true);
+                Engine.Pause(false);
+                Assert.True(Engine.StepUntil(() => MultiLanguageNovelController.Instance.Novel != null, 300, 1 / 30f, 33));
+                Assert.Empty(Engine.Exceptions);
+            }
+        }
+
         const string Morning = "Narrator\r\nGood morning, . Today the new term begins.", WhichWay = "Narrator\r\nWhich way do you walk to school?";
 
         [Fact]

@@ -32,6 +32,8 @@ public class AutoSaveController : MonoBehaviour
 
 	private void OnApplicationPause(bool pauseState)
 	{
+		// Before Start has found the novel there is nothing to save, and Start starts the timer.
+		if (NovelController.Instance.Novel == null) return;
 		if (pauseState)
 		{
 			SaveManager.Instance.AutoSave(NovelController.Instance.Novel.Save());
