@@ -34,6 +34,9 @@ namespace Tests
                 Input.Tap(Vector2.zero);
                 Assert.True(game.Until(() => novel.WordId == 2));
                 Assert.Equal(2, novel.WordId);
+                Input.PressKey(KeyCode.F2);
+                game.Frames(2);
+                Assert.Empty(Engine.Exceptions);
 
                 Input.PressKey(KeyCode.F1);
                 game.Frames(2);

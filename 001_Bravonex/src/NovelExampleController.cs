@@ -155,7 +155,7 @@ public class NovelExampleController : MonoBehaviour {
 		};
 		
 		
-		if (loadFromFile) {
+		if (loadFromFile && FileUtils.Exists(Application.persistentDataPath + "/test.dat")) {
 			var bytes = FileUtils.ReadAllBytes(Application.persistentDataPath + "/test.dat");
 			NovelManager.Load(remoteRoot, indexPath, variables, bytes, func);
 		}
@@ -217,7 +217,7 @@ public class NovelExampleController : MonoBehaviour {
 			FileUtils.WriteAllBytes(Application.persistentDataPath + "/test.dat", bytes);
 			Debug.Log("saved");
 		}
-		if (Input.GetKeyDown(KeyCode.F2)) {
+		if (Input.GetKeyDown(KeyCode.F2) && FileUtils.Exists(Application.persistentDataPath + "/test.dat")) {
 			var bytes = FileUtils.ReadAllBytes(Application.persistentDataPath + "/test.dat");
 			novel.Load(bytes, () => Debug.Log("loaded"));
 		}
