@@ -119,6 +119,8 @@ public class TaltalioRouletteController : MonoBehaviour
     {
         NovelSoundEffect.Instance.Stop();
         isRoulettePlaying = false;
+        isStopping = false;
+        rouletteVerocity = 0.04;
         while(previousPosition < 0) { previousPosition += rouletteItems.Length; }
         var gainingJewel = rouletteItems[previousPosition].jewel;
         var touchBlock = ralviRenTouchBlockScreen.Create(ralviRenRoot.Root, Color.clear);
@@ -133,6 +135,7 @@ public class TaltalioRouletteController : MonoBehaviour
             e =>
             {
                 Destroy(touchBlock);
+                StartCoroutine(StartButtonUpdate());
                 new ralviRenDialogBuilder().SetTitle("Error").SetBody(e).
                     AddCancelButton("OK").Build();
             });
