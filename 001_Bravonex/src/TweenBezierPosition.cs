@@ -104,8 +104,9 @@ public class TweenBezierPosition : TweenPosition
         Distance = distances[n];
         for (int i = 0; i < n + 1; i++)
         {
-            // After this, distances runs from 0 to 1 and can be compared directly with rate.
-            distances[i] /= Distance;
+            // After this, distances runs from 0 to 1 and can be compared directly with rate; a
+            // curve of no length gets even steps.
+            distances[i] = Distance > 0 ? distances[i] / Distance : (float)i / n;
         }
     }
 
