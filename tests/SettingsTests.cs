@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using NovelData;
 using ralviRen;
@@ -139,6 +140,18 @@ namespace Tests
                 Application.systemLanguage = SystemLanguage.ChineseTraditional;
                 try { Assert.Equal("zh-TW", LULocalization.GetLanguage()); }
                 finally { Application.systemLanguage = SystemLanguage.English; }
+            }
+        }
+
+        [Fact]
+        public void FirstRunDefaultsReadAlikeWhereTheDecimalSeparatorIsAComma()
+        {
+            using (new Game(server: false))
+            {
+                var culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                try { Assert.Equal(0.5f, ConfigCenter.Instance.GetFloatField(ConfigCenter.BGMVolume)); }
+                finally { CultureInfo.CurrentCulture = culture; }
             }
         }
 
