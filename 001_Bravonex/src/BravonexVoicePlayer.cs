@@ -79,11 +79,14 @@ public class BravonexVoicePlayer : BravonexBehaviour, Prefabable {
 
   private void StopVoice() {
     GetComponent<AudioSource>().Stop();
-    // The finish callback is not cleared here, so Update may call it again once playback has
-    // stopped.
+    // The finish callback is cleared before it is called and Update is off until the next clip
+    // plays, so the finish is reported once.
     instance = null;
-    if (onFinishCallback != null) {
-      onFinishCallback.Call();
+    enabled = false;
+    var callback = onFinishCallback;
+    onFinishCallback = null;
+    if (callback != null) {
+      callback.Call();
     }
   }
 
