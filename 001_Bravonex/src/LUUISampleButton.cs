@@ -15,7 +15,7 @@ public class LUUISampleButton : MonoBehaviour {
 	void Awake() {
 		var support = new ralviRenDialogAnimationSupport ();
 		support.DialogAppearAction = (obj, enableAct) => {
-			obj.GetComponent<Animator>().SetTrigger("Visible");
+			obj.GetComponent<Animator>().SetBool("Visible", true);
 			obj.StartCoroutine(DelayedActionWithCondition(() => obj.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Invisible"), () => enableAct()));
 		};
 

@@ -34,11 +34,11 @@ public class ralviRenRoot : MonoBehaviour {
         root = gameObject;
 
         var support = new ralviRenDialogAnimationSupport ();
-        // Appear fires the Visible trigger, then polls each frame while the Animator is still in
+        // Appear sets the Visible bool, then polls each frame while the Animator is still in
         // Invisible; enableAct runs once it has left, letting the caller lift its temporary touch
         // block.
         support.DialogAppearAction = (obj, enableAct) => {
-            obj.GetComponent<Animator>().SetTrigger("Visible");
+            obj.GetComponent<Animator>().SetBool("Visible", true);
             obj.StartCoroutine(DelayedActionWithCondition(() => obj.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Invisible"), () => enableAct()));
         };
 
