@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-public class ScrollHandlePress : MonoBehaviour, IPointerDownHandler, IDropHandler {
+public class ScrollHandlePress : MonoBehaviour, IPointerDownHandler, IPointerUpHandler {
 
     [SerializeField]
     private Sprite normal;
@@ -14,7 +14,7 @@ public class ScrollHandlePress : MonoBehaviour, IPointerDownHandler, IDropHandle
         GetComponent<Image>().sprite = pressed;
     }
 
-    public void OnDrop(PointerEventData eventData)
+    public void OnPointerUp(PointerEventData eventData)
     {
         GetComponent<Image>().sprite = normal;
     }
