@@ -88,6 +88,7 @@ namespace Tests
                 var infos = Object.FindObjectsOfType<TaltalioCharacterInfo>();
                 Assert.Equal(new[] { "カイン", "ユイエ", "トモユキ" }, infos.Select(i => i.transform.Find("Name").GetComponent<Text>().text));
                 Assert.Equal(new[] { "cain", "yuie", "tomoyuki" }, infos.Select(i => i.transform.Find("Picture").GetComponent<Image>().sprite.name));
+                Assert.Equal(3 * (110f + 10f), game.Find("CharacterInfoPanel(Clone)/Content").GetComponent<RectTransform>().sizeDelta.y);
 
                 game.Click("CreditTab");
                 game.Frames(2);

@@ -46,6 +46,7 @@ public class TaltalioCharacterInfoPanel : MonoBehaviour {
 	IEnumerator Start()
 	{
 		RectTransform rectTransform = GetComponent<RectTransform>();
+		Vector2 startSize = rectTransform.sizeDelta;
 		
 		var characterInfoChildList = XDocument.Parse(characterInfoXML.text).Descendants("character");
 		foreach(var element in characterInfoChildList)
@@ -64,8 +65,9 @@ public class TaltalioCharacterInfoPanel : MonoBehaviour {
 			
 			reservedInfoPanels.Add(characterInfoPanel);
 			
-			// This loop re-adds the height of every listed panel on each pass, so the container
-			// grows faster than the panel count.
+			// The container starts again from its first size and takes the height of every listed
+			// panel plus space.
+			rectTransform.sizeDelta = startSize;
 			foreach(var panel in reservedInfoPanels)
 			{
 				rectTransform.sizeDelta += Vector2.up * (panel.GetComponent<RectTransform>().sizeDelta.y + space);
