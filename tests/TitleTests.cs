@@ -27,8 +27,11 @@ namespace Tests
             {
                 if (!Engine.SceneNames.Contains("Album")) Engine.RegisterScene("Album", () => { });
                 game.Load("Title");
-                Assert.NotNull(Object.FindObjectsOfType<ralviRenScreenFading>().FirstOrDefault());
+                var fading = Object.FindObjectsOfType<ralviRenScreenFading>().FirstOrDefault();
+                Pointer.Click(fading.gameObject);
+                Pointer.Click(fading.gameObject);
                 Assert.True(game.Until(() => game.Find("NameInputPanel(Clone)/NameInput/Text") != null));
+                Assert.Single(Object.FindObjectsOfType<RectTransform>(), t => t.name == "NameInputPanel(Clone)");
                 Assert.Equal(LULocalization.Get("default_name"), game.Find("NameInput/Text").GetComponent<Text>().text);
                 Assert.True(ScreenText.Type("NameInput", "Taro"));
                 game.Frames(1);

@@ -97,9 +97,13 @@ namespace ralviRen
                 GetComponent<UnityEngine.UI.Image>().color = c;
             }
 
-            if (onFadingFinish != null)
+            // The callback is cleared before it runs, so a tap and the timer's end, or a second
+            // tap, finish the fade once.
+            var onFinish = onFadingFinish;
+            onFadingFinish = null;
+            if (onFinish != null)
             {
-                onFadingFinish();
+                onFinish();
             }
         }
     }
