@@ -98,8 +98,11 @@ public abstract class ScrollItemFeeder<T> : MonoBehaviour
         if (string.IsNullOrEmpty(key) || value == null) return;
         
         var image = target.GetComponentsInChildren<Image>(key).FirstOrDefault();
-        // The sprite covers the whole texture with a centered pivot.
-        image.sprite = Sprite.Create(value, new Rect(0,0,value.width,value.height), new Vector2(0.5f, 0.5f));
+        if (image)
+        {
+            // The sprite covers the whole texture with a centered pivot.
+            image.sprite = Sprite.Create(value, new Rect(0,0,value.width,value.height), new Vector2(0.5f, 0.5f));
+        }
     }
 
     protected void SetString(GameObject target, string key, string value)
