@@ -136,9 +136,10 @@ public class BravonexScreenImage : BravonexImage, IImageController, Prefabable
 		counter.CallBack = () =>
 		{
 			screen.TransitionTime = 0;
+			screen.MainLayer.RemoveRenderTexture();
 			screen.MainLayer.DestorySelf();
-			// The old main layer is destroyed and the new layer becomes the main layer, with time
-			// reset to 0.
+			// The old main layer is destroyed with its render texture and the new layer becomes the
+			// main layer, with time reset to 0.
 			screen.Swap( layer );
 		};
 
