@@ -95,7 +95,7 @@ public class BravonexRenderCamera : BravonexBehaviour, Prefabable, IRenderTextur
             cameraSize = value;
 
             Camera camera = GetComponent<Camera>();
-            camera.rect = new Rect(0, 0, Screen.width, Screen.height);
+            camera.rect = new Rect(0, 0, 1, 1);
             // Orthographic size is half the view height in world units; e.g. 720 pixels high gives
             // 360 / PixelsToUnits.
             camera.orthographicSize = cameraSize.y / (Utility.PixelsToUnits * 2f);
