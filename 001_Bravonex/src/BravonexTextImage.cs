@@ -44,6 +44,10 @@ public class BravonexTextImage : BravonexBehaviour, ITextString, Prefabable
 	}
 	
 	public IEnumerable<ActionBehaviour> Show() {
+		// After ShowImmediate the images exist already; their counters are handed out again.
+		if (counters != null) {
+			return counters.Cast<ActionBehaviour>();
+		}
 		Vector2 sum = Vector2.zero;
 		// Images are laid out left to right, each centred in its own width and hung below the top
 		// edge by half its height.
