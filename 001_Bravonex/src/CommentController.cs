@@ -69,6 +69,10 @@ public class CommentController : MonoBehaviour, IConfigObserver {
 
   void OnDestroy() {
     ConfigCenter.Instance.RemoveObserver(this);
+    if (novelController != null && novelController.Novel != null) {
+      novelController.Novel.OnWordStart -= OnWordStart;
+      novelController.Novel.OnScenarioStart -= OnScenarioStart;
+    }
   }
 
   public Comment[] CurrentCommentArray {
