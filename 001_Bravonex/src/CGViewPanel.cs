@@ -48,11 +48,12 @@ public class CGViewPanel : MonoBehaviour {
         Debug.Log(availableDifference[currentIndexInList].Tag);
         var assetInstance = asset.Create();
         releasingList.Add(assetInstance);
+        var index = availableDifference[currentIndexInList].Index;
         assetInstance.AddLoadCallback(delegate(Sprite sprite) {
             //スプライトをセット・インデックスを表示
             if (indexText != null) {
                 // Index is zero-based, so the third variant of five reads "3/5".
-                indexText.text = (availableDifference[currentIndexInList].Index + 1).ToString() + "\r\n/" + DifferenceNumber.ToString();
+                indexText.text = (index + 1).ToString() + "\r\n/" + DifferenceNumber.ToString();
             }
             //アスペクト比が0.75にほぼ等しいならば
             bool assert = Mathf.Abs(sprite.rect.height / sprite.rect.width - ordinaryRate) < 0.005f;
