@@ -15,7 +15,7 @@ public class TweenScale : TweenBase
 	{
 		var tween = tweenObject.AddComponent<TweenScale>();
 		tween.duration = duration ;
-		tween.from = tweenObject.GetComponent<RectTransform>().localScale;
+		tween.from = tweenObject.transform.localScale;
 		tween.to = to ;
 		return tween ;
 	}
