@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using NovelData;
 using ralviRen;
@@ -41,17 +40,12 @@ namespace Tests
         public void OpeningTimesReadAlikeWhereTheDecimalSeparatorIsAComma()
         {
             using (var game = new Game(server: false))
+            using (Game.CommaDecimals())
             {
-                var culture = CultureInfo.CurrentCulture;
-                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-                try
-                {
-                    var sprites = Opening(game).transform.Find("Sprites");
-                    // The first skippable cluster waits 1.5 s, then the next one fades the image in.
-                    game.Frames(90);
-                    Assert.NotNull(sprites.Cast<Transform>().ElementAt(2).GetComponent<TweenAlpha>());
-                }
-                finally { CultureInfo.CurrentCulture = culture; }
+                var sprites = Opening(game).transform.Find("Sprites");
+                // The first skippable cluster waits 1.5 s, then the next one fades the image in.
+                game.Frames(90);
+                Assert.NotNull(sprites.Cast<Transform>().ElementAt(2).GetComponent<TweenAlpha>());
             }
         }
 

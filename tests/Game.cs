@@ -105,6 +105,21 @@ namespace Tests
             Assert.True(game.Until(() => registered));
         }
 
+        /// <summary>A device whose locale writes a comma for the decimal point, until disposed.</summary>
+        public static IDisposable CommaDecimals()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            return new Undo(() => System.Globalization.CultureInfo.CurrentCulture = culture);
+        }
+
+        sealed class Undo : IDisposable
+        {
+            readonly Action undo;
+            public Undo(Action undo) { this.undo = undo; }
+            public void Dispose() { undo(); }
+        }
+
         public void Dispose()
         {
             Engine.Reset();

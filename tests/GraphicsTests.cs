@@ -272,9 +272,7 @@ namespace Tests
         public void ActionsRecordTheirEasedEndAndCountersRunOverTheirDuration()
         {
             // A comma-decimal locale reads "0.5" as 0.5 too.
-            var culture = System.Globalization.CultureInfo.CurrentCulture;
-            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-            try
+            using (Game.CommaDecimals())
             {
                 Assert.Equal(new Vector2(1, -0.5f), Forward("<move x='100' y='50'/>").Position(ActionVariables.DefaultName));
                 Assert.Null(Forward("<move x='100' easing_type='upward_convex'/>").Position(ActionVariables.DefaultName));
@@ -282,7 +280,6 @@ namespace Tests
                 Assert.Equal(0.5f, Forward("<blend alpha='0.5'/>").Blend(ActionVariables.DefaultName).Value.a);
                 Assert.ThrowsAny<Exception>(() => Forward("<move easing_type='bounce'/>"));
             }
-            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
             var ease = EasingBuilder.Parabolic(2, 0);
             Assert.Equal(0f, ease(0));
             Assert.Equal(1f, ease(1), 4);

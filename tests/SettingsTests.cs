@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using NovelData;
 using ralviRen;
@@ -147,11 +146,9 @@ namespace Tests
         public void FirstRunDefaultsReadAlikeWhereTheDecimalSeparatorIsAComma()
         {
             using (new Game(server: false))
+            using (Game.CommaDecimals())
             {
-                var culture = CultureInfo.CurrentCulture;
-                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-                try { Assert.Equal(0.5f, ConfigCenter.Instance.GetFloatField(ConfigCenter.BGMVolume)); }
-                finally { CultureInfo.CurrentCulture = culture; }
+                Assert.Equal(0.5f, ConfigCenter.Instance.GetFloatField(ConfigCenter.BGMVolume));
             }
         }
 

@@ -43,37 +43,32 @@ namespace Tests
         public void BgmLoopsAndSoundsPlayOnceAtTheVolumesSet()
         {
             // A comma-decimal locale reads the script's "0.8" as 0.8 too.
-            var culture = System.Globalization.CultureInfo.CurrentCulture;
-            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-            try
+            using (var game = new Game(server: false))
+            using (Game.CommaDecimals())
             {
-                using (var game = new Game(server: false))
-                {
-                    var novel = Example(game);
-                    var bgm = Source(novel, "__bgm__");
-                    Assert.True(game.Until(() => bgm.isPlaying));
-                    Assert.Equal(4f, bgm.clip.length, 3);
-                    Assert.Equal(0.8f, bgm.volume, 3);
-                    Assert.Equal("sound/theme.wav", novel.State.Sounds.Single().Src);
-                    novel.BGMVolume = 0.5f;
-                    novel.SEVolume = 0.25f;
-                    novel.VoiceVolume = 0.5f;
-                    Assert.Equal(0.4f, bgm.volume, 3);
-                    Assert.Equal(0.5f, novel.VoicePlayer.GetComponent<AudioSource>().volume, 3);
+                var novel = Example(game);
+                var bgm = Source(novel, "__bgm__");
+                Assert.True(game.Until(() => bgm.isPlaying));
+                Assert.Equal(4f, bgm.clip.length, 3);
+                Assert.Equal(0.8f, bgm.volume, 3);
+                Assert.Equal("sound/theme.wav", novel.State.Sounds.Single().Src);
+                novel.BGMVolume = 0.5f;
+                novel.SEVolume = 0.25f;
+                novel.VoiceVolume = 0.5f;
+                Assert.Equal(0.4f, bgm.volume, 3);
+                Assert.Equal(0.5f, novel.VoicePlayer.GetComponent<AudioSource>().volume, 3);
 
-                    novel.Next();
-                    game.Frames(3);
-                    var chime = Source(novel, "chime");
-                    Assert.True(game.Until(() => chime.isPlaying));
-                    Assert.Equal(0.25f, chime.volume, 3);
-                    Assert.Single(novel.State.Sounds);
-                    game.Frames(20);
-                    Assert.Null(Source(novel, "chime"));
-                    game.Frames(150);
-                    Assert.Contains(novel.SoundPlayer.FindSound("__bgm__").GetComponentsInChildren<AudioSource>(), s => s.isPlaying);
-                }
+                novel.Next();
+                game.Frames(3);
+                var chime = Source(novel, "chime");
+                Assert.True(game.Until(() => chime.isPlaying));
+                Assert.Equal(0.25f, chime.volume, 3);
+                Assert.Single(novel.State.Sounds);
+                game.Frames(20);
+                Assert.Null(Source(novel, "chime"));
+                game.Frames(150);
+                Assert.Contains(novel.SoundPlayer.FindSound("__bgm__").GetComponentsInChildren<AudioSource>(), s => s.isPlaying);
             }
-            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]
