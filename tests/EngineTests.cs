@@ -169,7 +169,7 @@ namespace Tests
 
                 File.WriteAllText(Path.Combine(remote, "empty.xml"), "");
                 var failed = false;
-                BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(CreateText.New("file://" + remote, "empty.xml")).Download(true, null, () => failed = true);
+                BravonexAssetCache.Instance.CreateFactoryByStorategy(CreateText.New("file://" + remote, "empty.xml")).Download(true, null, () => failed = true);
                 Assert.True(game.Until(() => failed));
             }
         }
@@ -299,7 +299,7 @@ namespace Tests
         {
             using (var game = new Game(server: false))
             {
-                var cache = BravonexAssetHogeHoge.Instance;
+                var cache = BravonexAssetCache.Instance;
                 cache.Capacity = 1;
                 var old = new Sized("old", 600 << 10);
                 var recent = new Sized("recent", 600 << 10);

@@ -315,7 +315,7 @@ namespace Tests
                     + "<template key='m'><speaker>Guide</speaker><body/><br/></template></define>"));
                 Assert.Equal(new Color(1, 0, 0, 128 / 255f), table.FindTextStyle("t").Color);
                 Assert.Equal(Bravonex.Class.StyleTable.Separating.space, table.FindTextStyle("t").Separating);
-                Assert.IsType<Bravonex.Lib.RenderedFont.ShadowFontHoge>(table.FindCharStyle("c").Font);
+                Assert.IsType<Bravonex.Lib.RenderedFont.ShadowFont>(table.FindCharStyle("c").Font);
                 Assert.Equal(10f, table.FindTextPosition("p").Top);
                 Assert.Null(table.FindTextPosition("p").Bottom);
                 var w = table.FindWindowStyle("w");

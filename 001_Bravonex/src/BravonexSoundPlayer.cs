@@ -109,7 +109,7 @@ public class BravonexSoundPlayer : BravonexBehaviour, Bravonex.Prefabable
 			
 			if(sound == null)
 			{
-				var audio = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy<AudioClip>(Bravonex.Asset.CreateAudio.New(Manager.RemoteRoot, rec.Src));
+				var audio = BravonexAssetCache.Instance.CreateFactoryByStorategy<AudioClip>(Bravonex.Asset.CreateAudio.New(Manager.RemoteRoot, rec.Src));
 				
 				switch(rec.Type)
 				{

@@ -13,7 +13,7 @@ using static Bravonex.Class.StyleTable;
 [RequireComponent (typeof(TextMesh))]
 public class BravonexText : BravonexBehaviour, IGraphicController, ITextString, Bravonex.Prefabable {
 	TextMesh textMesh;
-	HogeFont font;
+	IRenderedFont font;
 	TextStyle style;
 	CharacterStyle charset;
 	Vector2 offset;
@@ -112,7 +112,7 @@ public class BravonexText : BravonexBehaviour, IGraphicController, ITextString, 
 			textMesh.fontSize = value.Font.FontSize;
 			textMesh.fontStyle = value.Font.FontStyle;
 			Material.mainTexture = value.Font.Font.material.mainTexture;
-			Material.SetTexture("_SubTex", (value.Font as HogeFont).SubTexture);
+			Material.SetTexture("_SubTex", (value.Font as IRenderedFont).SubTexture);
 			Material.SetVector("_EffectPosition", value.ShadowPosition.NormalToUnityScale(Manager.SaturatedScreenSize));
 			// The sub-texture may be rebuilt later; the handler refreshes it and is removed in
 			// OnDestroy.

@@ -58,7 +58,7 @@ public class BravonexVoicePlayer : BravonexBehaviour, Prefabable {
     }
     onFinishCallback = new Callback(onFinish);
     var storategy = Bravonex.Asset.CreateAudio.New(Manager.RemoteRoot, filePath);
-    var factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(storategy);
+    var factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(storategy);
     instance = factory.Create();
     instance.AddLoadCallback((clip) => {
       audio.clip = clip;

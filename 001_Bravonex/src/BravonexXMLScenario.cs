@@ -34,7 +34,7 @@ public class BravonexXMLScenario : MonoBehaviour {
       throw new Exception("Could not find index of scenario:" + id);
     }
     // The remote root comes from a NovelManager on the same GameObject.
-    var factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(Bravonex.Asset.CreateText.New(GetComponent<NovelManager>().RemoteRoot, path));
+    var factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(Bravonex.Asset.CreateText.New(GetComponent<NovelManager>().RemoteRoot, path));
     AssetInstance<string> instance = factory.Create();
     instance.AddLoadCallback((asset) => {
       // ParseScript must fill parsedScript for this id, or the load callback throws.

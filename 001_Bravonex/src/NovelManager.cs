@@ -575,15 +575,15 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager
     /// </summary>
     void Update()
     {
-        if(waitingForAsset == false && BravonexAssetHogeHoge.Instance.Waiting)
+        if(waitingForAsset == false && BravonexAssetCache.Instance.Waiting)
         {
             OnWaitAssetDownload.Call();
         }
-        else if(waitingForAsset && BravonexAssetHogeHoge.Instance.Waiting == false)
+        else if(waitingForAsset && BravonexAssetCache.Instance.Waiting == false)
         {
             OnResumeGame.Call();
         }
-        waitingForAsset = BravonexAssetHogeHoge.Instance.Waiting;
+        waitingForAsset = BravonexAssetCache.Instance.Waiting;
     }
     /// <summary>
     /// The skip component sits on the voice object and advances through Next.

@@ -68,7 +68,7 @@ public class ImageMessage : TextMessageBase<ImageTextItem>, ITextMessage
 public class Phrase : ITextItem
 {
 	private string text;
-	private HogeFont font;
+	private IRenderedFont font;
 	private float? width;
 	private CharAndInfo[] info;
 	
@@ -76,7 +76,7 @@ public class Phrase : ITextItem
 	/// The text is registered with the font at construction so its glyphs can be prepared before
 	/// rendering.
 	/// </summary>
-	public Phrase(string text, HogeFont font)
+	public Phrase(string text, IRenderedFont font)
 	{
 		this.text = text;
 		this.font = font;

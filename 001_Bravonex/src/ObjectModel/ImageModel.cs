@@ -38,7 +38,7 @@ public class AnimeSprite : BaseImage, ImageInterface
 		// The sprite set keeps the order of the child graphics, so its frames line up with
 		// durations by index.
 		var storategy = new SpriteSet(items.Select(spr => spr.Storategy));
-		factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy<Sprite[]>(storategy);
+		factory = BravonexAssetCache.Instance.CreateFactoryByStorategy<Sprite[]>(storategy);
 	}
 	
 	public IImageController Create(GameObject parent)

@@ -21,7 +21,7 @@ namespace ObjectModel
 			var merge = new MergedTexture(list.Select(m => m.MergeStorategy()));
 			// Position and crop apply to the merged result, not to each child.
 			this.storategy = new TextureToSprite(this.PixelPosition, this.Crop, Utility.PixelsToUnits, merge);
-			this.factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(this.storategy);
+			this.factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(this.storategy);
 		}
 
 		float? ISingleSprite.Duration

@@ -19,7 +19,7 @@ namespace ObjectModel
 		{
 			var texture = Bravonex.Asset.CreateTexture.New(remoteRoot, e.AttributeNNString("src"));
 			this.storategy = new TextureToSprite(this.PixelPosition, this.Crop, Utility.PixelsToUnits, texture);
-			this.factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy<UnityEngine.Sprite>(this.storategy);
+			this.factory = BravonexAssetCache.Instance.CreateFactoryByStorategy<UnityEngine.Sprite>(this.storategy);
 		}
 
 		float? ISingleSprite.Duration

@@ -20,7 +20,7 @@ namespace ObjectModel
 			var texture = Bravonex.Asset.CreateWebPTexture.New(remoteRoot, e.AttributeNNString("src"));
 			// The WebP texture becomes a sprite with the element's position and crop.
 			this.storategy = new TextureToSprite(this.PixelPosition, this.Crop, Utility.PixelsToUnits, texture);
-			this.factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy<UnityEngine.Sprite>(this.storategy);
+			this.factory = BravonexAssetCache.Instance.CreateFactoryByStorategy<UnityEngine.Sprite>(this.storategy);
 		}
 
 		float? ISingleSprite.Duration

@@ -69,17 +69,17 @@ namespace Bravonex.Class
                 }
             }
 
-            public HogeFont Font { get; internal set; }
-            internal HogeFont CreateFont()
+            public IRenderedFont Font { get; internal set; }
+            internal IRenderedFont CreateFont()
             {
                 var font = Resources.Load<Font>(FontName);
                 switch (Effect) {
                 case FontEffect.normal:
                     return new NormalFont(font, Size, Style);
                 case FontEffect.border:
-                    return new BorderFontHoge(font, Size, Style, BorderWidth);
+                    return new BorderFont(font, Size, Style, BorderWidth);
                 case FontEffect.shadow:
-                    return new ShadowFontHoge(font, Size, Style, ShadowRadius);
+                    return new ShadowFont(font, Size, Style, ShadowRadius);
                 default:
                     throw new Exception("Unknown font effect");
                 }

@@ -60,7 +60,7 @@ namespace Bravonex.Class
             this.table = table;
             Clear();
             this.remoteRoot = remoteRoot;
-            var factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy(CreateText.New(remoteRoot, _indexPath));
+            var factory = BravonexAssetCache.Instance.CreateFactoryByStorategy(CreateText.New(remoteRoot, _indexPath));
             var assetInstance = factory.Create();
             assetInstance.AddLoadCallback((asset) => {
                 // Keeps the asset instance reachable until its callback has run.

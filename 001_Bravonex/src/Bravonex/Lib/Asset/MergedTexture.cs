@@ -56,7 +56,7 @@ namespace Bravonex.Lib.Asset {
             }
 
             this.factories = storategies
-                .Select(s => BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy<IMergeMethod>(s))
+                .Select(s => BravonexAssetCache.Instance.CreateFactoryByStorategy<IMergeMethod>(s))
                 .ToArray();
 
             // The layer ids are joined in order, so the same layers in a different order form a

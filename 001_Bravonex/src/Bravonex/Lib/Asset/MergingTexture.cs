@@ -12,7 +12,7 @@ namespace Bravonex.Lib.Asset
 	{
 		public MergingTexture (IAssetStorategy<Texture2D> storategy, Vector2 coord)
 		{
-			textureFactory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy (storategy);
+			textureFactory = BravonexAssetCache.Instance.CreateFactoryByStorategy (storategy);
 			this.coord = coord;
 
 			// The position is truncated to ints in the id, so coordinates that differ only in

@@ -31,7 +31,7 @@ namespace Bravonex.Lib.Asset
 		/// </summary>
 		public SpriteBlending (IAssetStorategy<Sprite> baseSprite, IEnumerable<Blend> blends)
 		{
-			baseSpriteFactory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy (baseSprite);
+			baseSpriteFactory = BravonexAssetCache.Instance.CreateFactoryByStorategy (baseSprite);
 			var blendsAry = blends.ToArray ();
 
 			identifier = "SpriteBlending:" + blendsAry.Select (b => b.id).Aggregate (baseSpriteFactory.Id, (a, b) => a + "<" + b);

@@ -16,7 +16,7 @@ namespace Bravonex.Lib.Asset
 		/// </summary>
 		public SpriteSet (IEnumerable<IAssetStorategy<Sprite>> sprites)
 		{
-			this.sprites = sprites.Select (s => BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy (s)).ToArray ();
+			this.sprites = sprites.Select (s => BravonexAssetCache.Instance.CreateFactoryByStorategy (s)).ToArray ();
 
 			identifier = "SpriteSet:" + sprites.Select (spr => spr.Id).Aggregate ((a, b) => a + "+" + b);
 		}

@@ -17,7 +17,7 @@ namespace Bravonex.Lib.Asset
 			this.crop = crop;
 			this.pixelsToUnits = pixelsToUnits;
 
-			factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy (storategy);
+			factory = BravonexAssetCache.Instance.CreateFactoryByStorategy (storategy);
 
 			id = "TextureToSprite:" + pixelOffset.ToString ();
 			if (crop.HasValue) {

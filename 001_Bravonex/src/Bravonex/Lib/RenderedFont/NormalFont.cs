@@ -1,5 +1,5 @@
 /*
- * A font with no texture of its own, which exposes FontBase through the HogeFont interface by
+ * A font with no texture of its own, which exposes FontBase through the IRenderedFont interface by
  * forwarding each member. SubTexture is not overridden, so FontBuiltCallback subscribers receive
  * null.
  */
@@ -7,28 +7,28 @@ using System;
 using UnityEngine;
 
 namespace Bravonex.Lib.RenderedFont {
-	public class NormalFont : FontBase,HogeFont {
+	public class NormalFont : FontBase,IRenderedFont {
 		public NormalFont (Font font, int size, FontStyle style) : base(font, size, style) {
 			;
 		}
 
-		void HogeFont.AddRequestChars(string chars) {
+		void IRenderedFont.AddRequestChars(string chars) {
 			this.AddRequestChars (chars);
 		}
 
-		CharAndInfo[] HogeFont.GetInfo(string chars) {
+		CharAndInfo[] IRenderedFont.GetInfo(string chars) {
 			return GetInfo (chars);
 		}
 
-		void HogeFont.WillRender () {
+		void IRenderedFont.WillRender () {
 			WillRender ();
 		}
 
-		Font HogeFont.Font { get { return this.Font; } }
-		int HogeFont.FontSize { get { return this.FontSize; } }
-		FontStyle HogeFont.FontStyle { get { return this.FontStyle; } }
+		Font IRenderedFont.Font { get { return this.Font; } }
+		int IRenderedFont.FontSize { get { return this.FontSize; } }
+		FontStyle IRenderedFont.FontStyle { get { return this.FontStyle; } }
 
-		event Action<Texture> HogeFont.FontBuiltCallback {
+		event Action<Texture> IRenderedFont.FontBuiltCallback {
 			add { this.FontBuiltCallback += value; }
 			remove { this.FontBuiltCallback -= value; }
 		}

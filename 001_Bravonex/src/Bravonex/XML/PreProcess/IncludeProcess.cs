@@ -54,7 +54,7 @@ public class Include : IPreProcess
 	
 	public void Eval(ConstantValueTable table, string remoteRoot, System.Action onFinish)
 	{
-		var includeFactory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy<string>(Bravonex.Asset.CreateText.New(remoteRoot, src));
+		var includeFactory = BravonexAssetCache.Instance.CreateFactoryByStorategy<string>(Bravonex.Asset.CreateText.New(remoteRoot, src));
 		var includeAsset = includeFactory.Create();
 		// onFinish runs only after the included text loads and all of its nested define and
 		// include steps have finished.

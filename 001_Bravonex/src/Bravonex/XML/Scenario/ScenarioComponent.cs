@@ -84,7 +84,7 @@ namespace Bravonex.XML.Scenario {
             duration = new EvaluateFloat(e.AttributeString("duration"), 0f);
 
             if (src != null) {
-                factory = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy<AudioClip>(CreateAudio.New(manager.RemoteRoot, src));
+                factory = BravonexAssetCache.Instance.CreateFactoryByStorategy<AudioClip>(CreateAudio.New(manager.RemoteRoot, src));
             }
         }
 

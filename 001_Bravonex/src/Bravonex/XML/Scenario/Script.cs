@@ -149,7 +149,7 @@ namespace Bravonex.XML.Scenario {
         return;
       }
       loading = true;
-      var a = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy<IStreamXML>(
+      var a = BravonexAssetCache.Instance.CreateFactoryByStorategy<IStreamXML>(
                 CreateStreamXML.New(manager.RemoteRoot, script.Src));
       var ai = a.Create();
       contentId = 0;

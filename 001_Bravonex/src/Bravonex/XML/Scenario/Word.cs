@@ -90,7 +90,7 @@ namespace Bravonex.XML.Scenario {
       manager.OnWordReserve.Call(id);
 
       if(voice != null) {
-        var v = BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy<AudioClip>(
+        var v = BravonexAssetCache.Instance.CreateFactoryByStorategy<AudioClip>(
                   CreateAudio.New(manager.RemoteRoot, voice));
         v.Download(false);
       }

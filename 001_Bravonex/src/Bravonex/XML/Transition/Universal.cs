@@ -18,7 +18,7 @@ namespace Bravonex.XML.Transition {
 		public Universal( XElement e, NovelManager manager): base( e, manager) {
 			this.ruleImage	= e.AttributeNNString( "rule");
 			this.smoothness	= e.AttributeFloat( "smoothness", 0f);
-			factory			= BravonexAssetHogeHoge.Instance.CreateFactoryByStorategy( Bravonex.Asset.CreateTexture.New( manager.RemoteRoot, ruleImage));
+			factory			= BravonexAssetCache.Instance.CreateFactoryByStorategy( Bravonex.Asset.CreateTexture.New( manager.RemoteRoot, ruleImage));
 		}
 
 		private static Shader GetShader() {

@@ -6,7 +6,7 @@ namespace Bravonex.Lib.RenderedFont
 	/// <summary>
 	/// AddRequestChars takes a string, so many characters can be requested in one call.
 	/// </summary>
-	public interface HogeFont
+	public interface IRenderedFont
 	{
 		event Action<Texture> FontBuiltCallback;
 

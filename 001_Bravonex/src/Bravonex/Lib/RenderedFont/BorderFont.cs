@@ -10,10 +10,10 @@ namespace Bravonex.Lib.RenderedFont
 	/// <summary>
 	/// A font whose glyph texture is also rendered with an outline into SubTexture.
 	/// </summary>
-	public class BorderFontHoge : FontBase, HogeFont
+	public class BorderFont : FontBase, IRenderedFont
 	{
 
-		public BorderFontHoge (Font font, int size, FontStyle style, float thickness)
+		public BorderFont (Font font, int size, FontStyle style, float thickness)
 			: base(font, size, style)
 		{
 			this.thickness = thickness;
@@ -125,40 +125,40 @@ namespace Bravonex.Lib.RenderedFont
 		/// <summary>
 		/// These forward the interface members to the FontBase implementations.
 		/// </summary>
-		void HogeFont.AddRequestChars (string chars)
+		void IRenderedFont.AddRequestChars (string chars)
 		{
 			AddRequestChars (chars);
 		}
 
-		CharAndInfo[] HogeFont.GetInfo (string chars)
+		CharAndInfo[] IRenderedFont.GetInfo (string chars)
 		{
 			return GetInfo (chars);
 		}
 
-		void HogeFont.WillRender ()
+		void IRenderedFont.WillRender ()
 		{
 			WillRender ();
 		}
 
-		Font HogeFont.Font {
+		Font IRenderedFont.Font {
 			get {
 				return Font;
 			}
 		}
 
-		int HogeFont.FontSize {
+		int IRenderedFont.FontSize {
 			get {
 				return FontSize;
 			}
 		}
 
-		FontStyle HogeFont.FontStyle {
+		FontStyle IRenderedFont.FontStyle {
 			get {
 				return FontStyle;
 			}
 		}
 
-		event Action<Texture> HogeFont.FontBuiltCallback {
+		event Action<Texture> IRenderedFont.FontBuiltCallback {
 			add {
 				FontBuiltCallback += value;
 			}

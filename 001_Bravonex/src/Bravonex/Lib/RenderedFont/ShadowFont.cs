@@ -8,7 +8,7 @@ using System;
 using UnityEngine;
 
 namespace Bravonex.Lib.RenderedFont {
-	public class ShadowFontHoge : FontBase, HogeFont {
+	public class ShadowFont : FontBase, IRenderedFont {
 		private float sigma;
 		private RenderTexture subTexture;
 		public override Texture SubTexture {
@@ -37,7 +37,7 @@ namespace Bravonex.Lib.RenderedFont {
 			Create(Font.material.mainTexture, subTexture, sigma);
 		}
 
-		public ShadowFontHoge (Font font, int size, FontStyle style, float radius) : base(font, size, style) {
+		public ShadowFont (Font font, int size, FontStyle style, float radius) : base(font, size, style) {
 			this.sigma = radius;
 		}
 
@@ -126,23 +126,23 @@ namespace Bravonex.Lib.RenderedFont {
 			source.filterMode = filterMode;
 		}
 
-		void HogeFont.AddRequestChars(string chars) {
+		void IRenderedFont.AddRequestChars(string chars) {
 			this.AddRequestChars (chars);
 		}
 
-		CharAndInfo[] HogeFont.GetInfo(string chars) {
+		CharAndInfo[] IRenderedFont.GetInfo(string chars) {
 			return GetInfo (chars);
 		}
 
-		void HogeFont.WillRender () {
+		void IRenderedFont.WillRender () {
 			WillRender ();
 		}
 
-		Font HogeFont.Font { get { return this.Font; } }
-		int HogeFont.FontSize { get { return this.FontSize; } }
-		FontStyle HogeFont.FontStyle { get { return this.FontStyle; } }
+		Font IRenderedFont.Font { get { return this.Font; } }
+		int IRenderedFont.FontSize { get { return this.FontSize; } }
+		FontStyle IRenderedFont.FontStyle { get { return this.FontStyle; } }
 
-		event Action<Texture> HogeFont.FontBuiltCallback {
+		event Action<Texture> IRenderedFont.FontBuiltCallback {
 			add { this.FontBuiltCallback += value; }
 			remove { this.FontBuiltCallback -= value; }
 		}

@@ -8,7 +8,7 @@ using Bravonex.Lib.Asset;
 /// <summary>
 /// Container<T>を束ねる人
 /// </summary>
-public class BravonexAssetHogeHoge : MonoBehaviour {
+public class BravonexAssetCache : MonoBehaviour {
     private int frameCount;
     /// <summary>
     /// Stored in bytes. Capacity converts to and from MB, for example 100 becomes 104857600.
@@ -210,12 +210,12 @@ public class BravonexAssetHogeHoge : MonoBehaviour {
     }
 
     #region Singleton
-    private static BravonexAssetHogeHoge _instance = null;
-    public static BravonexAssetHogeHoge Instance {
+    private static BravonexAssetCache _instance = null;
+    public static BravonexAssetCache Instance {
         get {
             if (_instance == null) {
-                GameObject obj = new GameObject(typeof(BravonexAssetHogeHoge).Name);
-                _instance = obj.AddComponent<BravonexAssetHogeHoge>();
+                GameObject obj = new GameObject(typeof(BravonexAssetCache).Name);
+                _instance = obj.AddComponent<BravonexAssetCache>();
             }
             return _instance;
         }
