@@ -19,22 +19,22 @@ namespace Bravonex.Asset {
 				this.path = path;
 				this.type = LocateType.other;
 			} else {
-				var pre = path.Substring(index + 1, path.Length - index - 1);
+				var rest = path.Substring(index + 1, path.Length - index - 1);
 				switch(path.Substring(0, index)) {
 					case "remote":
-						this.path = pre;
+						this.path = rest;
 						this.type = LocateType.remote;
 						break;
 					case "local":
-						this.path = pre;
+						this.path = rest;
 						this.type = LocateType.local;
 						break;
 					case "stream":
-						this.path = pre;
+						this.path = rest;
 						this.type = LocateType.streaming;
 						break;
 					case "resource":
-						this.path = pre;
+						this.path = rest;
 						this.type = LocateType.resource;
 						break;
 					// URL schemes keep the whole string, since the scheme is part of the location.

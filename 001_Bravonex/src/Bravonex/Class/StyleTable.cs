@@ -251,11 +251,11 @@ namespace Bravonex.Class
             // Maps a pixel position with a top-left origin to world units centred on the screen
             // with y up. E.g. with resolution 1280x720, (640,360) maps to (0,0), and (0,0) maps to
             // (-640/P, 360/P) where P is PixelsToUnits.
-            Func<Vector2, Vector2> NormalToWorldLocation = (x) =>
+            Func<Vector2, Vector2> NormalToWorldLocation = (position) =>
             {
-                var y = (x - (resolution * 0.5f)) / Utility.PixelsToUnits;
-                y.y = -y.y;
-                return y;
+                var world = (position - (resolution * 0.5f)) / Utility.PixelsToUnits;
+                world.y = -world.y;
+                return world;
             };
 
             var ws = from e in root.Elements("window")

@@ -133,7 +133,7 @@ public class WebPDecoder {
 
 	public WebPDecoder(byte[] data) {
 		WebPGetFeatures (data, out features);
-		image = WebPDecodeRGBAInto (data, (int)features.width, (int)features.height);
+		image = WebPDecodeRGBAInto (data, features.width, features.height);
 	}
 
 	public static void WebPGetInfo(byte[] data, out int width, out int height) {
@@ -188,13 +188,13 @@ public class WebPDecoder {
 	}
 
 	public void Merge(byte[] data, int offsetx, int offsety) {
-		WebPBitstreamFeatures features2;
-		WebPGetFeatures (data, out features2);
+		WebPBitstreamFeatures tileFeatures;
+		WebPGetFeatures (data, out tileFeatures);
 		// Offsets arrive counted from the top, but Texture2D raw data starts at the bottom row, so
 		// the tile's row is counted back from the end. With a canvas 512 tall, a tile 256 tall and
 		// offsety 0, this gives row 256, filling rows 256 to 511.
-		offsety = features.height - features2.height - offsety; // Y倒り対策(とりあえずケツにもっていく)
-		if (offsetx < 0 || offsety < 0 || offsetx + features2.width > features.width || offsety + features2.height > features.height) {
+		offsety = features.height - tileFeatures.height - offsety; // Y倒り対策(とりあえずケツにもっていく)
+		if (offsetx < 0 || offsety < 0 || offsetx + tileFeatures.width > features.width || offsety + tileFeatures.height > features.height) {
 			throw new WebPDecodeException ("Tile outside the canvas.");
 		}
 
@@ -212,14 +212,14 @@ public class WebPDecoder {
 				data,
 				(uint)data.Length,
 				ptr,
-				(uint)(features.width * features2.height * ColorBytes),
+				(uint)(features.width * tileFeatures.height * ColorBytes),
 				features.width * ColorBytes);
 		} else {
 			result = WebPDecodeRGBInto (
 				data,
 				(uint)data.Length,
 				ptr,
-				(uint)(features.width * features2.height * ColorBytes),
+				(uint)(features.width * tileFeatures.height * ColorBytes),
 				features.width * ColorBytes);
 		}
 

@@ -67,10 +67,7 @@ namespace Bravonex.Lib.Asset {
                 onError.Call();
             };
             // Downloads needed for an immediate load go ahead of background prefetches.
-            var highPriority = BravonexAssetDownloadQueue.Priority.high;
-            var normalPriority = BravonexAssetDownloadQueue.Priority.normal;
-
-            BravonexAssetDownloadQueue.Instance.Add(beforeLoading ? highPriority : normalPriority, dlitem);
+            BravonexAssetDownloadQueue.Instance.Add(beforeLoading ? BravonexAssetDownloadQueue.Priority.high : BravonexAssetDownloadQueue.Priority.normal, dlitem);
         }
         /// <summary>
         /// DLが終わっているか確認してからLoad

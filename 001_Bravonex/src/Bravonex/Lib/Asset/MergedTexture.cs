@@ -61,9 +61,7 @@ namespace Bravonex.Lib.Asset {
 
             // The layer ids are joined in order, so the same layers in a different order form a
             // different asset. For example, the ids A and B give "MergedTexture:A<B".
-            string id = "MergedTexture:" + string.Join("<", factories.Select(f => f.Id).ToArray());
-
-            this.identifier = id;
+            this.identifier = "MergedTexture:" + string.Join("<", factories.Select(f => f.Id).ToArray());
         }
 
         public string Id { get { return this.identifier; } }

@@ -73,9 +73,9 @@ namespace Bravonex.Lib.Asset
 
 				// The pivot is the centre minus the offset as a fraction of the rect; offset
 				// (16,0) on a 64-wide rect gives pivot (0.25, 0.5).
-				Vector2 pivot = new Vector2 (pixelOffset.x / rect.width, pixelOffset.y / rect.height);
+				Vector2 offset = new Vector2 (pixelOffset.x / rect.width, pixelOffset.y / rect.height);
 
-				var sprite = Sprite.Create (tex, rect, Vector2.one * 0.5f - pivot, pixelsToUnits);
+				var sprite = Sprite.Create (tex, rect, Vector2.one * 0.5f - offset, pixelsToUnits);
 
 				callback.Call (sprite);
 			});

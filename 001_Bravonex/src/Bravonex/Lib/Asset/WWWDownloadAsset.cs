@@ -48,11 +48,11 @@ namespace Bravonex.Lib.Asset
 
 			// An empty response writes nothing and counts as a failed download.
 			item.onFinish = www => {
-				byte[] writted = www.bytes;
-				if (writted.Length > 0) {
+				byte[] data = www.bytes;
+				if (data.Length > 0) {
 					// The file is written to the local path, and IsOnLocal then becomes true so
 					// Load can read it.
-					FileUtils.WriteAllBytes (path, writted);
+					FileUtils.WriteAllBytes (path, data);
 					callback.Call ();
 				} else {
 					onError.Call ();
@@ -63,11 +63,8 @@ namespace Bravonex.Lib.Asset
 				onError.Call ();
 			};
 
-			const BravonexAssetDownloadQueue.Priority high = BravonexAssetDownloadQueue.Priority.high;
-			const BravonexAssetDownloadQueue.Priority normal = BravonexAssetDownloadQueue.Priority.normal;
-
 			// Downloads needed before loading can continue go ahead of background prefetches.
-			BravonexAssetDownloadQueue.Instance.Add (beforeLoading ? high : normal, item);
+			BravonexAssetDownloadQueue.Instance.Add (beforeLoading ? BravonexAssetDownloadQueue.Priority.high : BravonexAssetDownloadQueue.Priority.normal, item);
 		}
 
 		public void Load (AssetInstance<T> instance, Action<T> callback)
@@ -86,9 +83,7 @@ namespace Bravonex.Lib.Asset
 				UnityEngine.Debug.LogError ("Download error:" + message + " on " + url);
 			};
 
-			const BravonexAssetDownloadQueue.Priority high = BravonexAssetDownloadQueue.Priority.high;
-
-			BravonexAssetDownloadQueue.Instance.Add (high, item);
+			BravonexAssetDownloadQueue.Instance.Add (BravonexAssetDownloadQueue.Priority.high, item);
 		}
 
 		public void Unload (T asset)
@@ -151,9 +146,7 @@ namespace Bravonex.Lib.Asset
 				UnityEngine.Debug.LogError ("Download error:" + message + " on " + path);
 			};
 
-			const BravonexAssetDownloadQueue.Priority high = BravonexAssetDownloadQueue.Priority.high;
-
-			BravonexAssetDownloadQueue.Instance.Add (high, item);
+			BravonexAssetDownloadQueue.Instance.Add (BravonexAssetDownloadQueue.Priority.high, item);
 		}
 
 		public void Unload (T asset)

@@ -17,11 +17,11 @@ namespace Bravonex.Lib.Xkomachi
 	/// </summary>
 	public class IntType : Object, IIntType, IBoolType
 	{
-		private int x;
+		private int value;
 		
-		public IntType(int x)
+		public IntType(int value)
 		{
-			this.x = x;
+			this.value = value;
 		}
 		
 		public IntType(XElement e)
@@ -32,7 +32,7 @@ namespace Bravonex.Lib.Xkomachi
 			
 			int result;
 			if (Int32.TryParse(t.Value, out result))
-				x = result;
+				value = result;
 			else
 				throw new InvalidFormatValueInt();
 		}
@@ -40,14 +40,14 @@ namespace Bravonex.Lib.Xkomachi
 		#region IIntType implementation
 		public int ToInt ()
 		{
-			return x;
+			return value;
 		}
 		#endregion
 		
 		#region IBoolType implementation
 		public bool ToBool ()
 		{
-			return x != 0;
+			return value != 0;
 		}
 		#endregion
 		/// <summary>
@@ -57,18 +57,18 @@ namespace Bravonex.Lib.Xkomachi
 		public XElement ToXML (string name)
 		{
 			return new XElement("int",
-				new XAttribute("value", this.x),
+				new XAttribute("value", this.value),
 				new XAttribute("name", name));
 		}
 	}
 	
 	public class BoolType : Object, IIntType, IBoolType
 	{
-		private bool x;
+		private bool value;
 		
-		public BoolType(bool x)
+		public BoolType(bool value)
 		{
-			this.x = x;
+			this.value = value;
 		}
 		
 		public BoolType(XElement e)
@@ -79,7 +79,7 @@ namespace Bravonex.Lib.Xkomachi
 			
 			bool result;
 			if (Boolean.TryParse(t.Value, out result))
-				x = result;
+				value = result;
 			else
 				throw new InvalidFormatValueBool();
 		}
@@ -87,14 +87,14 @@ namespace Bravonex.Lib.Xkomachi
 		#region IIntType implementation
 		public int ToInt ()
 		{
-			return x ? 1 : 0;
+			return value ? 1 : 0;
 		}
 		#endregion
 
 		#region IBoolType implementation
 		public bool ToBool ()
 		{
-			return x;
+			return value;
 		}
 		#endregion
 
@@ -103,7 +103,7 @@ namespace Bravonex.Lib.Xkomachi
 			// Boolean values serialize as "True" or "False", which Boolean.TryParse accepts on
 			// reload.
 			return new XElement("bool",
-				new XAttribute("value", this.x),
+				new XAttribute("value", this.value),
 				new XAttribute("name", name));
 		}
 	}
