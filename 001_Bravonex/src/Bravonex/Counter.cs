@@ -69,8 +69,8 @@ namespace Bravonex
 					{
 						foreach (var c in value)
 						{
-							uint fii = i++;
-							counters.Add(fii, c);
+							uint key = i++;
+							counters.Add(key, c);
 							if (c is SyncActionBehaviour)
 							{
 								(c as SyncActionBehaviour).AddOnReady(son.Add());
@@ -80,7 +80,7 @@ namespace Bravonex
 							c.AddCallBack(() =>
 							{
 								clear = true;
-								counters.Remove(fii);
+								counters.Remove(key);
 							});
 							c.AddCallBack(scb.Add());
 							if (c is IEventCounter)
@@ -92,13 +92,13 @@ namespace Bravonex
 									{
 										// Carries leftover time into the next counter: one that
 										// ended at 1.3 with duration 1 starts the next at 0.3.
-										var ikey = counters.Keys.FirstOrDefault(ii => ii > fii);
-										if (ikey != 0)
+										var nextKey = counters.Keys.FirstOrDefault(k => k > key);
+										if (nextKey != 0)
 										{
-											var isc = counters[ikey];
-											if (isc is IEventCounter)
+											var nextCounter = counters[nextKey];
+											if (nextCounter is IEventCounter)
 											{
-												(isc as IEventCounter).Counter = counter.Counter - counter.Duration;
+												(nextCounter as IEventCounter).Counter = counter.Counter - counter.Duration;
 											}
 										}
 									}
@@ -177,21 +177,21 @@ namespace Bravonex
 		{
 			//Members
 			private ActionBehaviour nowPlaying;
-			private Queue<ActionBehaviour> queue0;
-			private Queue<Func<IEnumerable<ActionBehaviour>>> queue;
+			private Queue<ActionBehaviour> currentGroup;
+			private Queue<Func<IEnumerable<ActionBehaviour>>> pendingGroups;
 			private Callback callback;
 
 			//Methods
 			public ContinuousCounter1()
 			{
-				queue0 = new Queue<ActionBehaviour>();
-				queue = new Queue<Func<IEnumerable<ActionBehaviour>>>();
+				currentGroup = new Queue<ActionBehaviour>();
+				pendingGroups = new Queue<Func<IEnumerable<ActionBehaviour>>>();
 				callback = new Callback();
 			}
 
-			public void Add(Func<IEnumerable<ActionBehaviour>> list)
+			public void Add(Func<IEnumerable<ActionBehaviour>> factory)
 			{
-				queue.Enqueue(list);
+				pendingGroups.Enqueue(factory);
 			}
 
 			public void AddCallBack(Action action)
@@ -209,7 +209,7 @@ namespace Bravonex
 
 			public void Update()
 			{
-				while (queue.Count > 0 || queue0.Count > 0 || nowPlaying != null)
+				while (pendingGroups.Count > 0 || currentGroup.Count > 0 || nowPlaying != null)
 				{
 					if (nowPlaying != null)
 					{
@@ -217,16 +217,15 @@ namespace Bravonex
 					}
 					if (nowPlaying == null || nowPlaying.HasEnded)
 					{
-						if (queue0.Count > 0)
+						if (currentGroup.Count > 0)
 						{
-							nowPlaying = queue0.Dequeue();
+							nowPlaying = currentGroup.Dequeue();
 						}
-						else if (queue.Count > 0)
+						else if (pendingGroups.Count > 0)
 						{
-							var q = queue.Dequeue()();
-							foreach (var op in q)
+							foreach (var op in pendingGroups.Dequeue()())
 							{
-								queue0.Enqueue(op);
+								currentGroup.Enqueue(op);
 							}
 						}
 						else
@@ -262,7 +261,7 @@ namespace Bravonex
 						play.AddCallBack(members.Add());
 					}
 				};
-				foreach (var _f in queue.Reverse())
+				foreach (var _f in pendingGroups.Reverse())
 				{
 					Action _func = fn;
 					Func<IEnumerable<ActionBehaviour>> _factory = _f;
@@ -283,13 +282,13 @@ namespace Bravonex
 				using (var member = ss.Start())
 				{
 					skip(nowPlaying, member);
-					foreach (var op in queue0)
+					foreach (var op in currentGroup)
 					{
 						skip(op, member);
 					}
 				}
-				queue.Clear();
-				queue0.Clear();
+				pendingGroups.Clear();
+				currentGroup.Clear();
 				nowPlaying = null;
 				ss.AddCallback(fn);
 			}

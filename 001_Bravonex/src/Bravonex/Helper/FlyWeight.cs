@@ -15,14 +15,12 @@ public class FlyWeight<Tkey,TValue> where TValue : class
 	
 	public void Add(Tkey key , TValue value)
 	{
-		var e = Find(key);
-		if (e != null)
+		if (Find(key) != null)
 		{
 			throw new System.Exception("Already exists flyweight instance:" + key);
 		}
 		
-		var x = new WeakReference(value);
-		this.map.Add(key, x);
+		this.map.Add(key, new WeakReference(value));
 	}
 	
 	public TValue Find(Tkey key)

@@ -14,8 +14,7 @@ namespace Bravonex.Helper {
 		}
 
 		void QueueFunction (object _action) {
-			var action = _action as Action;
-			(action).Call ();
+			(_action as Action).Call ();
 		}
 	}
 }

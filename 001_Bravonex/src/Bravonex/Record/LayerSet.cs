@@ -42,10 +42,10 @@ namespace Bravonex.Record
 
         public LayerSet Clone()
         {
-            var empty = new LayerSet(type);
+            var clone = new LayerSet(type);
             foreach (var layer in layers)
-                empty.layers.Add(layer.Clone());
-            return empty;
+                clone.layers.Add(layer.Clone());
+            return clone;
         }
 
         public XElement Write()

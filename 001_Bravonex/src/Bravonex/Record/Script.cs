@@ -60,7 +60,7 @@ namespace Bravonex.Record
                 Terminal = terminal != null ? terminal.Clone() : null,
                 SelectedOption = selectedOption,
                 HasInitial = hasInitial,
-                Saves = saves.Select(state => state.Clone()).ToList()
+                Saves = saves.Select(save => save.Clone()).ToList()
             };
         }
 

@@ -17,6 +17,6 @@ namespace Bravonex.Scenario
 		IEnumerable<Type> List { get; }
 
 		void Push (Type item);
-		ActionBehaviour GetPlay (bool nonForward);
+		ActionBehaviour GetPlay (bool nonStep);
 	}
 }

@@ -37,9 +37,9 @@ public class Observer : IObserver
 
 	public IReceiver Add(Action callback)
 	{
-		var tmp = new Receiver {observer = this, id = this.counter++, Callback = callback};
-		this.callbacks.Add(tmp.id.ToString(), tmp);
-		return tmp;
+		var receiver = new Receiver {observer = this, id = this.counter++, Callback = callback};
+		this.callbacks.Add(receiver.id.ToString(), receiver);
+		return receiver;
 	}
 
 	public void Send()
@@ -110,9 +110,9 @@ public class Observer<Type> : IObserver<Type>
 
 	public IReceiver<Type> Add(Action<Type> callback)
 	{
-		var tmp = new Receiver<Type> {observer = this, id = this.counter++, Callback = callback};
-		this.callbacks.Add(tmp.id.ToString(), tmp);
-		return tmp;
+		var receiver = new Receiver<Type> {observer = this, id = this.counter++, Callback = callback};
+		this.callbacks.Add(receiver.id.ToString(), receiver);
+		return receiver;
 	}
 
 	public void Send(Type message)
