@@ -86,11 +86,11 @@ namespace Bravonex.XML.Action {
 
     public class Blend : BaseAction, ActionInterface {
 	string key;
-	float a;
+	float alpha;
 
 	public Blend(XElement e) : base(e) {
 	    key = e.AttributeStrictString("key", ActionVariables.DefaultName);
-	    a = e.AttributeFloat("alpha");
+	    alpha = e.AttributeFloat("alpha");
 	}
 
 	IEventCounter Start(SpriteInterface layer) {
@@ -99,7 +99,7 @@ namespace Bravonex.XML.Action {
 	    Action<Color> function = layer.Variables.AddBlend(key, out original);
 	    var blend = original;
 	    // Only alpha is tweened; RGB stays as it was.
-	    blend.a = a;
+	    blend.a = alpha;
 	    return new UpdateCounter {
 		Easing = Easing,
 		CallUpdate = t => {
@@ -115,7 +115,7 @@ namespace Bravonex.XML.Action {
 		// When skipped, the alpha is applied to the recorded colour, or to white if none is
 		// recorded.
 		Color c = originalColor ?? Color.white;
-			c.a = a;
+			c.a = alpha;
 			layer.AddBlend(key, c);
 		}
 	    };

@@ -99,7 +99,7 @@ namespace Bravonex.XML.Scenario
 					throw new Exception("No sprite was found: " + act.target + " on " + targetLayer.name);
 				}
 
-				var multiCounter = new MultiCounter()
+				return new MultiCounter()
 				{
 					Counters = this.steps.Select(step =>
 					{
@@ -109,8 +109,6 @@ namespace Bravonex.XML.Scenario
 						return counter;
 					})
 				};
-
-				return multiCounter;
 			}
 
 			bool ITextStepContent.ForwardWrapper()

@@ -63,13 +63,13 @@ namespace Bravonex.XML.Scenario
 
 			public override ActionBehaviour CreatePlay()
 			{
-				var layerSet = effect.manager.ObjectSet.FindLayer(effect.target);
-				if (layerSet == null)
+				var targetLayer = effect.manager.ObjectSet.FindLayer(effect.target);
+				if (targetLayer == null)
 				{
 					throw new Exception("No layer set was found: " + effect.target);
 				}
 
-				var playCounter = this.step.play(layerSet);
+				var playCounter = this.step.play(targetLayer);
 				// An effect may have nothing to play, and then null is returned.
 				if (playCounter != null)
 				{

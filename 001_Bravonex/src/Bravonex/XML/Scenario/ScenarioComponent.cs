@@ -1185,8 +1185,7 @@ namespace Bravonex.XML.Scenario {
                 // this to skip the null condition.
                 if (gt.condition != null) {
                     var system = new XSystem(gt.manager.GlobalState, state.LocalValues);
-                    var tok = system.Parse(gt.condition);
-                    condition = new VariableBool(tok);
+                    condition = new VariableBool(system.Parse(gt.condition));
                 }
             }
 

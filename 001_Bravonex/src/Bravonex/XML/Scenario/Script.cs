@@ -149,11 +149,11 @@ namespace Bravonex.XML.Scenario {
         return;
       }
       loading = true;
-      var a = BravonexAssetCache.Instance.CreateFactoryByStorategy<IStreamXML>(
+      var scriptFactory = BravonexAssetCache.Instance.CreateFactoryByStorategy<IStreamXML>(
                 CreateStreamXML.New(manager.RemoteRoot, script.Src));
-      var ai = a.Create();
+      var scriptAsset = scriptFactory.Create();
       contentId = 0;
-      ai.AddLoadCallback((xml) => {
+      scriptAsset.AddLoadCallback((xml) => {
         MainThreadQueue.Instance.AddToSubThread(() => {
           // Each batch starts after the one before it has converted, so contents keep the file's
           // order even when preprocesses finish later.

@@ -65,8 +65,7 @@ namespace Bravonex.XML.Scenario
 				foreach (var step in this.steps)
 				{
 					var _step = step;
-					// Each child is assumed to be a text step; any other child fails when cast.
-					cc.Add(() => ((ITextStepContent)_step).CreatePlay(controller, param));
+					cc.Add(() => _step.CreatePlay(controller, param));
 				}
 				cc.Skip();
 				return new[] { cc };

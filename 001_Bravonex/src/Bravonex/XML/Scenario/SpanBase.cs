@@ -83,8 +83,8 @@ namespace Bravonex.XML.Scenario {
 		}
 
 		public virtual void Reserve( int nest) {
-			foreach( var action in this.components) {
-				action.Reserve( nest);
+			foreach( var component in this.components) {
+				component.Reserve( nest);
 			}
 		}
 
@@ -93,8 +93,8 @@ namespace Bravonex.XML.Scenario {
 		}
 
 		public void Load( bool isForward, bool isPlaying) {
-			foreach( var action in this.components) {
-				action.Load( isForward, isPlaying);
+			foreach( var component in this.components) {
+				component.Load( isForward, isPlaying);
 			}
 		}
 	}

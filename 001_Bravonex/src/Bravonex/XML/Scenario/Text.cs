@@ -8,10 +8,9 @@ namespace Bravonex.XML.Scenario {
 			private string text;
 
 			public MyStepContent( Text _text): base( _text) {
-				var text = _text.text;
 				// Example: "a.\nb" becomes "a. \nb"; the newline is written as a literal
 				// backslash-n.
-				this.text = Regex.Replace( text, @"\.\n", ". \\n");
+				this.text = Regex.Replace( _text.text, @"\.\n", ". \\n");
 				// Strips each newline together with the whitespace that follows it.
 				this.text = Regex.Replace( this.text, @"\n\s*", string.Empty);	//さらに、TABや改行など余計な文字を取り除く
 			}

@@ -125,10 +125,10 @@ namespace Bravonex.XML.Scenario
                 duration = window.duration.Eval() * 0.001f;
 
                 // preserve prev style
-                Record.Window rWindow1 = FindWindow();
+                Record.Window prevWindow = FindWindow();
                 // prevStyle stays null when no window record exists, and Backward treats null as
                 // meaning the window did not exist.
-                if (rWindow1 != null) prevStyle = rWindow1.Style;
+                if (prevWindow != null) prevStyle = prevWindow.Style;
 
                 // override
                 if (window.isOpen)

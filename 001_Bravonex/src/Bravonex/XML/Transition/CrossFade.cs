@@ -16,11 +16,11 @@ namespace Bravonex.XML.Transition {
 			var screen = this.manager.MainScreen;
 			screen.Material.shader	= Shader.Find( "Bravonex/Transition/CrossFade");
 			screen.BackTexture		= next.Texture;
-			screen.T				= 0f;
+			screen.TransitionTime				= 0f;
 
 			return new Helper.UpdateCounter() {
 				CallUpdate = ( float t) => {
-					screen.T = t;
+					screen.TransitionTime = t;
 					main.EnableRendering();
 					next.EnableRendering();
 				} ,

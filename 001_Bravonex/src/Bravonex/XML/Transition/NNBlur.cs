@@ -30,13 +30,13 @@ namespace Bravonex.XML.Transition {
 			screen.Material.SetVector( "_Size", main.Texture.Size());
 			screen.Material.SetVector( "_Pivot", new Vector4( this.pivotX, this.pivotY));
 			screen.BackTexture		= next.Texture;
-			screen.T				= 0f;
+			screen.TransitionTime				= 0f;
 
 			return new Helper.UpdateCounter() {
 				CallUpdate = ( float t) => {
 					// Unlike the other transitions, EnableRendering is not called during the
 					// update.
-					screen.T = t;
+					screen.TransitionTime = t;
 				} ,
 				CallBack = () => {
 					main.DestorySelf();

@@ -35,7 +35,7 @@ namespace Bravonex.XML.Transition {
 			screen.Material.shader	= GetShader();
 			screen.Material.SetFloat( "_Smoothness",	this.smoothness);
 			screen.BackTexture		= next.Texture;
-			screen.T				= 0f;
+			screen.TransitionTime				= 0f;
 
 			var counter = new Helper.SyncedCounter();
 			var instance = factory.Create();
@@ -50,7 +50,7 @@ namespace Bravonex.XML.Transition {
 			}
 
 			counter.CallUpdate = ( float t) => {
-				screen.T = t;
+				screen.TransitionTime = t;
 				main.EnableRendering();
 				next.EnableRendering();
 			};
