@@ -47,10 +47,10 @@ public class BravonexAssetManager : MonoBehaviour, Bravonex.Prefabable
 	/// </summary>
 	public static void New(string remoteRoot, string indexPath, System.Action<BravonexAssetManager> onAwake)
 	{
-		var kam = Prefab<BravonexAssetManager>.Create("BravonexAssetManager");
-		kam.index.Load(remoteRoot, indexPath, new ConstantValueTable(null), true, ()=>
+		var manager = Prefab<BravonexAssetManager>.Create("BravonexAssetManager");
+		manager.index.Load(remoteRoot, indexPath, new ConstantValueTable(null), true, ()=>
 		{
-			onAwake.Call(kam);
+			onAwake.Call(manager);
 		});
 	}
 }

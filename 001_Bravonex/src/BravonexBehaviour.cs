@@ -23,7 +23,7 @@ public class BravonexBehaviour : MonoBehaviour
 
 	protected Bravonex.IImageManager ImageManager {
 		get {
-			return (Manager as Bravonex.IImageManager);
+			return Manager;
 		}
 	}
 }

@@ -156,7 +156,7 @@ public class BravonexLayer : BravonexRenderCamera
 		}
 		else
 		{
-			var max = sprites.Select(sqr=>sqr.SortingIndex).Max();
+			var max = sprites.Select(spr=>spr.SortingIndex).Max();
 			sprite.SortingIndex = max + 1;
 		}
 		

@@ -45,7 +45,7 @@ public class BravonexMainScreen : BravonexBehaviour, Prefabable
 		}
 	}
 
-	public float T
+	public float TransitionTime
 	{
 		set
 		{
@@ -58,7 +58,7 @@ public class BravonexMainScreen : BravonexBehaviour, Prefabable
 	{
 		// After a blend, the back texture becomes the main one and the blend resets to 0.
 		MainTexture = BackTexture;
-		T = 0;
+		TransitionTime = 0;
 		Init();
 	}
 

@@ -28,9 +28,9 @@ public class BravonexScreenImage : BravonexImage, IImageController, Prefabable
 			var graphic = GetComponent<BravonexScreenGraphic>();
 
 			// Shares one variables object across every segment image in the main layer.
-			foreach( var layer in graphic.MainLayer.AllImages() )
+			foreach( var image in graphic.MainLayer.AllImages() )
 			{
-				layer.Variables = variables;
+				image.Variables = variables;
 			}
 			variablesReady.Call();
 		}

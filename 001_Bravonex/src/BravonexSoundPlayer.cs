@@ -35,9 +35,7 @@ public class BravonexSoundPlayer : BravonexBehaviour, Bravonex.Prefabable
 	
 	public BravonexSound AddSound(string _name, string src, AssetFactory<AudioClip> _audio)
 	{
-		var obj = Prefab<BravonexSound>.Create(SerializeName(_name), gameObject);
-		
-		var sound = obj.GetComponent<BravonexSound>();
+		var sound = Prefab<BravonexSound>.Create(SerializeName(_name), gameObject);
 		
 		sound.Name = _name;
 		sound.Type = Type.sound;
@@ -50,9 +48,7 @@ public class BravonexSoundPlayer : BravonexBehaviour, Bravonex.Prefabable
 	
 	public BravonexBGM AddBGM(string _name, string src, float loopStart, float loopEnd, AssetFactory<AudioClip> _audio)
 	{
-		var obj = Prefab<BravonexBGM>.Create(SerializeName(_name), gameObject);
-		
-		var bgm = obj.GetComponent<BravonexBGM>();
+		var bgm = Prefab<BravonexBGM>.Create(SerializeName(_name), gameObject);
 		
 		bgm.Name = _name;
 		bgm.Type = Type.bgm;

@@ -112,7 +112,7 @@ public class BravonexText : BravonexBehaviour, IGraphicController, ITextString, 
 			textMesh.fontSize = value.Font.FontSize;
 			textMesh.fontStyle = value.Font.FontStyle;
 			Material.mainTexture = value.Font.Font.material.mainTexture;
-			Material.SetTexture("_SubTex", (value.Font as IRenderedFont).SubTexture);
+			Material.SetTexture("_SubTex", value.Font.SubTexture);
 			Material.SetVector("_EffectPosition", value.ShadowPosition.NormalToUnityScale(Manager.SaturatedScreenSize));
 			// The sub-texture may be rebuilt later; the handler refreshes it and is removed in
 			// OnDestroy.

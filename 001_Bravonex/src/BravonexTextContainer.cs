@@ -52,7 +52,7 @@ public class BravonexTextContainer : BravonexImageBase, IImageController, Sprite
 	/// Wrap width handed to the text layout; equals TextWidth except between IgnoreStart and
 	/// IgnoreEnd, when it is float.MaxValue.
 	/// </summary>
-	float w;
+	float wrapWidth;
 	/// <summary>
 	/// x is the pen position on the current line; indent is where a broken line restarts.
 	/// </summary>
@@ -209,7 +209,7 @@ public class BravonexTextContainer : BravonexImageBase, IImageController, Sprite
 			Variables.PositionOrigin = value.Position;
 			Offset = value.Message.Position;
 			LineHeight = value.Message.LineHeight;
-			w = TextWidth = value.Message.Width;
+			wrapWidth = TextWidth = value.Message.Width;
 			TextHeight = value.Message.Height;
 			// Throws if the style is applied before OnCreate has created the speaker.
 			speaker.Style = value.Speaker;
@@ -225,7 +225,7 @@ public class BravonexTextContainer : BravonexImageBase, IImageController, Sprite
 	}
 	
 	public IEnumerable<ActionBehaviour> Stream(ITextMessage texts) {
-		Vector2 size = new Vector2(w, TextHeight);
+		Vector2 size = new Vector2(wrapWidth, TextHeight);
 		var strings = texts.Create(gameObject, size, x, indent, lineIndex);
 		// Strings with a negative Line are left out of layout and history but are still shown
 		// below.
@@ -286,11 +286,11 @@ public class BravonexTextContainer : BravonexImageBase, IImageController, Sprite
 	}
 	
 	public void IgnoreStart() {
-		w = float.MaxValue;
+		wrapWidth = float.MaxValue;
 	}
 	
 	public void IgnoreEnd() {
-		w = TextWidth;
+		wrapWidth = TextWidth;
 	}
 	
 	/// <summary>
@@ -314,7 +314,7 @@ public class BravonexTextContainer : BravonexImageBase, IImageController, Sprite
 	
 	void ClearStream() {
 		x = indent = 0f;
-		w = TextWidth;
+		wrapWidth = TextWidth;
 		lineIndex = 0;
 		
 		lineHeights.Clear();

@@ -67,16 +67,16 @@ public class BravonexTransitionImage : BravonexImage, IImageController, Prefabab
         graphic.Layer.AddImage(graphic_image);
 
         model.SetProperty(graphic_image);
-        var sprite = factory.Create();
-        graphic_image.Instance = sprite;
+        var instance = factory.Create();
+        graphic_image.Instance = instance;
 
-        sprite.AddLoadCallback( sprite_ =>
+        instance.AddLoadCallback( sprite =>
         {
             // The callback can run after the image is destroyed, so the check is needed;
             // imageReady still fires so onLoad is not left waiting.
             if (graphic_image != null)
             {
-                graphic_image.SpriteGraphic.Sprite = sprite_;
+                graphic_image.SpriteGraphic.Sprite = sprite;
                 if (graphic_image.Variables != null)
                 {
                     graphic_image.Variables.Reflesh();

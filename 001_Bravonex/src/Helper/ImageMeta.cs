@@ -54,10 +54,10 @@ namespace Helper
 		protected uint ToInt32(byte[] bytes, int offset)
 		{
 			uint val = 0;
-			val = (uint)( val |  (uint)bytes[0 + offset] << 24);
-			val = (uint)( val | (uint)bytes[1 + offset] << 16);
-			val = (uint)( val | (uint)bytes[2 + offset] <<  8);
-			val = (uint)( val | bytes[3 + offset]);
+			val = val | (uint)bytes[0 + offset] << 24;
+			val = val | (uint)bytes[1 + offset] << 16;
+			val = val | (uint)bytes[2 + offset] <<  8;
+			val = val | bytes[3 + offset];
 			
 			return val;
 		}

@@ -52,14 +52,11 @@ namespace ObjectModel
 
 		void Draw(Texture source, RenderTexture dest, float off)
 		{
-			var off2 = new Vector2(-off, -off);
-			var off3 = new Vector2(-off, off);
-			var off4 = new Vector2(off, off);
-			var off5 = new Vector2(off, -off);
-
-			var offsets = new Vector2[] { off2, off3, off4, off5 };
-
-			Graphics.BlitMultiTap(source, dest, this.Material, offsets);
+			Graphics.BlitMultiTap(source, dest, this.Material,
+				new Vector2(-off, -off),
+				new Vector2(-off, off),
+				new Vector2(off, off),
+				new Vector2(off, -off));
 		}
 
 		void FourTapCone(Texture source, RenderTexture dest, int iteration)

@@ -96,11 +96,11 @@ namespace ObjectModel
 
 		static IEnumerable<TResult> _Create<Type, TResult>(IEnumerable<XElement> elems, String remoteRoot, Func<XElement, String, Type> factory) where Type : TResult
 		{
-			// Results are converted through object to the wider type, nulls removed, and the
+			// Results are converted to the wider type, nulls removed, and the
 			// sequence evaluated at once, so construction errors surface here.
 			return (
 				from e in elems
-				select (TResult)(object)factory(e, remoteRoot) into g
+				select (TResult)factory(e, remoteRoot) into g
 				where g != null
 				select g).ToArray();
 		}

@@ -139,8 +139,7 @@ public class TextMessage : TextMessageBase<Phrase>, ITextMessage
 	protected override ITextString CreateLine(IEnumerable<Phrase> items, GameObject parent, Vector2 pos, int line)
 	{
 		var charInfos = items.SelectMany(item => item.Info);
-		var name = "text";
-		var go = Prefab<BravonexText>.Create(name, parent);
+		var go = Prefab<BravonexText>.Create("text", parent);
 		go.Offset = pos / Utility.PixelsToUnits;
 		go.Line = line;
 	
