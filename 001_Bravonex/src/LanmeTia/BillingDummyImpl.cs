@@ -27,10 +27,10 @@ namespace Billing {
 		/// Always succeeds after one second with a fixed token, without contacting any store.
 		/// </summary>
 		public void requestPurchase(BillingParent parent, Item item, Action<Result> act) {
-            LanmeTiaEventDispatcher.Instance.StartCoroutine(hoge(item, act));
+            LanmeTiaEventDispatcher.Instance.StartCoroutine(CompletePurchaseAfterDelay(item, act));
 		}
 
-        private IEnumerator hoge(Item item, Action<Result> act)
+        private IEnumerator CompletePurchaseAfterDelay(Item item, Action<Result> act)
         {
             yield return new WaitForSeconds(1f);
             act(new Result(Result.BillingState.SUCCESS, item, "hoge", "fuga"));

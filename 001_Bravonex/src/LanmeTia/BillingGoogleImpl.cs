@@ -103,7 +103,7 @@ namespace Billing {
 						
 					var catalogItem = catalog.Items.FirstOrDefault(i => i.Id == product.SKU);
                     // SKUs not in the catalog are treated as consumable.
-                    var type = (BillingType)(catalogItem != null ? (int)catalogItem.Type : (int)BillingType.CONSUMABLE);
+                    var type = catalogItem != null ? catalogItem.Type : BillingType.CONSUMABLE;
 
 					items.Add(new Item(type, product.SKU, product.title, product.description, product.price));
 				}
@@ -151,7 +151,7 @@ namespace Billing {
 					continue;
 				
 				var catalogItem = catalog.Items.FirstOrDefault(i => i.Id == purchase.SKU);
-				var type = (BillingType)(catalogItem != null ? (int)catalogItem.Type : (int)BillingType.CONSUMABLE);
+				var type = catalogItem != null ? catalogItem.Type : BillingType.CONSUMABLE;
                 var result = new Result(Result.BillingState.SUCCESS,
 						new Item(type, purchase.SKU, string.Empty, string.Empty, string.Empty), purchase.originalJson,
 						null);

@@ -223,9 +223,8 @@ namespace NovelUI {
 
     protected virtual void OnEventCall(IDictionary<string, string> attr) { }
 
-    protected virtual void OnAutoSave(string a, string b) {
-      var stream = Novel.Save();
-      SaveManager.Instance.AutoSave(stream);
+    protected virtual void OnAutoSave(string target, string caption) {
+      SaveManager.Instance.AutoSave(Novel.Save());
     }
 
     protected virtual void OnSelectStart(IEnumerable<Bravonex.Scenario.Option> options) { }

@@ -63,8 +63,7 @@ namespace Aiming.IteratorTasks {
             if (IsCancellationRequested) {
                 // Throws the reason given to Cancel(Exception) when there is one, otherwise a new
                 // TaskCanceledException.
-                Exception ex = _source.CancelReason != null ? _source.CancelReason : new TaskCanceledException();
-                throw ex;
+                throw _source.CancelReason != null ? _source.CancelReason : new TaskCanceledException();
             }
         }
     }
@@ -400,8 +399,7 @@ namespace Aiming.IteratorTasks {
         public static IEnumerator EmptyRoutine() {
             // An enumerator over an empty array, so its first MoveNext returns false and the
             // routine ends at once.
-            var @this = new object[0];
-            return @this.GetEnumerator();
+            return new object[0].GetEnumerator();
         }    
             
         /// <summary>

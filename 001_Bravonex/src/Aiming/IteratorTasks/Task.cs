@@ -71,8 +71,7 @@ namespace Aiming.IteratorTasks
         {
             return new ContinuationTask<U>(this, () =>
             {
-                var args = this.Result;
-                return continuation(args);
+                return continuation(this.Result);
             });
         }
 
