@@ -29,14 +29,14 @@ public class BackLogDummyTransformer : MonoBehaviour
 
 	private void Stretch(float up, float down)
 	{
-		float editorHeight = rectTransform.rect.height * rectTransform.pivot.y;
-		Vector2 editorSizeDelta = rectTransform.sizeDelta;
-		editorSizeDelta.y += up + down;
-		rectTransform.sizeDelta = editorSizeDelta;
+		float heightBelowPivot = rectTransform.rect.height * rectTransform.pivot.y;
+		Vector2 sizeDelta = rectTransform.sizeDelta;
+		sizeDelta.y += up + down;
+		rectTransform.sizeDelta = sizeDelta;
 		// The pivot is recomputed so the side that is not grown stays put. For example, height
 		// 5000 with pivot 0.5 puts 2500 below the pivot; adding 1250 below gives pivot 3750/6250 =
 		// 0.6, so the top is unchanged and the bottom moves down 1250.
-		rectTransform.pivot = new Vector2(0.5f, (editorHeight + down) / editorSizeDelta.y);
+		rectTransform.pivot = new Vector2(0.5f, (heightBelowPivot + down) / sizeDelta.y);
 	}
 
 	/// <summary>
@@ -63,8 +63,8 @@ public class BackLogDummyTransformer : MonoBehaviour
 
 	private void Update()
 	{
-		Vector3 anchoredPosition = rectTransform.anchoredPosition;
-		OnScroll((Vector2)anchoredPosition - previousAnchoredPosition);
+		Vector2 anchoredPosition = rectTransform.anchoredPosition;
+		OnScroll(anchoredPosition - previousAnchoredPosition);
 		previousAnchoredPosition = anchoredPosition;
 		if (!upperEdgeFixed && rectTransform.Edges().top < 2500f)
 		{

@@ -12,8 +12,8 @@ public class BackLogItem : MonoBehaviour
 
 	public static GameObject Create(GameObject parent, string speaker, string body, Action onClick)
 	{
-		GameObject gameObject = ralviRen.ralviRenTools.AddChild(parent, Resources.Load<GameObject>(PrefabPath));
-		gameObject.GetComponent<Text>().text = ((!string.IsNullOrEmpty(speaker)) ? (speaker + "\r\n" + body.Replace("\\n", "\r\n")) : body.Replace("\\n", "\r\n"));
-		return gameObject;
+		GameObject itemObject = ralviRen.ralviRenTools.AddChild(parent, Resources.Load<GameObject>(PrefabPath));
+		itemObject.GetComponent<Text>().text = ((!string.IsNullOrEmpty(speaker)) ? (speaker + "\r\n" + body.Replace("\\n", "\r\n")) : body.Replace("\\n", "\r\n"));
+		return itemObject;
 	}
 }

@@ -56,9 +56,9 @@ public class CGViewPanel : MonoBehaviour {
                 indexText.text = (index + 1).ToString() + "\r\n/" + DifferenceNumber.ToString();
             }
             //アスペクト比が0.75にほぼ等しいならば
-            bool assert = Mathf.Abs(sprite.rect.height / sprite.rect.width - ordinaryRate) < 0.005f;
+            bool isOrdinaryAspect = Mathf.Abs(sprite.rect.height / sprite.rect.width - ordinaryRate) < 0.005f;
             var previousView = currentView;
-            currentView = ralviRenTools.AddChild(gameObject, assert ? fixedCGViewPrefab : scrollableCGViewPrefab);
+            currentView = ralviRenTools.AddChild(gameObject, isOrdinaryAspect ? fixedCGViewPrefab : scrollableCGViewPrefab);
             currentView.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
             currentView.GetComponent<CGViewBase>().SetImage(sprite);
 

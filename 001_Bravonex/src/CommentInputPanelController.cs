@@ -37,7 +37,7 @@ public class CommentInputPanelController : MonoBehaviour {
     foreach (var v in CommentController.Instance.CurrentCommentArray) {
       // Each cell is named after the comment id as text, which ReportComment later matches
       // against.
-      AddCommentCell(v.body, ((Comment)v).comment_id.ToString(), false);
+      AddCommentCell(v.body, v.comment_id.ToString(), false);
     }
   }
 

@@ -19,8 +19,7 @@ public static class LULocalization {
 
     public static string GetLanguage() {
         Init();
-        var lang = ConfigCenter.Instance.GetStringField(ConfigCenter.Language);
-        return lang;
+        return ConfigCenter.Instance.GetStringField(ConfigCenter.Language);
     }
     public static void Init() {
 

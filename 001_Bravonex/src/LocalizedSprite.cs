@@ -29,32 +29,32 @@ public class LocalizedSprite : MonoBehaviour
 	void OnLanguageChange (string language)
 	{
 
-		Sprite key;
+		Sprite sprite;
 
 		switch (language) {
 		case "en":
-			key = this.en;
+			sprite = this.en;
 			break;
 		case "ja":
-			key = this.ja;
+			sprite = this.ja;
 			break;
 		case "ko":
-			key = this.ko;
+			sprite = this.ko;
 			break;
 		case "zh-CN":
-			key = this.zn_ch;
+			sprite = this.zn_ch;
 			break;
 		case "zh-TW":
-			key = this.zn_tw;
+			sprite = this.zn_tw;
 			break;
 		case "fr":
-			key = this.fr;
+			sprite = this.fr;
 			break;
 		default:
-			key = en;
+			sprite = en;
 			break;
 		}
 
-		this.GetComponent<Image>().sprite = key;
+		this.GetComponent<Image>().sprite = sprite;
 	}
 }

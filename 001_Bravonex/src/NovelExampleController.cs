@@ -95,7 +95,7 @@ public class NovelExampleController : MonoBehaviour {
 	void Start () {
 		// Setup is deferred until NovelManager has been created asynchronously, and novel stays
 		// null until then, which the null checks in Update guard against.
-		System.Action<NovelManager> func = (novelManager) => {
+		System.Action<NovelManager> onAwake = (novelManager) => {
 			novel = novelManager;
 
 			AdjustSize();
@@ -157,15 +157,15 @@ public class NovelExampleController : MonoBehaviour {
 		
 		if (loadFromFile && FileUtils.Exists(Application.persistentDataPath + "/test.dat")) {
 			var bytes = FileUtils.ReadAllBytes(Application.persistentDataPath + "/test.dat");
-			NovelManager.Load(remoteRoot, indexPath, variables, bytes, func);
+			NovelManager.Load(remoteRoot, indexPath, variables, bytes, onAwake);
 		}
 		else if (startScript.Length == 0) {
 			// new
-			NovelManager.New(remoteRoot, indexPath, variables, func);
+			NovelManager.New(remoteRoot, indexPath, variables, onAwake);
 		} else {
 			// new
 			NovelManager.New(remoteRoot, indexPath, variables, (_novelManager, defaultStartScript) => {
-				func(_novelManager);
+				onAwake(_novelManager);
 				return startScript;
 			}
 			);

@@ -290,13 +290,11 @@ public class NovelManager : BravonexAssetManager, Prefabable, IImageManager
     /// </summary>
     public string Save(int offset)
     {
-        var point = new Point(scenarioId, scriptId, contentId + offset);
-        return Save(point);
+        return Save(new Point(scenarioId, scriptId, contentId + offset));
     }
     public byte[] SaveByte(int offset)
     {
-        var point = new Point(scenarioId, scriptId, contentId + offset);
-        return SaveByte(point);
+        return SaveByte(new Point(scenarioId, scriptId, contentId + offset));
     }
        
     /// <summary>

@@ -5,7 +5,6 @@ public class NovelSoundEffect : MonoBehaviour
 
 	static NovelSoundEffect _instance	= null;
 	/// Efect source.
-	/// Efect source.
 	public static NovelSoundEffect Instance
 	{
 		get

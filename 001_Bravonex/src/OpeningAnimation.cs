@@ -208,11 +208,11 @@ public class OpeningAnimation : MonoBehaviour
                         break;
 
                     case "fade":
-                        var fadingObject = CreateFadingObject(item as XElement);
+                        CreateFadingObject(item as XElement);
                         break;
 
                     case "page":
-                        var prefab = CreateObjectFromPrefab(item as XElement);
+                        CreateObjectFromPrefab(item as XElement);
                         break;
 
                     case "fittingWidthImage":

@@ -17,7 +17,7 @@ public static class RegisterAPICaller
         NovelAPI.SendRegister("en",
                               (data) =>
         {
-            StartAPISuccessCallback(data);
+            OnRegister(data);
             if (!data.update)
             {
                 onFinish();
@@ -36,7 +36,7 @@ public static class RegisterAPICaller
         });
     }
 
-    private static void StartAPISuccessCallback(DataRegister data)
+    private static void OnRegister(DataRegister data)
     {
         // The handlers are removed before they are added, so calling Call more than once still
         // sends each resume and notification ID once.

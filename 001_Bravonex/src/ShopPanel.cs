@@ -113,8 +113,7 @@ public class ShopPanel:MonoBehaviour
         foreach (var result in purchasedItem)
         {
             // Each purchase is handed on to OnRestoreItem one at a time.
-            var r = result;
-            OnRestoreItem(r);
+            OnRestoreItem(result);
         }
     }
 

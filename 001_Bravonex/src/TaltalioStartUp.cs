@@ -94,7 +94,7 @@ public class TaltalioStartUp : MonoBehaviour
         else Application.LoadLevel(TitleSceneName);
     }
 
-    static void OnResume(object a, CustomEventArgs<string> b)
+    static void OnResume(object sender, CustomEventArgs<string> a)
     {
         NovelAPI.SendResume(null, null);
     }

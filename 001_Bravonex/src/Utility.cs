@@ -59,11 +59,11 @@ public static class Utility {
     public static Rect CeilRect(Rect r) {
 	// Uses the larger extent either side of the origin so the result is symmetric about the
 	// origin: xMin -3 and xMax 5 give width 10.
-	float diameter = Mathf.Max(-r.xMin, r.xMax);
-	float radius = Mathf.Max(-r.yMin, r.yMax);
+	float halfWidth = Mathf.Max(-r.xMin, r.xMax);
+	float halfHeight = Mathf.Max(-r.yMin, r.yMax);
 	return new Rect(
-	    -diameter, -radius,
-	    diameter * 2.0f, radius * 2.0f);
+	    -halfWidth, -halfHeight,
+	    halfWidth * 2.0f, halfHeight * 2.0f);
     }
 
     public static int Ceil2Pow(float x) {
