@@ -62,8 +62,7 @@ public static class RegisterAPICaller
                     {
                         billingType = BillingType.CONSUMABLE;
                     }
-                    Catalog.Item value = new Catalog.Item(item.product_id, billingType);
-                    catalog.Items.Add(value);
+                    catalog.Items.Add(new Catalog.Item(item.product_id, billingType));
                 }
             }
             else

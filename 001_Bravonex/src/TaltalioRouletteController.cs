@@ -143,7 +143,7 @@ public class TaltalioRouletteController : MonoBehaviour
 
     public void OnCloseButton()
     {
-        var touchBlock = ralviRenTouchBlockScreen.Create(gameObject, Color.clear);
+        ralviRenTouchBlockScreen.Create(gameObject, Color.clear);
         TweenAlpha.Begin(gameObject, 0.5f, 0).OnFinish = () =>
         {
             Destroy(gameObject);

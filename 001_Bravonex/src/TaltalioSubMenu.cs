@@ -22,7 +22,7 @@ public class TaltalioSubMenu : MonoBehaviour
             item.StartReverse();
         }
 
-        var touchblocker = ralviRenTouchBlockScreen.Create(gameObject, Color.clear);
+        ralviRenTouchBlockScreen.Create(gameObject, Color.clear);
         // Fades the menu to transparent over 0.3s after a 0.16s delay, then destroys it.
         TweenAlpha.Begin(gameObject, .3f, 0f,.16f).OnFinish = () =>
         {

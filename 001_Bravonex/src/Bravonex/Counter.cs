@@ -173,7 +173,7 @@ namespace Bravonex
 		/// Plays groups of counters in order, each group built by its factory only when reached,
 		/// then fires its callback once everything has ended.
 		/// </summary>
-		public class ContinuousCounter1 : ActionBehaviour
+		public class LazyContinuousCounter : ActionBehaviour
 		{
 			//Members
 			private ActionBehaviour nowPlaying;
@@ -182,7 +182,7 @@ namespace Bravonex
 			private Callback callback;
 
 			//Methods
-			public ContinuousCounter1()
+			public LazyContinuousCounter()
 			{
 				currentGroup = new Queue<ActionBehaviour>();
 				pendingGroups = new Queue<Func<IEnumerable<ActionBehaviour>>>();

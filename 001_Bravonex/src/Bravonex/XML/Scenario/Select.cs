@@ -125,10 +125,7 @@ namespace Bravonex.XML.Scenario
                     return false;
                 }
 
-                // parse
-                Token token = system.Parse(invisible);
-                VariableBool vBool = new VariableBool(token);
-                return vBool.Eval();
+                return new VariableBool(system.Parse(invisible)).Eval();
             }
 
             public bool Disabled(XSystem system)
@@ -138,10 +135,7 @@ namespace Bravonex.XML.Scenario
                     return false;
                 }
 
-                // parse
-                Token token = system.Parse(disabled);
-                VariableBool vBool = new VariableBool(token);
-                return vBool.Eval();
+                return new VariableBool(system.Parse(disabled)).Eval();
             }
         }
 

@@ -47,7 +47,7 @@ namespace Bravonex.XML.Scenario
 
 			public override ActionBehaviour CreatePlay()
 			{
-				var cc = new ContinuousCounter1();
+				var cc = new LazyContinuousCounter();
 				foreach (var step in this.steps)
 				{
 					var _step = step;
@@ -61,7 +61,7 @@ namespace Bravonex.XML.Scenario
 
 			public override IEnumerable<ActionBehaviour> CreatePlay(ITextContainer controller, WordParams param)
 			{
-				var cc = new ContinuousCounter1();
+				var cc = new LazyContinuousCounter();
 				foreach (var step in this.steps)
 				{
 					var _step = step;

@@ -90,9 +90,9 @@ namespace Bravonex.XML.Scenario {
       manager.OnWordReserve.Call(id);
 
       if(voice != null) {
-        var v = BravonexAssetCache.Instance.CreateFactoryByStorategy<AudioClip>(
+        var voiceFactory = BravonexAssetCache.Instance.CreateFactoryByStorategy<AudioClip>(
                   CreateAudio.New(manager.RemoteRoot, voice));
-        v.Download(false);
+        voiceFactory.Download(false);
       }
 
       foreach(var c in components) {
