@@ -48,16 +48,16 @@ namespace LanmeTia.Metro
 
             HMACSHA256 hmac = new HMACSHA256(keyBytes);
             // Always 32 bytes, so the hex string is 64 characters.
-            byte[] eblod = hmac.ComputeHash(planeBytes);
+            byte[] hashBytes = hmac.ComputeHash(planeBytes);
 
-            string sEblod = "";
-            foreach (byte bl in eblod)
+            string hashHex = "";
+            foreach (byte b in hashBytes)
             {
                 // Lowercase two-digit hex per byte, e.g. byte 10 becomes "0a".
-                sEblod += string.Format("{0,0:x2}", bl);
+                hashHex += string.Format("{0,0:x2}", b);
             }
 
-            return sEblod;
+            return hashHex;
         }
 
         public static void GetChannelUriAsync(Action<string> onComplete,Action<Exception> onError)
