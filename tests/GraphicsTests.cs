@@ -30,7 +30,7 @@ namespace Tests
             File.WriteAllText(Path.Combine(data, "s.xml"), "<script>" + script + "</script>");
             NovelManager novel = null;
             NovelManager.New("file://" + data, "index.xml", new Bravonex.Lib.Xkomachi.VarTable(), n => novel = n);
-            var ok = game.Until(() => novel != null && (until ?? (n => n.Text != null))(novel), 300);
+            var ok = game.Until(() => novel != null && (until ?? (n => n.Text != null))(novel));
             if (!ok) Console.WriteLine(ScreenText.Describe());
             Assert.True(ok);
             return novel;

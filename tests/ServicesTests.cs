@@ -196,7 +196,7 @@ namespace Tests
                     new WaitTask<NeverDone>(new NeverDone(), 10),
                 };
                 foreach (var task in tasks) task.Start(BackgroundTaskRunner.Instance);
-                Assert.True(game.Until(() => tasks.All(t => t.IsDone), 100));
+                Assert.True(game.Until(() => tasks.All(t => t.IsDone)));
                 Assert.All(tasks.Take(3), t => Assert.Equal("no", t.Error.Message));
             }
         }
